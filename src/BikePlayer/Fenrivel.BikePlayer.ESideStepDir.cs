@@ -1,0 +1,12 @@
+namespace Fenrivel.BikePlayer
+{
+	public enum ESideStepDir
+	{
+		/// <summary>
+		/// NONE is zero, so an unset side step reads as NONE.
+		/// </summary>
+		NONE,
+		LEFT,
+		RIGHT
+	}
+}

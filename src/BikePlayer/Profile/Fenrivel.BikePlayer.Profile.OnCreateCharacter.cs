@@ -1,0 +1,7 @@
+namespace Fenrivel.BikePlayer.Profile
+{
+	/// <summary>
+	/// Receives the string of the character that was created.
+	/// </summary>
+	public delegate void OnCreateCharacter( string character );
+}

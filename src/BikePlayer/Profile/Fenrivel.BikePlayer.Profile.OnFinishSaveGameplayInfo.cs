@@ -1,0 +1,7 @@
+namespace Fenrivel.BikePlayer.Profile
+{
+	/// <summary>
+	/// Only an error string comes back; a save returns no data.
+	/// </summary>
+	public delegate void OnFinishSaveGameplayInfo( string error );
+}

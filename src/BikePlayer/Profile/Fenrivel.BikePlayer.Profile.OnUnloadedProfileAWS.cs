@@ -1,0 +1,7 @@
+namespace Fenrivel.BikePlayer.Profile
+{
+	/// <summary>
+	/// Receives the profile that was just unloaded.
+	/// </summary>
+	public delegate void OnUnloadedProfileAWS( PlayerProfile playerProfile );
+}

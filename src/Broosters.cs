@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class Broosters : MonoBehaviour 
+{
+	public Broosters()
+	{
+	}
+
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+
+}

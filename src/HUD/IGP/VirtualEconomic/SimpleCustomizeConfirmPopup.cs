@@ -1,0 +1,58 @@
+using System;
+using UnityEngine;
+
+namespace Fenrivel.HUD.IGP.VirtualEconomic
+{
+	/// <summary>
+	/// Yes/cancel dialog; both buttons hide it, and the action button also runs the callback passed
+	/// to Set.
+	/// </summary>
+	public class SimpleCustomizeConfirmPopup : Popup 
+	{
+		[SerializeField]private ButtonCallBack _actionButtonCallback;
+		[SerializeField]private ButtonCallBack _cancleButtonCallback;
+        
+		[SerializeField]private UILabel _bodyMessage;
+		[SerializeField]private UILabel _headerMessage;
+        [SerializeField]private UILabel _actionButtonLabel;
+        
+        private Action _buttonAction;
+
+		
+        //Initialise
+		protected override void OnInitialize()
+		{
+			base.OnInitialize();
+			_actionButtonCallback.m_OnClick += OnClick;	
+			_cancleButtonCallback.m_OnClick += OnClick;		
+        }
+        
+        public void Set(Action buttonAction ,  string actionButtonMessage ,string bodyMessage , string headerMessage)
+        {
+            _buttonAction = buttonAction;
+            // Added on each call; it is removed only once the hide tween ends, so calling Set
+            // twice before that runs the earlier action as well.
+            _actionButtonCallback.m_OnClick += _buttonAction;
+            _actionButtonLabel.text = actionButtonMessage;
+            _bodyMessage.text = bodyMessage;
+            _headerMessage.text = headerMessage;
+        }
+        
+        protected override void OnTweenScalePopupFinish(UITweener tweener)
+        {
+            base.OnTweenScalePopupFinish(tweener);
+            if(!m_show)
+            {
+                // Removed only after the hide tween finishes, so the action button still runs the
+                // callback if pressed during the closing animation.
+                _actionButtonCallback.m_OnClick -= _buttonAction;
+            }
+        }
+
+        //Hide
+		protected void OnClick()
+		{	
+            Hide();
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+using Fenrivel.Factory;
+using Fenrivel.Debug;
+
+namespace Fenrivel.HUD.Tutorial
+{
+    /// <summary>
+    /// Tutorial shown at the bottom centre that can hide a named HUD object while it is on screen.
+    /// </summary>
+    public class BottomCenterTutorialHUD : TutorialHUDBase
+    {
+        [SerializeField]
+        private string _additionalHUDString;
+
+        private GameObject _hiddenAdditionalHUD;
+
+        protected override void Start()
+        {
+            base.Start();
+
+            // An empty name means no HUD is hidden.
+            if (_additionalHUDString != string.Empty)
+            {
+                print("1_additionalHUDString = " + _additionalHUDString);
+                GameObject listLeaderHUD = GameObject.Find(_additionalHUDString);
+                if (listLeaderHUD != null)
+                {
+                    print("1");
+                    listLeaderHUD.SetActive(false);
+                    _hiddenAdditionalHUD = listLeaderHUD;
+                }
+            }
+
+            SetParentTransform(GameSceneFactory.GetHUDBottomCenterTransform());
+        }
+
+        public override void OnDestroy()
+        {
+            if (_additionalHUDString != string.Empty)
+            {
+                print("2_additionalHUDString = " + _additionalHUDString);
+                // The stored reference is preferred because GameObject.Find does not return
+                // inactive objects.
+                GameObject listLeaderHUD = _hiddenAdditionalHUD != null ? _hiddenAdditionalHUD : GameObject.Find(_additionalHUDString);
+                if (listLeaderHUD != null)
+                {
+                    print("2");
+                    listLeaderHUD.SetActive(true);
+                }
+            }
+        
+            base.OnDestroy();
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnionAssets.FLE;
+
+
+namespace UnionAssets.FLE {
+	public delegate void DataEventHandlerFunction(CEvent e);	
+}

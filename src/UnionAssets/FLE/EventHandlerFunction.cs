@@ -1,0 +1,3 @@
+namespace UnionAssets.FLE {
+	public delegate void EventHandlerFunction ();
+}

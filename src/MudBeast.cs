@@ -71,7 +71,7 @@ namespace Fenrivel
 			_playerTransform = m_player.transform;
 			_haveBeastAlreadyComeIn = false;
 
-			Camera playerCamera = GameSceneFactory.GetPlayerCamera();
+			UnityEngine.Camera playerCamera = GameSceneFactory.GetPlayerCamera();
 			Vector3 tangent = m_player.m_CurrentRoadTangent.normalized;
 			// Starts the distance at the camera-to-player gap along the road plus the far
 			// distance, so the creature appears from behind the camera.
@@ -111,7 +111,7 @@ namespace Fenrivel
 
 		private void UpdateDisappear()
 		{
-			Camera playerCamera = GameSceneFactory.GetPlayerCamera();
+			UnityEngine.Camera playerCamera = GameSceneFactory.GetPlayerCamera();
 			Vector3 tangent = m_player.m_CurrentRoadTangent.normalized;
 			float farDistanceFromPlayer = Vector3.Dot(_playerTransform.position - playerCamera.transform.position, tangent);
 			farDistanceFromPlayer += _farDistance;

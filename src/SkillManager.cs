@@ -1,5 +1,4 @@
 using Fenrivel.BikePlayer.Profile;
-using Fenrivel.Extention;
 using Fenrivel.Factory;
 using Fenrivel.HUD.IGP.IAP;
 using Fenrivel.Items;

@@ -1,12 +1,9 @@
 using Fenrivel.Events;
 using Fenrivel.Events.Trigger;
-using Fenrivel.Extention;
 using Fenrivel.Factory;
 using Fenrivel.Items;
 using Fenrivel.Level;
-using Fenrivel.Miscellaneous;
 using Fenrivel.Setting;
-using Fenrivel.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,11 +6,6 @@ using JsonFx.Json;
 
 namespace Fenrivel.AWS
 {
-    /// <summary>
-    /// Receives the request path, such as "/validateLogin", and the mapped error kind.
-    /// </summary>
-    public delegate void D_OnAuthorizeError(string command,EAuthorizeError typeError);
-
 	public class AWSElasticBeanStalk
 	{
         private readonly string _url;

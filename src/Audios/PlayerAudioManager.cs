@@ -3,7 +3,7 @@ using UnityEngine;
 using Fenrivel.BikePlayer;
 using Fenrivel.Factory;
 using Fenrivel.Events;
-using Fenrivel.Level.ColliderInfo;
+using Fenrivel.Level;
 using Fenrivel.Setting;
 
 namespace Fenrivel.Audios

@@ -1,9 +1,6 @@
 using System;
-using Fenrivel.Common;
 using Fenrivel.Events;
 using Fenrivel.Level;
-using Fenrivel.Level.BlockInfo;
-using Fenrivel.Scenario;
 using UnityEngine;
 
 namespace Fenrivel.BikePlayer
@@ -278,7 +275,7 @@ namespace Fenrivel.BikePlayer
             }
         }
 
-        public EBlockType m_currentBlockType
+        public BlockInfo.EBlockType m_currentBlockType
         {
             get
             {

@@ -1,4 +1,3 @@
-using Ease.Fenrivel;
 using Fenrivel.BikePlayer.BikeInAir;
 using System.Runtime.CompilerServices;
 using UnityEngine;

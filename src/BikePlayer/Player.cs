@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Fenrivel.Utility;
 using Fenrivel.Trick;
-using Fenrivel.Input;
-using IGE.Core;
 using Fenrivel.Events;
 using Fenrivel.Items;
 using Fenrivel.Setting;

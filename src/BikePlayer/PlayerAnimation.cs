@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fenrivel.BikeInput;
 using Fenrivel.Level;
 using Fenrivel.Events.Trigger;
 using Fenrivel.Events;

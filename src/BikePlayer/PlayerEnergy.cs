@@ -1,4 +1,3 @@
-using Fenrivel.BikeInput;
 using UnityEngine;
 
 namespace Fenrivel.BikePlayer

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Fenrivel.Level;
-using Fenrivel.SpawnSystem;
 using Fenrivel.Events.Trigger;
 
 namespace Fenrivel.BikePlayer

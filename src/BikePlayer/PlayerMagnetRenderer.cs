@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Fenrivel;
 using Fenrivel.BikePlayer;
-using Fenrivel.Item;
 
 namespace Fenrivel.BikePlayer
 {

@@ -1,5 +1,4 @@
 using Fenrivel.Level;
-using Fenrivel.Utilities;
 using UnityEngine;
 
 namespace Fenrivel.Enviroment

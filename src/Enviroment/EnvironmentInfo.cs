@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Fenrivel.Level;
-using Fenrivel.Utilities;
 using UnityEngine;
 
 namespace Fenrivel.Enviroment

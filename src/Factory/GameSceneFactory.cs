@@ -15,7 +15,7 @@ namespace Fenrivel.Factory
 		private static Player _player = null;
 		private static Transform _playerTransform = null;
 		private static IGameInformation _igameInformation = null;
-		private static Camera _playerCamera = null;
+		private static UnityEngine.Camera _playerCamera = null;
 		private static ILevelInfo _levelInfo = null;
 		private static Transform _hudAnchorCenterTransform = null;
 		private static Transform _hudAnchorBottomCenterTransform = null;
@@ -93,7 +93,7 @@ namespace Fenrivel.Factory
 			return _igameInformation.m_difficultyInfo;			
 		}
 		
-		public static Camera GetPlayerCamera()
+		public static UnityEngine.Camera GetPlayerCamera()
 		{
 			if(_playerCamera == null)
 			{

@@ -10,9 +10,9 @@ namespace Fenrivel.HUD
     public class Adjust3DPosBaseOnNGUI : MonoBehaviour
     {
         [SerializeField]
-        private Camera _nguiCamera;
+        private UnityEngine.Camera _nguiCamera;
         [SerializeField]
-        private Camera _3dCamera;
+        private UnityEngine.Camera _3dCamera;
         [SerializeField]
         protected Transform _referenceTransform;
         [SerializeField]

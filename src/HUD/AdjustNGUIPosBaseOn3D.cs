@@ -6,8 +6,8 @@ namespace Fenrivel.HUD
     public class AdjustNGUIPosBaseOn3D : MonoBehaviour
     {
         public Transform m_ReferenceTransform;
-        public Camera m_3DCamera;
-        public Camera m_uiCamera;
+        public UnityEngine.Camera m_3DCamera;
+        public UnityEngine.Camera m_uiCamera;
         public bool _runOnlyOnce;
         
 		public bool m_updateX = true;

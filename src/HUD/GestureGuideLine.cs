@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fenrivel.Debug;
 
 namespace Fenrivel.HUD{
 	/// <summary>

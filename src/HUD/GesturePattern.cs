@@ -1,7 +1,6 @@
 using UnityEngine;
 using Fenrivel.Trick;
 using Fenrivel.Setting;
-using Fenrivel.Query;
 using Fenrivel.IGP.VirtualEconomic;
 using Fenrivel.ContentLock;
 

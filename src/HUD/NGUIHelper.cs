@@ -18,7 +18,7 @@ namespace Fenrivel.HUD
 
         public void EnableUIRecieveMask(bool enable)
         {
-            Camera[] cameras = Camera.allCameras;
+            UnityEngine.Camera[] cameras = UnityEngine.Camera.allCameras;
             for (int i = 0; i < cameras.Length; i++)
             {
                 UICamera uiCamera = cameras[i].GetComponent(typeof(UICamera)) as UICamera;

@@ -56,7 +56,7 @@ namespace Fenrivel.HUD
 
 				this.gameObject.SetActive(false);
 
-				Camera cam = NGUITools.FindCameraForLayer(this.gameObject.layer);
+				UnityEngine.Camera cam = NGUITools.FindCameraForLayer(this.gameObject.layer);
 				this._uiCamera = cam.GetComponent(typeof(UICamera)) as UICamera;
 
 

@@ -1,4 +1,3 @@
-using Fenrivel.Game;
 
 
 namespace Fenrivel.PlayerInput

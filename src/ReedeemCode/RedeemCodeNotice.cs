@@ -5,7 +5,6 @@ using Fenrivel.Factory;
 using Fenrivel.Facebook;
 using Fenrivel.AWS;
 using Fenrivel.HUD;
-using Fenrivel.InAppPurchase;
 using System;
 using Fenrivel.HUD.Loading;
 using Fenrivel.GameLocalization;

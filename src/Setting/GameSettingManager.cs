@@ -1,4 +1,3 @@
-using Fenrivel.Application;
 using Fenrivel.Facebook;
 using Fenrivel.Utility;
 using UnityEngine;

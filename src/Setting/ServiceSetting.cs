@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using JsonFx.Json;
-using Fenrivel.Global;
 
 namespace Fenrivel.Setting
 {

@@ -9,7 +9,7 @@ namespace Fenrivel.Test
     /// </summary>
     public class TestDrawGesture : MonoBehaviour
     {
-        public Camera m_cam;
+        public UnityEngine.Camera m_cam;
 
         public float m_pixelWidth = 30.0f;
 
@@ -32,7 +32,7 @@ namespace Fenrivel.Test
         {
             if (m_cam == null)
             {
-                m_cam = Camera.main;
+                m_cam = UnityEngine.Camera.main;
             }
 
             _pointList = new List<Vector3>();

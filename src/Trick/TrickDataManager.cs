@@ -2,11 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using Fenrivel.HUD;
 using Fenrivel.Factory;
-using Fenrivel.BikePlayer.Shop;
-using Fenrivel.Information;
 using Fenrivel.BikePlayer.Profile;
 using Fenrivel.IGP.VirtualEconomic;
-using GA.API;
 
 namespace Fenrivel.Trick
 {

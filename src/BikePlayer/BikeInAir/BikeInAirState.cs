@@ -1,4 +1,3 @@
-using Ease.Fenrivel;
 using UnityEngine;
 using Fenrivel.Level;
 

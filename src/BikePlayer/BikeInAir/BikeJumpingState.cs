@@ -1,4 +1,3 @@
-using Ease.Fenrivel;
 using UnityEngine;
 
 namespace Fenrivel.BikePlayer.BikeInAir

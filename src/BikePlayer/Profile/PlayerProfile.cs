@@ -7,7 +7,6 @@ using Fenrivel.Brooster;
 using Fenrivel.Trick;
 using JsonFx.Json;
 using Fenrivel.IGP.VirtualEconomic;
-using Fenrivel.Strategy;
 using Fenrivel.Customization;
 
 namespace Fenrivel.BikePlayer.Profile{

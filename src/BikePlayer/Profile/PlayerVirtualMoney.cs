@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Fenrivel.Network;
 using Fenrivel.Facebook;
 
 namespace Fenrivel.BikePlayer.Profile

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Fenrivel.HUD.Tutorial;
-using Fenrivel.HUD.LevelName;
 using Fenrivel.Factory;
 using Fenrivel.BikePlayer;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameLibrary;
 using Facebook;
 
 namespace Fenrivel.Facebook.Request {

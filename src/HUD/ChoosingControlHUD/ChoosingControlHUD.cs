@@ -22,7 +22,7 @@ namespace Fenrivel.HUD.ChoosingControlHUD
         [SerializeField]
         private UICheckbox _doNotShowScreenCheckBox;
         
-        private Setting.InputSetting _inputSetting;
+        private Fenrivel.Setting.InputSetting _inputSetting;
 
         private void Start()
         {
@@ -73,7 +73,7 @@ namespace Fenrivel.HUD.ChoosingControlHUD
         private void OnClickHUDInputType()
         {
             //this is default UI is just touch tablet
-            _inputSetting.m_inputType = Setting.EInputType.HUD;
+            _inputSetting.m_inputType = Fenrivel.Setting.EInputType.HUD;
             _inputSetting.SaveSettingToLocalStorage();
             OnControlSelectFinished();
         }
@@ -81,7 +81,7 @@ namespace Fenrivel.HUD.ChoosingControlHUD
         private void OnClickTiltInputType()
         {
             //this is default UI is just tilt tablet
-            _inputSetting.m_inputType = Setting.EInputType.TILTING;
+            _inputSetting.m_inputType = Fenrivel.Setting.EInputType.TILTING;
             _inputSetting.SaveSettingToLocalStorage();
             OnControlSelectFinished();
         }

@@ -17,7 +17,7 @@ namespace Fenrivel.HUD.ChoosingLanguage
         private ButtonCallBack _malayButton;
 
         private string _nextScene;
-        private Setting.GameSetting _gameSetting;
+        private Fenrivel.Setting.GameSetting _gameSetting;
 
         private void Start()
         {

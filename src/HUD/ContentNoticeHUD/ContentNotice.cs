@@ -6,7 +6,6 @@ using Fenrivel.Factory;
 using Fenrivel.GameLocalization;
 using Fenrivel.Trick;
 using Fenrivel.Audio;
-using Fenrivel.Input;
 
 namespace Fenrivel.HUD.ContentNoticeHUD
 {

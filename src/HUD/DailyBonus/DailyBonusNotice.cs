@@ -3,7 +3,6 @@ using Fenrivel.Factory;
 using Fenrivel.GameLocalization;
 using Fenrivel.Trick;
 using Fenrivel.Audio;
-using Fenrivel.Input;
 
 namespace Fenrivel.HUD.DailyBonus
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Fenrivel;
-using Fenrivel.Debug;
 using Fenrivel.Factory;
 
 namespace Fenrivel.HUD.Friend{

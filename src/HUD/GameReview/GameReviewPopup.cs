@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fenrivel.Miscellaneous;
 namespace Fenrivel.HUD.GameReview
 {
     /// <summary>

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Fenrivel.HUD.MainMenu{
     public class AdjustModelPositionBaseOn2D : MonoBehaviour {
 
-        public Camera m_camera2D;
-        public Camera m_camera3D;
+        public UnityEngine.Camera m_camera2D;
+        public UnityEngine.Camera m_camera3D;
         public Transform m_dock2DPos;
 		
         /// <summary>

@@ -1,28 +1,17 @@
 using System;
 using UnityEngine;
-using Fenrivel.Locomotion;
 using Fenrivel.Setting;
 using Fenrivel.Factory;
 using Fenrivel.Scene;
-using Fenrivel.Battle;
 using Fenrivel.HUD;
-using Fenrivel.HUD.Fader;
 using Fenrivel.HUD.Setting;
-using Fenrivel.HUD.Challenge;
-using Fenrivel.HUD.Tutorial.MainMenu;
-using Fenrivel.HUD.BattleResult;
-using Fenrivel.HUD.Pause;
 using Fenrivel.HUD.Tutorial;
-using Fenrivel.HUD.Tip;
 using Fenrivel.HUD.Facebook;
-using Fenrivel.HUD.Fever;
-using Fenrivel.HUD.BuyChance;
 using Fenrivel.HUD.RedeemCode;
 using Fenrivel.HUD.Loading;
 using Fenrivel.Version;
 using Fenrivel.AWS;
 using Fenrivel.Facebook;
-using Fenrivel.OtherDefine;
 
 
 namespace Fenrivel.HUD.MainMenu{

@@ -3,13 +3,10 @@ namespace Fenrivel.HUD.MainMenu
     using UnityEngine;
     using System;
     using System.Collections.ObjectModel;
-    using Fenrivel.HUD.EnergyToken.TokenBoxCollection;
-    using Fenrivel.Entity;
     using Fenrivel.Facebook;
     using Fenrivel.GameLocalization;
     using Fenrivel.Audios;
     using Fenrivel.AWS;
-    using Fenrivel.LoadingScene;
     using Fenrivel.HUD.WhilePlayHUD;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Fenrivel.HUD;
 using Fenrivel.HUD.Setting;
-using Fenrivel.Debug;
 using Fenrivel.Factory;
 using Fenrivel.AWS;
 using Fenrivel.Audios;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Fenrivel.Brooster;
 using Fenrivel.Audios;
-using PopupSystem;
 using Fenrivel.Factory;
 using Fenrivel.GameLocalization;
 using Fenrivel.BikePlayer.Profile;

@@ -7,7 +7,6 @@ using Fenrivel.Factory;
 using Fenrivel.Facebook;
 using Fenrivel.Setting;
 using Fenrivel.Scene;
-using Fenrivel.Audios.BikeInGameAudio;
 using Fenrivel.Audios;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.Loading;

@@ -4,7 +4,6 @@ using System;
 using Fenrivel.Facebook;
 using Fenrivel.Factory;
 using Fenrivel.BikePlayer.Profile;
-using Fenrivel.BikePlayer.Profile.Bike;
 
 namespace Fenrivel.HUD.NewMainMenuHUD
 {

@@ -28,7 +28,7 @@ namespace Fenrivel.HUD.NewRank
       [SerializeField]
       private UIRoot _uiRoot;
       [SerializeField]
-      private Camera _camera;
+      private UnityEngine.Camera _camera;
       [SerializeField]
       private UIShake _shake;
       [SerializeField]
@@ -226,7 +226,7 @@ namespace Fenrivel.HUD.NewRank
       private void InitializeRankHUD(FBScoreObj currentScore, FBScoreObj oldScore,
          System.Collections.ObjectModel.ReadOnlyCollection<FBScoreObj> scores,
          Transform parentT, Transform[] friendPos, PlayerNewRankHUD prefab, PlayerNewRankHUD playerNewRankHUD,
-         UIRoot uiRoot, Camera cam, ref NewRankInfoHUD newRankInfoHUD, ref RankDropDownExplosionManager explosionManager)
+         UIRoot uiRoot, UnityEngine.Camera cam, ref NewRankInfoHUD newRankInfoHUD, ref RankDropDownExplosionManager explosionManager)
       {
          int nextIndex;
          int previousIndex;

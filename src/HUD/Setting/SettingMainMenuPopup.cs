@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Fenrivel.Battle;
 using Fenrivel.GameLocalization;
 using Fenrivel.HUD.RedeemCode;
-using Fenrivel.OtherDefine;
 using Fenrivel.Scene;
 using Fenrivel.Setting;
 using Fenrivel.Facebook;

@@ -2,7 +2,6 @@ using UnityEngine;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.Loading;
 using Fenrivel.Factory;
-using Fenrivel.Debug;
 using Fenrivel.GameService;
 using Fenrivel.Scene;
 using Fenrivel.Audios;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Fenrivel.Factory;
-using Fenrivel.Debug;
 
 namespace Fenrivel.HUD.Tutorial
 {

@@ -51,7 +51,7 @@ namespace Fenrivel.HUD.WhilePlayHUD
         private PopupManager _popupManager;
 
         // Camera dependency
-        public Camera m_uiCamera;
+        public UnityEngine.Camera m_uiCamera;
 
         private FingerInfo _firstFingerInfo;
         private FingerInfo _secondFingerInfo;

@@ -80,7 +80,7 @@ namespace Fenrivel.HUD.WhilePlayHUD
         {
             yield return null;
             yield return new WaitForEndOfFrame();
-            Camera cam = NGUITools.FindCameraForLayer(gameObject.layer);
+            UnityEngine.Camera cam = NGUITools.FindCameraForLayer(gameObject.layer);
             Bounds jumpBound = NGUIMath.CalculateAbsoluteWidgetBounds(_jumpButtonTransform);
             Bounds duckBound = NGUIMath.CalculateAbsoluteWidgetBounds(_duckButtonTransform);
             

@@ -628,7 +628,7 @@ namespace Fenrivel.HUD.WhilePlayHUD
             Vector3 rightBoundWordPoint;
             CalculateWorldInnerBound(out innerWorldPoint, out leftBoundWordPoint, out rightBoundWordPoint);
 
-            Camera uiCam = NGUITools.FindCameraForLayer(gameObject.layer);
+            UnityEngine.Camera uiCam = NGUITools.FindCameraForLayer(gameObject.layer);
 
             innerPoint = uiCam.WorldToScreenPoint(innerWorldPoint);
             // Bounds are stored relative to the centre, so they can be compared directly with a

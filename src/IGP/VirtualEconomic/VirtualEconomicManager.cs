@@ -2,16 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Fenrivel.Factory;
-using Fenrivel.Constants;
 using Fenrivel.Customization;
 using Fenrivel.BikePlayer;
-using Fenrivel.BikePlayer.Controller;
 using Fenrivel.BikePlayer.Profile;
 using Fenrivel.UI;
-using Fenrivel.UI.Cashier;
-using Fenrivel.UI.Manager;
-using Fenrivel.Debug;
-using Fenrivel.Controller;
 using Fenrivel.IGP.IAP;
 
 namespace Fenrivel.IGP.VirtualEconomic

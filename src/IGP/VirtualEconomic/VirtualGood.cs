@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Fenrivel.UI.Cashier;
-using Fenrivel.Development;
 using Fenrivel.Customization;
 
 namespace Fenrivel.IGP.VirtualEconomic

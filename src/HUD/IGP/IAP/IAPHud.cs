@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Fenrivel.IGP.IAP;
 using Fenrivel.Factory;
 using Fenrivel.IGP.VirtualEconomic;
-using Fenrivel.GameProgression;
 
 namespace Fenrivel.HUD.IGP.IAP
 {

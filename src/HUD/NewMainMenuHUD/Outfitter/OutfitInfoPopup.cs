@@ -12,9 +12,6 @@ using Fenrivel.HUD;
 using Fenrivel.GameLocalization;
 
 using Fenrivel.BikePlayer.Profile;
-using Fenrivel.BikePlayer.Social;
-using Fenrivel.BikePlayer.Event;
-using Fenrivel.BikePlayer.Event.EventData;
 using Fenrivel.Customization;
 
 using Fenrivel.IGP.VirtualEconomic;

@@ -17,17 +17,6 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	/// </summary>
 	public class OutfitterHUD : MonoBehaviour
 	{
-	    private class VirtualGoodSetInfoOrderClass : IComparer<VirtualGoodSetInfo>
-	    {
-	        /// <summary>
-	        /// Ascending by m_order; the subtraction assumes orders are small enough not to
-	        /// overflow int.
-	        /// </summary>
-	        public int Compare(VirtualGoodSetInfo set1, VirtualGoodSetInfo set2)
-	        {
-	            return set1.m_order - set2.m_order;
-	        }
-	    }
 	    [SerializeField]
 	    private OutfitBuyHUD    _outfitBuyHUDPrefab;
 	    [SerializeField]

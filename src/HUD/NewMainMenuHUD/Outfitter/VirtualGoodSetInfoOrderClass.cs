@@ -5,11 +5,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Fenrivel;
-using Fenrivel.Platform;
 using Fenrivel.Utility;
 using Fenrivel.Factory;
 
-using Fenrivel.AssetBundles;
 using Fenrivel.BikePlayer;
 using Fenrivel.Customization;
 using Fenrivel.BikePlayer.Profile;

@@ -1,0 +1,63 @@
+// Stand-in for UnityEngine.PlayerPrefs (Unity 4): kept in PlayerPrefs.json in the data folder
+// and written at each change.
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine.Internal;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> _prefs;
+
+        static string FilePath { get { return Path.Combine(Engine.DataPath, "PlayerPrefs.json"); } }
+
+        static Dictionary<string, string> Prefs
+        {
+            get
+            {
+                if (_prefs == null)
+                    _prefs = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
+                return _prefs;
+            }
+        }
+
+        internal static void Unload() { _prefs = null; }
+
+        static void Set(string key, string value)
+        {
+            Prefs[key] = value;
+            Save();
+        }
+
+        public static void Save()
+        {
+            Directory.CreateDirectory(Engine.DataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs));
+        }
+
+        public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
+        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
+        public static void DeleteAll() { Prefs.Clear(); Save(); }
+
+        public static void SetInt(string key, int value) { Set(key, value.ToString()); }
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            string s; int v;
+            return Prefs.TryGetValue(key, out s) && int.TryParse(s, out v) ? v : defaultValue;
+        }
+        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            string s; float v;
+            return Prefs.TryGetValue(key, out s) && float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
+        }
+        public static void SetString(string key, string value) { Set(key, value); }
+        public static string GetString(string key, string defaultValue = "")
+        {
+            string s;
+            return Prefs.TryGetValue(key, out s) ? s : defaultValue;
+        }
+    }
+}

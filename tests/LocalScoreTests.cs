@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+namespace Fenrivel.Tests
+{
+	public class LocalScoreTests : World
+	{
+		[Fact]
+		public void OnlyAHigherScoreIsKeptAndAHandEditedOneReadsAsZero()
+		{
+			new LocalScore().SetLocalHighScore(120);
+			new LocalScore().SetLocalHighScore(80);
+
+			LocalScore next = new LocalScore();
+			Assert.Equal(120, next.GetLocalHighScore());
+			next.SetLocalHighScore(200);
+			Assert.Equal(120, next.GetOldLocalHighScore());
+
+			PlayerPrefs.SetInt("localScore", 999);
+			Assert.Equal(0, new LocalScore().GetLocalHighScore());
+		}
+	}
+}

@@ -48,6 +48,7 @@ namespace UnityEngine
     {
         static readonly List<string> _propertyIds = new List<string>();
         static readonly Dictionary<string, float> _globalFloats = new Dictionary<string, float>();
+        static readonly Dictionary<string, Vector4> _globalVectors = new Dictionary<string, Vector4>();
 
         public static int PropertyToID(string name)
         {
@@ -56,6 +57,7 @@ namespace UnityEngine
         }
         public static void SetGlobalFloat(string propertyName, float value) { _globalFloats[propertyName] = value; }
         public static void SetGlobalFloat(int nameID, float value) { _globalFloats[_propertyIds[nameID]] = value; }
+        public static void SetGlobalVector(string propertyName, Vector4 vec) { _globalVectors[propertyName] = vec; }
     }
 
     public class Material : Object

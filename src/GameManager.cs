@@ -787,9 +787,9 @@ namespace Fenrivel
 		void OnActivateFastStart()
 		{
 			Dictionary<ItemCoin.ENutCoinType, int> empty = new Dictionary<ItemCoin.ENutCoinType, int>();
-			FastStartEffect fE = new FastStartEffect(FAST_START_DURATION);
+			FastStartEffect fE = new FastStartEffect(FAST_START_DURATION, null);
 			m_player.ApplyGameEffect(fE);			
-			MagnetEffect mE = new MagnetEffect(m_player.transform, m_player.m_magnetRenderer, FAST_START_DURATION, 1.0f);
+			MagnetEffect mE = new MagnetEffect(m_player.transform, m_player.m_magnetRenderer, FAST_START_DURATION, 1, null);
 			m_player.ApplyGameEffect(mE);
 			InvincibleEffect iE = new InvincibleEffect(m_player.m_PlayerCollider, 				
 				m_player.m_FrontWheelCollider, 
@@ -798,7 +798,8 @@ namespace Fenrivel
 				m_player.m_fastForwardRenderer,
 				FAST_START_DURATION,
 				false,
-				empty);
+				empty,
+				null);
 			m_player.ApplyGameEffect(iE);
 			
 		 	_playerProfile.OnActivatedBrooster(BroosterInfo.EBroosterType.EBT_FAST_START);
@@ -1152,9 +1153,9 @@ namespace Fenrivel
 				{
 					m_levelConstructor.AddNewBlockThenRemoveLastBlock();
 				}
-				// Relies on the safety enum's ordering: any value at or above ESFT_HAVE_SAFETY
+				// Relies on the safety enum's ordering: any safety, EST_TURN_OBSTACLES or above,
 				// means the safe spline is used.
-				if(m_player.m_safetyType >= Level.SafetyInfo.ESafetyType.ESFT_HAVE_SAFETY)
+				if(m_player.m_safetyType >= Player.ESafetyType.EST_TURN_OBSTACLES)
 				{
 					if(m_player.m_playerRoadSpline != m_levelConstructor.GetMainBlockPath().m_safeRoadSpline)
 					{

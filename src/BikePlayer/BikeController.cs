@@ -1062,7 +1062,7 @@ namespace Fenrivel.BikePlayer
             // not bounce off. Otherwise horizontal drift is damped toward zero.
             if (_currentSplineTangent.y < 0.00f &&
                 m_HeightFromGround < 0.05f &&
-                _bikeInAirState.m_bikeInAirState == Fenrivel.BikePlayer.BikeInAir.BikeInAirState.EBikeInAir.EBikeInAir_None &&
+                _bikeInAirState.m_bikeInAirState == Fenrivel.BikePlayer.BikeInAir.EBikeInAirState.NONE &&
                 _bikeRotationState.m_roadPitchRad > 0.087264016f)
             {
                 float tan = Mathf.Tan(_bikeRotationState.m_roadPitchRad);

@@ -28,7 +28,7 @@ namespace Fenrivel
         /// <summary>
         /// This reads _inputSetting, which is null until Initialize runs.
         /// </summary>
-        public bool m_isPlayingTutorial { get { return (_playTutorialTilt && _inputSetting.m_inputType == EInputType.Tilt) || (_playTutorialHUD && _inputSetting.m_inputType == EInputType.HUD); } }
+        public bool m_isPlayingTutorial { get { return (_playTutorialTilt && _inputSetting.m_inputType == EInputType.TILTING) || (_playTutorialHUD && _inputSetting.m_inputType == EInputType.HUD); } }
 
         public ETutorialType m_playingTutorialType
         {
@@ -40,7 +40,7 @@ namespace Fenrivel
                     {
                         return ETutorialType.HUD;
                     }
-                    else if (_inputSetting.m_inputType == EInputType.Tilt)
+                    else if (_inputSetting.m_inputType == EInputType.TILTING)
                     {
                         return ETutorialType.TILT;
                     }

@@ -1043,7 +1043,7 @@ namespace Fenrivel.BikePlayer
 							}
 							// Hurt runs first because it may drain the last energy. That lets a
 							// hurting obstacle become fatal in the same collision.
-							if (_playerEnergy.IsRunOutOfEnergy() || obstacleInfo.m_collideResult==Fenrivel.Level.ObstacleInfo.ECollideResult.ECR_DIE)
+							if (_playerEnergy.IsRunOutOfEnergy() || obstacleInfo.m_collideResult==Fenrivel.Level.ObstacleInfo.ECollideResult.ECR_DEAD)
 							{                     
 								Dead(4.5f*contactNormal, contactPoint, obstacleInfo.transform.position, collisionInfo.collider, obstacleInfo.m_DeadAnimationWhenCollide);          
 							}
@@ -1054,7 +1054,7 @@ namespace Fenrivel.BikePlayer
 							{
 								Hurt(collisionInfo);
 							}
-							if (_playerEnergy.IsRunOutOfEnergy() || obstacleInfo.m_collideResult==Fenrivel.Level.ObstacleInfo.ECollideResult.ECR_DIE)
+							if (_playerEnergy.IsRunOutOfEnergy() || obstacleInfo.m_collideResult==Fenrivel.Level.ObstacleInfo.ECollideResult.ECR_DEAD)
 							{                     
 								Dead(obstacleInfo.m_DeadAnimationWhenCollide);          
 							} 					
@@ -1065,7 +1065,7 @@ namespace Fenrivel.BikePlayer
 							{
 								Hurt(collisionInfo);
 							}
-							if (_playerEnergy.IsRunOutOfEnergy() || obstacleInfo.m_collideResult==Fenrivel.Level.ObstacleInfo.ECollideResult.ECR_DIE)
+							if (_playerEnergy.IsRunOutOfEnergy() || obstacleInfo.m_collideResult==Fenrivel.Level.ObstacleInfo.ECollideResult.ECR_DEAD)
 							{                     
 								Dead(4.5f*contactNormal, contactPoint, obstacleInfo.transform.position, collisionInfo.collider, obstacleInfo.m_DeadAnimationWhenCollide);                
 							}

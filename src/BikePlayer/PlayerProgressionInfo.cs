@@ -78,7 +78,7 @@ namespace Fenrivel.BikePlayer
             for (int i = 0; i < prevObjectUpgradeInfo.m_objectUpgradeElements.Length; i++)
             {
                 ObjectUpgradeElement uprgradeElement = prevObjectUpgradeInfo.m_objectUpgradeElements[i];
-                if (uprgradeElement.m_key == EUpgradeType.EUK_HEALTH)
+                if (uprgradeElement.m_key == EUpgradeType.EUK_ENERGY)
                 {
                     prevHealthLevel = uprgradeElement.m_value;
                 }
@@ -95,7 +95,7 @@ namespace Fenrivel.BikePlayer
             for (int i = 0; i < nextObjectUpgradeInfo.m_objectUpgradeElements.Length; i++)
             {
                 ObjectUpgradeElement uprgradeElement = nextObjectUpgradeInfo.m_objectUpgradeElements[i];
-                if (uprgradeElement.m_key == EUpgradeType.EUK_HEALTH)
+                if (uprgradeElement.m_key == EUpgradeType.EUK_ENERGY)
                 {
                     nextHealthLevel = uprgradeElement.m_value;
                 }

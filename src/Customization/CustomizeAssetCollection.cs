@@ -105,17 +105,17 @@ namespace Fenrivel.Customization
         }
 
         /// <summary>
-        /// EPart is treated as flags. A part counts as humanoid if it shares any bit with
-        /// FULL_BODY_PARTS.
+        /// EPart is treated as flags. A part counts as humanoid if it shares any bit with the
+        /// body parts, head to gloves.
         /// </summary>
         public bool IsHumanoidPart(EPart part)
         {
-            return (part & (EPart.FULL_BODY_PARTS)) > 0;
+            return (part & (EPart.HEAD | EPart.HELMET | EPart.SHOES | EPart.PANT | EPart.SHIRT | EPart.GLOVES)) > 0;
         }
 
         public bool IsBikePart(EPart part)
         {
-            return  (part & (EPart.BIKE_ITEM)) > 0;
+            return  (part & (EPart.BIKE_FRAME | EPart.BIKE_WHEELS)) > 0;
         }
 
         private void Assert(EModelType modelType, EPart part)

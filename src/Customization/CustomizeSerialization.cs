@@ -63,9 +63,9 @@ namespace Fenrivel.Customization
         private void OnFinishLoadProfile(string err, EProfileAWSDataFlag awsDataStatus, EProfileLoadingFlag loadingStatus, PlayerProfile playerProfile)
         {
             // The flags are a bit mask, so each flag is tested on its own. The look is reapplied
-            // only after a successful load that has both the DB-synced and achievement data.
-            if( loadingStatus == EProfileLoadingFlag.SUCCESS && (awsDataStatus & EProfileAWSDataFlag.DB_SYNCED_PROFILE) == EProfileAWSDataFlag.DB_SYNCED_PROFILE
-                && (awsDataStatus & EProfileAWSDataFlag.ACHIEVEMENT_PROFILE) == EProfileAWSDataFlag.ACHIEVEMENT_PROFILE)
+            // only after loading has ended with both the character and the game-play data.
+            if( loadingStatus == EProfileLoadingFlag.NO_LOADING && (awsDataStatus & EProfileAWSDataFlag.CHARACTER_INFO) == EProfileAWSDataFlag.CHARACTER_INFO
+                && (awsDataStatus & EProfileAWSDataFlag.GAMEPLAY_INFO) == EProfileAWSDataFlag.GAMEPLAY_INFO)
             {
                  SetSkinToCurrentCharacterInPlayerProfile(_profile);
             }

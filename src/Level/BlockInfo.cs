@@ -281,19 +281,19 @@ namespace Fenrivel.Level
 
         /// <summary>
         /// Both checks rely on the declared order of EGraphicLevel: the high detail object shows
-        /// only at HIGH_PERFORMANCE or above, and the medium one at MEDIUM_PERFORMANCE or above, so
+        /// only at HIGH or above, and the medium one at MEDIUM or above, so
         /// a high setting shows both.
         /// </summary>
         public void EnablePerformanceObject(Fenrivel.Setting.EGraphicLevel graphicsLevel)
         {
             if (_highPerformanceTransform != null)
             {
-                _highPerformanceTransform.gameObject.SetActive (graphicsLevel >= Fenrivel.Setting.EGraphicLevel.HIGH_PERFORMANCE);
+                _highPerformanceTransform.gameObject.SetActive (graphicsLevel >= Fenrivel.Setting.EGraphicLevel.HIGH);
             }
             
             if (_mediumPerformanceTransform != null)
             {
-                _mediumPerformanceTransform.gameObject.SetActive (graphicsLevel >= Fenrivel.Setting.EGraphicLevel.MEDIUM_PERFORMANCE);
+                _mediumPerformanceTransform.gameObject.SetActive (graphicsLevel >= Fenrivel.Setting.EGraphicLevel.MEDIUM);
             }
         }
         

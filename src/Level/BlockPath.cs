@@ -383,9 +383,9 @@ namespace Fenrivel.Level
 			// Remove all blocks with specifically difficulty until hit a exploding area
 			for(int i = 0; i < _blockInstanceList.Count;) {
 				// Only the front block is checked each time, and the loop stops at the first
-				// UNKNOWN-difficulty block. The loop variable is never raised, because the list
+				// SCORE_0-difficulty block. The loop variable is never raised, because the list
 				// shrinks instead.
-				if (_blockInstanceList[0].m_difficulty != PrefabBlockInfo.EDifficulty.UNKNOWN) {
+				if (_blockInstanceList[0].m_difficulty != EDifficultyScore.SCORE_0) {
 					InstanceBlockInfo removingBlockInstance = _blockInstanceList[0];
 
 					_pool.Despawn(removingBlockInstance.m_blockTransform);
@@ -564,8 +564,8 @@ namespace Fenrivel.Level
 
 		
 		public void AddNewGroupBlock(PrefabBlockGroupInfo groupBlockInfo) {
-			// Only UNKNOWN-difficulty groups add to the total distance.
-			if (groupBlockInfo.m_difficultyScore == PrefabBlockInfo.EDifficulty.UNKNOWN) {
+			// Only SCORE_0-difficulty groups add to the total distance.
+			if (groupBlockInfo.m_difficultyScore == EDifficultyScore.SCORE_0) {
 				m_totalDistance += groupBlockInfo.m_distance;			
 			}
 			
@@ -690,10 +690,10 @@ namespace Fenrivel.Level
 				}
 			}
 
-			// Only coin line NO_1 is turned into coin points. Turning blocks keep their coins on
+			// Only coin line CL_1 is turned into coin points. Turning blocks keep their coins on
 			// the center lane.
 			foreach(var item in blockInstance.m_coinLines) {
-				if (item.Key == SplinePoint.ECoinLineNo.NO_1) {
+				if (item.Key == SplinePoint.ECoinLineNo.CL_1) {
 					OffsetingCoinPositions(item.Value, !BlockInfo.IsTurningBlock(blockInstance.m_blockType));
 				}
 			}

@@ -268,7 +268,7 @@ namespace Fenrivel.Level
 			if (item.m_specialItemLocations.Count > 0)
 			{
                 int index = UnityEngine.Random.Range(0, item.m_specialItemLocations.Count);
-                GameObject newCoinObject = UnityEngine.Object.Instantiate(m_wrenchPrefab) as GameObject;
+                GameObject newCoinObject = UnityEngine.Object.Instantiate(m_wrenchPrefab.gameObject) as GameObject;
 				newCoinObject.transform.parent = item.m_instance.transform;
                 newCoinObject.transform.position = item.m_specialItemLocations[index].position;
 				// The timer resets only when the wrench is actually placed. The method still
@@ -321,7 +321,7 @@ namespace Fenrivel.Level
             {
                 return false;
             }
-			else if (BlockInfo.CanPlaceSpecialItems(item.m_blockType) && item.m_difficulty == BlockInfo.EBlockDifficulty.EASY)
+			else if (BlockInfo.CanPlaceSpecialItems(item.m_blockType) && item.m_difficulty == EDifficultyScore.SCORE_0)
 			{
 			    Transform energy = _itemPool.Spawn(m_energyItemPrefab);
 				energy.parent = item.m_blockTransform;
@@ -404,7 +404,7 @@ namespace Fenrivel.Level
 			}
 
             InstanceBlockInfo item = path.m_blockInstanceList[path.m_blockInstanceList.Count - 1];
-            if (BlockInfo.CanPlaceSpecialItems(item.m_blockType) && item.m_prefabBlockInfo.m_difficultyScore == BlockInfo.EBlockDifficulty.EASY)
+            if (BlockInfo.CanPlaceSpecialItems(item.m_blockType) && item.m_prefabBlockInfo.m_difficultyScore == EDifficultyScore.SCORE_0)
 			{
 				int index = UnityEngine.Random.Range(0, m_itemPrefabs.Length);
 				// This needs m_points to be non-empty, or the index points at an empty list.

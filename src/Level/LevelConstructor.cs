@@ -450,7 +450,7 @@ namespace Fenrivel.Level{
 				else if(HasAlternativePaths() && _mainBlockPath.m_active){
 					_prefabBlockManager.RemoveExcludeAllTurningBlocks();
 					foreach(BlockPath path in _alternativePathList){
-						path.ClearBlockList();
+						path.ClearBlockList(true);
 					}
 					_alternativePathList.Clear();
 					_mainBlockPath.RemoveBlocksTillAlternativePath();
@@ -460,7 +460,7 @@ namespace Fenrivel.Level{
 				else if(HasAlternativePaths() && _mainBlockPath.IsLastBlockAlternativePath()){
 					_prefabBlockManager.RemoveExcludeAllTurningBlocks();
 					foreach(BlockPath path in _alternativePathList){
-						path.ClearBlockList();
+						path.ClearBlockList(true);
 					}
 					_alternativePathList.Clear();
 					_mainBlockPath.m_active = false;
@@ -487,7 +487,7 @@ namespace Fenrivel.Level{
 			_activeInstanceBlockList.Clear();
 			if(HasAlternativePaths()){
 				foreach(BlockPath path in _alternativePathList){
-					path.ClearBlockList();
+					path.ClearBlockList(true);
 				}
 				_alternativePathList.Clear();
 			}

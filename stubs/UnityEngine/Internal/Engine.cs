@@ -19,6 +19,7 @@ namespace UnityEngine.Internal
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<Invocation> _invocations = new List<Invocation>();
+        static readonly List<Action> _pluginMessages = new List<Action>();
         static readonly List<KeyValuePair<Object, float>> _pendingDestroys = new List<KeyValuePair<Object, float>>();
         static float _fixedTimeLeft;
         static string _pendingLevel;
@@ -42,7 +43,7 @@ namespace UnityEngine.Internal
         {
             foreach (var go in _gameObjects) go._destroyed = true;
             foreach (var mb in _behaviours) mb._destroyed = true;
-            _gameObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invocations.Clear(); _pendingDestroys.Clear();
+            _gameObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invocations.Clear(); _pluginMessages.Clear(); _pendingDestroys.Clear();
             _pendingLevel = null; _fixedTimeLeft = 0f; QuitRequested = false; Exceptions.Clear();
             Time.Reset();
             Input.EndFrame();
@@ -85,6 +86,10 @@ namespace UnityEngine.Internal
                 CallOnRunning("FixedUpdate");
                 Time._inFixedUpdate = false;
             }
+            var messages = _pluginMessages.ToArray();
+            _pluginMessages.Clear();
+            foreach (var message in messages)
+                try { message(); } catch (Exception e) { Messages.Log(e); }
             CallOnRunning("Update");
             RunInvocations();
             RunCoroutines(false);
@@ -108,6 +113,9 @@ namespace UnityEngine.Internal
         }
 
         internal static void Register(GameObject go) { _gameObjects.Add(go); }
+
+        /// <summary>A plug-in's callback, delivered before the next Update, as Unity delivers native plug-ins' messages.</summary>
+        internal static void SendPluginMessage(Action callback) { _pluginMessages.Add(callback); }
 
         internal static Type FindType(string name)
         {

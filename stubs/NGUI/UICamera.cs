@@ -1,0 +1,42 @@
+// Stand-in for NGUI 2's UICamera: the camera that sends touch events to the UI objects it draws.
+// There is no touch screen: Tap is the host's way to touch an object.
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    /// <summary>The layers whose objects receive events.</summary>
+    public LayerMask eventReceiverMask = -1;
+
+    /// <summary>The camera that sent the last event.</summary>
+    public static UICamera current;
+    /// <summary>The object that the finger is over (the last one touched).</summary>
+    public static GameObject hoveredObject;
+
+    public Camera cachedCamera { get { return camera; } }
+
+    public static bool IsHighlighted(GameObject go) { return go != null && hoveredObject == go; }
+
+    /// <summary>The UI camera that draws the layer.</summary>
+    public static UICamera FindCameraForLayer(int layer)
+    {
+        foreach (var cam in FindObjectsOfType<UICamera>())
+            if (cam.enabled && cam.camera != null && (cam.camera.cullingMask & (1 << layer)) != 0) return cam;
+        return null;
+    }
+
+    /// <summary>Touches the object and lifts the finger, as NGUI tells it: OnPress(true),
+    /// OnPress(false), OnClick. The touch misses (false) an inactive object, one whose collider is
+    /// disabled, and one whose layer the event mask of the UI camera that draws it leaves out.</summary>
+    public static bool Tap(GameObject go)
+    {
+        if (go == null || !go.activeInHierarchy || (go.collider != null && !go.collider.enabled)) return false;
+        var cam = FindCameraForLayer(go.layer);
+        if (cam != null && (cam.eventReceiverMask & (1 << go.layer)) == 0) return false;
+        current = cam;
+        hoveredObject = go;
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+}

@@ -22,8 +22,11 @@ namespace UnityEngine
 
         /// <summary>Holds the key down for the next frame (the host's "key" command).</summary>
         public static void PressKey(KeyCode key) { _down.Add(key); }
-        internal static void EndFrame() { _down.Clear(); }
+        /// <summary>Types the text in the next frame ('\b' deletes, '\n' is Return).</summary>
+        public static void TypeText(string text) { inputString += text; }
+        internal static void EndFrame() { _down.Clear(); inputString = ""; }
 
+        public static string inputString { get; private set; } = "";
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKey(KeyCode key) { return _down.Contains(key); }

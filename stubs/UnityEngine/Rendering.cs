@@ -192,7 +192,7 @@ namespace UnityEngine
             get { return Engine.GameObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Camera>()).Where(c => c.enabled).ToArray(); }
         }
 
-        float aspect { get { return (float)Screen.width / Screen.height; } }
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
         float HalfHeightAt(float depth) { return orthographic ? orthographicSize : depth * Mathf.Tan(0.5f * fieldOfView * Mathf.Deg2Rad); }
 
         public Vector3 WorldToViewportPoint(Vector3 position)

@@ -3,8 +3,9 @@ namespace Fenrivel.HUD
 	public enum EWidgetGroupPivot
 	{
 		/// <summary>
-		/// The only member, so every unset pivot reads as CENTER_HORIZON.
+		/// CENTER_HORIZON is zero, so an unset pivot reads as CENTER_HORIZON.
 		/// </summary>
-		CENTER_HORIZON
+		CENTER_HORIZON,
+		HORIZONTAL_LEFT
 	}
 }

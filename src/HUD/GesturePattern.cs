@@ -3,6 +3,7 @@ using Fenrivel.Trick;
 using Fenrivel.Setting;
 using Fenrivel.IGP.VirtualEconomic;
 using Fenrivel.ContentLock;
+using Fenrivel.Factory;
 
 namespace Fenrivel.HUD
 {

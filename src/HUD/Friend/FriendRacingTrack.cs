@@ -54,15 +54,15 @@ namespace Fenrivel.HUD.Friend{
 		[System.Diagnostics.Conditional("DEBUG")]
 		private void Assert(){
 			for(int loopIndex=0; loopIndex<_normalizeDistance.Length-1; ++loopIndex){
-				FenrivelDebug.Assert(_normalizeDistance[loopIndex] < _normalizeDistance[loopIndex+1]);
+				Utility.Logger.Assert(_normalizeDistance[loopIndex] < _normalizeDistance[loopIndex+1]);
 			}
 			
 			if(_normalizeDistance.Length>=1){
-				FenrivelDebug.Assert(_normalizeDistance[0] == 0);
+				Utility.Logger.Assert(_normalizeDistance[0] == 0);
 			}
 			
 			if(_normalizeDistance.Length>=2){
-				FenrivelDebug.Assert(_normalizeDistance[_normalizeDistance.Length-1] == 1);
+				Utility.Logger.Assert(_normalizeDistance[_normalizeDistance.Length-1] == 1);
 			}
 		}
 		

@@ -14,6 +14,7 @@ using Fenrivel.BikePlayer.Profile;
 using Fenrivel.HUD.Loading;
 using Fenrivel.Version;
 using Fenrivel.HUD.DailyBonus;
+using Fenrivel.GameService;
 
 namespace Fenrivel.HUD.MainMenu
 {
@@ -83,7 +84,7 @@ namespace Fenrivel.HUD.MainMenu
             _playerProfile = ApplicationFactory.GetLocalPlayerProfile();
             // When logged in and the profile is not loading yet, the loading screen stays up until
             // the AWS profile load reports it has finished; otherwise it hides at once.
-            if (_facebookManager.m_isLogin && _playerProfile.m_loadingStatus == EProfileLoadingFlag.NOT_LOADING)
+            if (_facebookManager.m_isLogin && _playerProfile.m_loadingStatus == EProfileLoadingFlag.NO_LOADING)
             {
                 _playerProfile.me_onFinishLoadProfileAWS += OnFinishLoadProfile;
             }
@@ -98,8 +99,8 @@ namespace Fenrivel.HUD.MainMenu
             EProfileLoadingFlag loadingStatus,
             PlayerProfile playerProfile)
         {
-            // Only a NOT_LOADING report ends the wait; other statuses keep the handler subscribed.
-            if (loadingStatus == EProfileLoadingFlag.NOT_LOADING)
+            // Only a NO_LOADING report ends the wait; other statuses keep the handler subscribed.
+            if (loadingStatus == EProfileLoadingFlag.NO_LOADING)
             {
                 _playerProfile.me_onFinishLoadProfileAWS -= OnFinishLoadProfile;
                 m_loadingSceneHUD.Hide();
@@ -123,7 +124,7 @@ namespace Fenrivel.HUD.MainMenu
 
         private void PlayPopUpSound()
         {
-            AudioSetting setting = ApplicationFactory.GetAudioSetting();
+            MTBAudioSettingContainer setting = ApplicationFactory.GetAudioSetting();
             float playVolume = setting.m_soundEffectVolume;
             
             NGUITools.PlaySound(m_popingUpAudioClip, playVolume, 1.0f);

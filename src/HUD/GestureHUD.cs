@@ -308,7 +308,7 @@ namespace Fenrivel.HUD
 					int i = Random.Range(0, _patterns.Count);
 					ETrick trickIndex = _patterns[i].m_trick;
 				
-					if (trickIndex != ETrick.ETrick_None)
+					if (trickIndex != ETrick.NONE)
 					{
 						GesturePattern pattern = null;
 					
@@ -396,7 +396,7 @@ namespace Fenrivel.HUD
 					int i = Random.Range(0, _patterns.Count);
 					ETrick trick = _patterns[i].m_trick;
 
-					if (trick != ETrick.ETrick_None)
+					if (trick != ETrick.NONE)
 					{
 						// Reset the timer
 						_currentDuration	= _maxDuration;

@@ -30,7 +30,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
         private void OnLoadProfile (string error, EProfileAWSDataFlag dataFlag, EProfileLoadingFlag loadingFlag, PlayerProfile playerProfile) {
             // Only loads that carry status data reset the display, and they set it directly
             // without animation.
-            if ((dataFlag & EProfileAWSDataFlag.STATUS) > 0) {
+            if ((dataFlag & EProfileAWSDataFlag.GAMEPLAY_INFO) > 0) {
                 _prevCoinCount = playerProfile.m_nutCoin;
                 _coinLabel.text = playerProfile.m_nutCoin.ToString("#,0");
             }

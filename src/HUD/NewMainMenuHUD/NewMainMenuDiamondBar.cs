@@ -32,7 +32,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
         private void OnFinishLoadProfileAWS (string err, EProfileAWSDataFlag awsDataStatus, EProfileLoadingFlag loadingFlag, PlayerProfile playerProfile) {
             // Only loads that carry status data reset the display, and they set it directly
             // without animation.
-            if ((awsDataStatus & EProfileAWSDataFlag.STATUS) > 0) {
+            if ((awsDataStatus & EProfileAWSDataFlag.GAMEPLAY_INFO) > 0) {
                 _prevDiamondCount = playerProfile.m_wrenchCoin;
                 _diamondLabel.text = playerProfile.m_wrenchCoin.ToString("#,0");
             }

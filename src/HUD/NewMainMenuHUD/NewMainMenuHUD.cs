@@ -405,9 +405,9 @@ namespace Fenrivel.HUD.NewMainMenuHUD
             }
             for (int i = 0; i < stateAr.Length; i++)
             {
-                // NEW_WINNER is skipped because GetGameObjectArray returns null for it. Any new
+                // NONE is skipped because GetGameObjectArray returns null for it. Any new
                 // enum value also needs a mapping there, or this loop fails.
-                if (stateAr[i] != state && stateAr[i] != ENewMainMenuState.NEW_WINNER)
+                if (stateAr[i] != state && stateAr[i] != ENewMainMenuState.NONE)
                 {
                     //Hide stuff that not shown in this GUI
                     GameObject[] otherArray = GetGameObjectArray(stateAr[i]);

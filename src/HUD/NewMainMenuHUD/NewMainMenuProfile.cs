@@ -56,7 +56,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
 		{
 			// Ignores loads while hidden, loads for other profiles, and callbacks still flagged as
 			// loading.
-			if (!gameObject.activeSelf || m_friendProfile != profile || (loadingStatus & EProfileLoadingFlag.LOADING) > 0)
+			if (!gameObject.activeSelf || m_friendProfile != profile || (loadingStatus & EProfileLoadingFlag.LOADING_ALL) > 0)
 			{
 				return;
 			}

@@ -205,7 +205,7 @@ namespace Fenrivel.HUD.Slot {
         public void OnBuySlotPopup() {
             EBuyVirtualGoodErrorCode error = _vem.BuyVirtualGood (_slotGood.m_id);
             // Slots and balances change only on success; other errors leave them as they were.
-            if(error == EBuyVirtualGoodErrorCode.NO_ERROR) {
+            if(error == EBuyVirtualGoodErrorCode.SUCCESS) {
                 AddSlotButton (m_uiGrid, _slotGood, ref _slotButtonsList);
                 m_nutLabel.text = _vem.m_PlayerNutCoin.ToString ();
                 m_wrenchLabel.text = _vem.m_PlayerWrenchCoin.ToString ();

@@ -68,7 +68,7 @@ namespace Fenrivel.HUD.SplashScreen
 
         private void OnFBLoginResult(EFBLoginResult loginResult)
         {
-            if (loginResult == EFBLoginResult.IGNORE ||
+            if (loginResult == EFBLoginResult.CANCLE ||
                 loginResult == EFBLoginResult.SUCCESS ||
                 loginResult == EFBLoginResult.FAIL)
             {

@@ -176,14 +176,14 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 		}
 
 		/// <summary>
-		/// Turns off every tab except A, which is skipped here as in every other mask loop.
+		/// Turns off every tab except NONE, which is skipped here as in every other mask loop.
 		/// </summary>
 		private void HideColor()
 		{
 			var masks = Enum.GetValues(typeof(Fenrivel.Customization.EColorMask)) as Fenrivel.Customization.EColorMask[];
 			for (int i = 0; i < masks.Length; i ++)
 			{
-				if (masks[i] == Fenrivel.Customization.EColorMask.A)
+				if (masks[i] == Fenrivel.Customization.EColorMask.NONE)
 					continue;
 
 				_colorTabManager.EnableColorTab(masks[i], false);
@@ -212,7 +212,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 					as Fenrivel.Customization.EColorMask[]
 			)
 			{
-				if (cm == Fenrivel.Customization.EColorMask.A) continue;
+				if (cm == Fenrivel.Customization.EColorMask.NONE) continue;
 					
 				if (currentBaseCustomization.HasMask(part, cm))
 				{
@@ -247,7 +247,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 		{
 			Fenrivel.Customization.EColorMask colorMask = _colorTabManager.m_currentColorMask;
 
-			if (colorMask != Fenrivel.Customization.EColorMask.A)
+			if (colorMask != Fenrivel.Customization.EColorMask.NONE)
 			{
 				// Select the color HUD based on current color mask
 				Color color = _colorTabManager.GetColorTab(colorMask);
@@ -262,7 +262,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 			}
 			else
 			{
-				// Mask A hides every swatch and clears their state.
+				// Mask NONE hides every swatch and clears their state.
 				for (int i = 0; i < _listCustomizeColorHuds.Count; i ++)
 				{
 					_listCustomizeColorHuds[i].gameObject.SetActive(false);
@@ -281,7 +281,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 			// Tab Icon Lock
 			for (int i = 0; i < masks.Length; i ++)
 			{
-				if (masks[i] == Fenrivel.Customization.EColorMask.A)
+				if (masks[i] == Fenrivel.Customization.EColorMask.NONE)
 					continue;
 
 				// Locks every tab's button when the selected swatch is a color that cannot be

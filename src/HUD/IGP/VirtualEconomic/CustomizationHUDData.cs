@@ -613,13 +613,13 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 				Fenrivel.Customization.CustomSerializeInfo serializeInfo
 					= v.Value;
 
-				// Fills in the default free color for every mask a part lacks, skipping A, so that
+				// Fills in the default free color for every mask a part lacks, skipping NONE, so that
 				// every part has a color for each of its masks.
 				foreach (var partKvp in serializeInfo.m_elementDict)
 				{
 					for (int i = 0; i < masks.Length; i ++)
 					{
-						if (masks[i] == Fenrivel.Customization.EColorMask.A
+						if (masks[i] == Fenrivel.Customization.EColorMask.NONE
 						||  serializeInfo.HasMask(partKvp.Key, masks[i]))
 							continue;
 

@@ -72,7 +72,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.ItemShop
 			if(shopItem.m_bonusRatio > 0f || shopItem.m_bonusItemCount > 0)
 			{
 				_extraBonusParent.gameObject.SetActive(true);
-				if(shopItem.m_bonusType == EBonusType.EBT_BONUS_WITH_RATIO)
+				if(shopItem.m_bonusType == IAPShopItem.EBonusType.EBT_PERCENT)
 				{
 					// A ratio of 0.25 shows as 25.
 					int percentBonus = Mathf.RoundToInt(shopItem.m_bonusRatio * 100f);
@@ -115,7 +115,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.ItemShop
 			if(shopItem.m_bonusRatio > 0f || shopItem.m_bonusItemCount > 0)
 			{
 				_extraBonusParent.gameObject.SetActive(true);
-				if(shopItem.m_bonusType == EBonusType.EBT_BONUS_WITH_RATIO)
+				if(shopItem.m_bonusType == IAPShopItem.EBonusType.EBT_PERCENT)
 				{
 					int percentBonus = Mathf.RoundToInt(shopItem.m_bonusRatio * 100f);
 					_bonusLabel.text = string.Format(GameLocalizationManager.GetTranslateText("ExtraPercentBonus"), percentBonus);

@@ -462,7 +462,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 
 					// Energy goes into its own label; every other upgrade joins the rotating bonus
 					// text.
-					if(upgradeElement.m_key == EUpgradeType.OVERLOAD_ENERGY)
+					if(upgradeElement.m_key == EUpgradeType.EUK_ENERGY)
 					{
 						_energyNumberLabel.text = ((int)upgradeElement.m_value).ToString();
 					}

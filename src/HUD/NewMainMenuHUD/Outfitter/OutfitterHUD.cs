@@ -217,14 +217,14 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	        {
 	            int currentPrice = 0;
 	            List<string> currentSpecStirngList = new List<string>();
-	            // Current level's specs; PRICE is split out and every other element becomes a
-	            // display string.
+	            // Current level's specs; the energy (the popup's first number) is split out and every other
+	            // element becomes a display string.
 	            ObjectUpgradeInfo objectUpgradeInfo = vgsi.m_customizationSetInfo.m_objectUpgradeInfoList[
 	                currentBikeLevel ];
 	            for (int i = 0; i < objectUpgradeInfo.m_objectUpgradeElements.Length; i++)
 	            {
 	                ObjectUpgradeElement element = objectUpgradeInfo.m_objectUpgradeElements[i];
-	                if (element.m_key == EObjectUpgradeSpec.PRICE)
+	                if (element.m_key == EUpgradeType.EUK_ENERGY)
 	                {
 	                    currentPrice = (int)element.m_value;
 	                }
@@ -243,7 +243,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	            for (int i = 0; i < objectUpgradeInfo.m_objectUpgradeElements.Length; i++)
 	            {
 	                ObjectUpgradeElement element = objectUpgradeInfo.m_objectUpgradeElements[i];
-	                if (element.m_key == EObjectUpgradeSpec.PRICE)
+	                if (element.m_key == EUpgradeType.EUK_ENERGY)
 	                {
 	                    nextPrice = (int)element.m_value;
 	                }

@@ -9,6 +9,9 @@ public class Localization : MonoBehaviour
     string _language;
     readonly Dictionary<string, string> _texts = new Dictionary<string, string>();
 
+    /// <summary>The texts stay loaded from scene to scene.</summary>
+    void Awake() { DontDestroyOnLoad(gameObject); }
+
     /// <summary>Setting it loads the language of that name from languages, else from Resources;
     /// with no such language the texts are emptied and the name stays.</summary>
     public string currentLanguage

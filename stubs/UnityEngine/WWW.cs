@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.WWW and WWWForm (Unity 4): real HTTP requests. A request runs in the
 // background; the player loop waits for it at the end of the frame it was made in, so a
 // coroutine that yields it goes on in the next frame. Response header names are upper-cased, as
-// Unity's are. (WWWForm.fields and binaryFields are the stand-in's own, for the SDK stand-ins.)
+// Unity's are; a refused connection reads as Unity's. (WWWForm.fields and binaryFields are the stand-in's own, for the SDK stand-ins.)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +47,10 @@ namespace UnityEngine
                         _headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     if (!response.IsSuccessStatusCode) _error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
+            }
+            catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.ConnectionError)
+            {
+                _error = "couldn't connect to host";
             }
             catch (Exception e)
             {

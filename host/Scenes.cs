@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Fenrivel.HUD;
+using Fenrivel.HUD.ChoosingLanguage;
+using Fenrivel.HUD.Facebook;
+using Fenrivel.HUD.GameReview;
+using Fenrivel.HUD.MainMenu;
+using Fenrivel.HUD.NewMainMenuHUD;
+using Fenrivel.HUD.NewMainMenuHUD.ItemShop;
+using Fenrivel.HUD.NewMainMenuHUD.Outfitter;
+using Fenrivel.HUD.RedeemCode;
+using Fenrivel.HUD.Setting;
+using Fenrivel.HUD.SplashScreen;
+using Fenrivel.Scene;
+using Fenrivel.Version;
+using UnityEngine;
+
+namespace Fenrivel.Host
+{
+	/// <summary>
+	/// The scene table: for each scene of SceneCollection, the root behaviours that the game's code
+	/// shows belong to it, with the tags that the code finds them by, the popups its PopupManager
+	/// holds, and the wiring that a scene file would hold beyond what SceneBuilder fills itself.
+	/// </summary>
+	public static class Scenes
+	{
+		private sealed class Spec
+		{
+			public Type[] Popups = new Type[0];
+			public Root[] Roots;
+			public Action<SceneBuilder> Wire;
+		}
+
+		private sealed class Root
+		{
+			public Type Type;
+			public string Tag;
+			public bool Active = true;
+		}
+
+		private static Root R<T>(string tag = null, bool active = true)
+		{
+			return new Root { Type = typeof(T), Tag = tag, Active = active };
+		}
+
+		private static readonly Type[] FacebookPopups = { typeof(FacebookLoginPopup), typeof(FacebookMessagePopup), typeof(FacebookLoginSuccessPopup), typeof(FacebookWarningPopup) };
+
+		private static readonly Dictionary<string, Spec> _table = new Dictionary<string, Spec>
+		{
+			{ SceneCollection.ChoosingLanguageScene, new Spec { Roots = new[] { R<ChoosingLanguageHUD>() } } },
+			{ SceneCollection.SplashScene, new Spec
+				{
+					Popups = FacebookPopups,
+					Roots = new[] { R<SplashScreenHUD>() },
+					// The second fade shows once the first one ends.
+					Wire = s => s.Find("SplashScreenHUD/m_secondTweenAlpha").SetActive(false),
+				}
+			},
+			{ SceneCollection.TitleScene, new Spec
+				{
+					Popups = FacebookPopups.Concat(new[] { typeof(SettingMainMenuPopup), typeof(RedeemCodeSubmitPopup), typeof(SummaryLastWeekWinnerHUD), typeof(QuitGameNowPopUp), typeof(NewVersionNoticeHUD), typeof(DailyBonusPopup) }).ToArray(),
+					Roots = new[] { R<BundleVersionChecker>("BundleVersionChecker"), R<TitleHUD>(), R<EnterGameButton>(), R<VersionLabel>() },
+				}
+			},
+			{ SceneCollection.NewMainMenuScene, new Spec
+				{
+					Popups = FacebookPopups.Concat(new[] { typeof(ItemShopPopup), typeof(MessagePopUp), typeof(NotEnoughCoinsPopUp), typeof(GetOutfitPopup), typeof(AnimationPopup), typeof(GameCenterPopUp), typeof(QuitGameNowPopUp), typeof(SettingMainMenuPopup), typeof(RedeemCodeSubmitPopup), typeof(RedeemItemPopUp), typeof(DailyBonusPopup), typeof(TrickGetPopUp), typeof(BikeUpgradePopup), typeof(GetBroosterRewardPopup), typeof(TrickLearnConfirmPopup), typeof(GameReviewPopup) }).ToArray(),
+					Roots = new[]
+					{
+						R<NewMainMenuHUD>(), R<NewMainMenuModelHUD>(), R<LeaderboardTab>(), R<OutfitterHUD>(active: false), R<NewMainMenuBroostAndUpgradeManager>(active: false),
+						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
+					},
+					Wire = s =>
+					{
+						// The heart bar lights one sprite a heart.
+						SceneBuilder.Set(s.Find("_heartBar").GetComponent<NewMainMenuHeartBar>(), "_countLightList", Enumerable.Range(0, 5).Select(i => s.Child<UISprite>("light" + i, "_heartBar")).ToArray());
+						// The objects that each state of the menu shows.
+						ShowWith(s, "_showWithOutfitMode", "OutfitterHUD", "_outfitterBackButton");
+						ShowWith(s, "_shownWithUpgradeMode", "NewMainMenuBroostAndUpgradeManager", "_upgradeBackButton");
+						ShowWith(s, "_showWithProfileMode", "NewMainMenuProfile", "_profileBackButton");
+						ShowWith(s, "_showWithTrickInventoryMode", "TrickInventoryPanel", "_trickCustomizeBackButton");
+						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
+						// The this-week tab lies in front of the last-week one.
+						s.Find("LeaderboardTab/_thisWeekButtonCallBack").transform.localPosition = new Vector3(0f, 0f, -1f);
+						// The upgrade popup's skill labels fade.
+						s.Find("BikeUpgradePopup/_currentLevelSkillLabel").AddComponent<TweenAlpha>();
+						s.Find("BikeUpgradePopup/_nextLevelSkillLabel").AddComponent<TweenAlpha>();
+					},
+				}
+			},
+		};
+
+		private static readonly HashSet<Type> _rootTypes = new HashSet<Type>(_table.Values.SelectMany(spec => spec.Roots.Select(root => root.Type)));
+
+		public static string[] Names
+		{
+			get { return _table.Keys.ToArray(); }
+		}
+
+		public static void Build(string name)
+		{
+			Spec spec = _table[name];
+			SceneBuilder scene = new SceneBuilder(_rootTypes);
+			if (spec.Popups.Length > 0)
+			{
+				scene.Popups(spec.Popups);
+			}
+			foreach (Root root in spec.Roots)
+			{
+				scene.Root(root.Type, root.Tag, root.Active);
+			}
+			scene.Build(spec.Wire);
+		}
+
+		private static void ShowWith(SceneBuilder scene, string field, params string[] objects)
+		{
+			SceneBuilder.Set(scene.Find("NewMainMenuHUD").GetComponent<NewMainMenuHUD>(), field, objects.Select(scene.Find).ToArray());
+		}
+	}
+}

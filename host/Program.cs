@@ -30,7 +30,7 @@ namespace Fenrivel.Host
 			string codesFile = codes >= 0 ? args[codes + 1] : Path.Combine(AppContext.BaseDirectory, "redeem-codes.json");
 			Start(data);
 			Uri server = new Uri(Resources.Load<AWSConfig>("AWS/AWSConfig").m_elasticBeanStalkURL);
-			using (new GameServer(server.Port, codesFile, Path.Combine(data, "server")).Start())
+			using (new GameServer(server.Port, codesFile, Path.Combine(data, "server")) { Log = Console.Error.WriteLine }.Start())
 			{
 				Engine.LoadFirstLevel(SceneCollection.ChoosingLanguageScene);
 				Engine.Step();

@@ -83,6 +83,9 @@ namespace Fenrivel.Host
 						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
 						// The this-week tab lies in front of the last-week one.
 						s.Find("LeaderboardTab/_thisWeekButtonCallBack").transform.localPosition = new Vector3(0f, 0f, -1f);
+						// The coin and diamond counts pop when they change.
+						s.Find("_coinBar/_coinLabel").AddComponent<TweenScale>();
+						s.Find("_diamondBar/_diamondLabel").AddComponent<TweenScale>();
 						// The upgrade popup's skill labels fade.
 						s.Find("BikeUpgradePopup/_currentLevelSkillLabel").AddComponent<TweenAlpha>();
 						s.Find("BikeUpgradePopup/_nextLevelSkillLabel").AddComponent<TweenAlpha>();

@@ -130,6 +130,8 @@ public class UIInput : MonoBehaviour
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
 
+    void OnSelect(bool isSelected) { selected = isSelected; }
+
     void Update()
     {
         string typed = Input.inputString;

@@ -76,6 +76,7 @@ public class UIGrid : MonoBehaviour
 
 /// <summary>A clipped panel whose content moves: the panel's transform moves one way and its clip
 /// range the other, so the view stays and the content scrolls.</summary>
+[RequireComponent(typeof(UIPanel))]
 public class UIDraggablePanel : MonoBehaviour
 {
     public delegate void OnDragFinished();

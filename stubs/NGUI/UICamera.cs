@@ -11,6 +11,8 @@ public class UICamera : MonoBehaviour
     public static UICamera current;
     /// <summary>The object that the finger is over (the last one touched).</summary>
     public static GameObject hoveredObject;
+    /// <summary>The object that has the focus: the last one pressed.</summary>
+    public static GameObject selectedObject;
 
     public Camera cachedCamera { get { return camera; } }
 
@@ -24,8 +26,8 @@ public class UICamera : MonoBehaviour
         return null;
     }
 
-    /// <summary>Touches the object and lifts the finger, as NGUI tells it: OnPress(true),
-    /// OnPress(false), OnClick. The touch misses (false) an inactive object, one whose collider is
+    /// <summary>Touches the object and lifts the finger, as NGUI tells it: OnPress(true), the focus
+    /// moved to it (OnSelect), OnPress(false), OnClick. The touch misses (false) an inactive object, one whose collider is
     /// disabled, and one whose layer the event mask of the UI camera that draws it leaves out.</summary>
     public static bool Tap(GameObject go)
     {
@@ -35,6 +37,12 @@ public class UICamera : MonoBehaviour
         current = cam;
         hoveredObject = go;
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        if (selectedObject != go)
+        {
+            if (selectedObject != null) selectedObject.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
+            selectedObject = go;
+            go.SendMessage("OnSelect", true, SendMessageOptions.DontRequireReceiver);
+        }
         go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         return true;

@@ -71,12 +71,17 @@ namespace UnityEngine.Internal
         public static void Step()
         {
             Time.Advance(FrameStep);
-            foreach (var mb in _behaviours.ToArray())
+            // Behaviours that a Start creates start in the same frame, as in Unity.
+            for (bool started = true; started; )
             {
-                if (mb._started || mb._destroyed || !mb._awoken || !mb.isActiveAndEnabled) continue;
-                mb._started = true;
-                var routine = Messages.Call(mb, "Start", null) as IEnumerator;
-                if (routine != null) StartCoroutine(mb, routine, "Start");
+                started = false;
+                foreach (var mb in _behaviours.ToArray())
+                {
+                    if (mb._started || mb._destroyed || !mb._awoken || !mb.isActiveAndEnabled) continue;
+                    mb._started = started = true;
+                    var routine = Messages.Call(mb, "Start", null) as IEnumerator;
+                    if (routine != null) StartCoroutine(mb, routine, "Start");
+                }
             }
             _fixedTimeLeft += Time.deltaTime;
             while (Time.fixedDeltaTime > 0f && _fixedTimeLeft >= Time.fixedDeltaTime)

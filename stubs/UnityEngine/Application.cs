@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Application (Unity 4): the desktop player; levels load at the end of
-// the frame through the player loop; the data folder is the one the host chose.
+// the frame through the player loop; the data folder is the one the host chose, made on first use.
 using System;
+using System.IO;
 using UnityEngine.Internal;
 
 namespace UnityEngine
@@ -16,7 +17,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
-        public static string persistentDataPath { get { return Engine.DataPath; } }
+        public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
         public static string loadedLevelName { get; internal set; }
         public static int loadedLevel { get; internal set; }
 

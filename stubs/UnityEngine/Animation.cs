@@ -35,7 +35,6 @@ namespace UnityEngine
         T Get<T>(int id) { object v; return _parameters.TryGetValue(id, out v) ? (T)v : default(T); }
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { _parameters[id] = value; }
-        public bool GetBool(int id) { return Get<bool>(id); }
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { _parameters[id] = value; }
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }

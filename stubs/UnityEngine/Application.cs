@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
         public static string loadedLevelName { get; internal set; }
         public static int loadedLevel { get; internal set; }

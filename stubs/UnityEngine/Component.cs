@@ -16,9 +16,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
         public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
-        public T[] GetComponents<T>() where T : Component { return _gameObject.GetComponents<T>(); }
         public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
         public Component[] GetComponentsInChildren(Type type) { return _gameObject.GetComponentsInChildren(type); }
@@ -31,7 +29,6 @@ namespace UnityEngine
         public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(methodName, value, options); }
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(methodName, value, options); }
 
         public Rigidbody rigidbody { get { return _gameObject.rigidbody; } }

@@ -38,13 +38,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy
         {
             get { return _activeSelf && !_destroyed && !_isAsset && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
         }
-        [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public bool CompareTag(string tag) { return this.tag == tag; }
 
         public void SetActive(bool value)
@@ -53,11 +51,6 @@ namespace UnityEngine
             var before = Engine.ActiveBehaviours(this);
             _activeSelf = value;
             Engine.ActivationChanged(this, before);
-        }
-        [Obsolete] public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform child in transform) child.gameObject.SetActiveRecursively(state);
-            SetActive(state);
         }
 
         internal void Attach(Component c)
@@ -77,7 +70,6 @@ namespace UnityEngine
             return c;
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
 
         public Component GetComponent(Type type)
         {
@@ -85,9 +77,7 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return GetComponent(Engine.FindType(type)); }
         public Component[] GetComponents(Type type) { return _components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray(); }
-        public T[] GetComponents<T>() where T : Component { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 
         public Component GetComponentInChildren(Type type)
         {
@@ -139,12 +129,6 @@ namespace UnityEngine
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (var t = transform; t != null; t = t.parent) received |= Messages.Send(t.gameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             if (!Broadcast(methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -184,13 +168,6 @@ namespace UnityEngine
             return Engine.GameObjects.Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
         }
 
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
 
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
@@ -203,5 +180,4 @@ namespace UnityEngine
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

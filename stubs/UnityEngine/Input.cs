@@ -12,7 +12,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -29,7 +28,6 @@ namespace UnityEngine
         public static string inputString { get; private set; } = "";
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return _down.Contains(key); }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }

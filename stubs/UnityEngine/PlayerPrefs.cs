@@ -38,26 +38,12 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
 
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
         public static int GetInt(string key, int defaultValue = 0)
         {
             string s; int v;
             return Prefs.TryGetValue(key, out s) && int.TryParse(s, out v) ? v : defaultValue;
-        }
-        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string s; float v;
-            return Prefs.TryGetValue(key, out s) && float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
-        public static void SetString(string key, string value) { Set(key, value); }
-        public static string GetString(string key, string defaultValue = "")
-        {
-            string s;
-            return Prefs.TryGetValue(key, out s) ? s : defaultValue;
         }
     }
 }

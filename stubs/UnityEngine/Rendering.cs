@@ -181,8 +181,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 1f;
         public int cullingMask = -1;
@@ -191,7 +189,7 @@ namespace UnityEngine
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera[] allCameras
         {
-            get { return Engine.GameObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Camera>()).Where(c => c.enabled).ToArray(); }
+            get { return Engine.GameObjects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents(typeof(Camera)).Cast<Camera>()).Where(c => c.enabled).ToArray(); }
         }
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }

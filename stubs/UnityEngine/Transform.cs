@@ -45,15 +45,12 @@ namespace UnityEngine
 
         public Transform root { get { return _parent == null ? this : _parent.root; } }
         public int childCount { get { return _children.Count; } }
-        public Transform GetChild(int index) { return _children[index]; }
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t._parent) if (t == parent) return true;
             return false;
         }
-        public void DetachChildren() { foreach (var child in _children.ToArray()) child.parent = null; }
 
         public Transform Find(string name)
         {
@@ -93,7 +90,6 @@ namespace UnityEngine
                 return _parent == null ? local : _parent.localToWorldMatrix * local;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -108,7 +104,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo)
@@ -131,12 +126,6 @@ namespace UnityEngine
             var r = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) localRotation = localRotation * r;
             else rotation = r * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var r = Quaternion.AngleAxis(angle, axis);
-            position = point + r * (position - point);
-            rotation = r * rotation;
         }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }

@@ -121,13 +121,6 @@ namespace UnityEngine.Internal
 
         /// <summary>A plug-in's callback, delivered before the next Update, as Unity delivers native plug-ins' messages.</summary>
         internal static void SendPluginMessage(Action callback) { _pluginMessages.Add(callback); }
-
-        internal static Type FindType(string name)
-        {
-            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
-        }
-
         // ----- activation -----
 
         /// <summary>The objects of the hierarchy under go that are active now.</summary>
@@ -346,12 +339,6 @@ namespace UnityEngine.Internal
         {
             _invocations.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
         }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invocations.Any(i => i.Owner == owner && i.Method == method);
-        }
-
         static void RunInvocations()
         {
             foreach (var inv in _invocations.ToArray())

@@ -109,10 +109,6 @@ namespace UnityEngine
             return AddKey(new Keyframe(time, value));
         }
 
-        public void RemoveKey(int index)
-        {
-            m_Keys.RemoveAt(index);
-        }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {

@@ -90,24 +90,6 @@ namespace UnityEngine
                 && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public float SqrDistance(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            float sqr = 0f;
-            for (int i = 0; i < 3; i++)
-            {
-                float v = point[i];
-                if (v < lo[i])
-                {
-                    sqr += (lo[i] - v) * (lo[i] - v);
-                }
-                else if (v > hi[i])
-                {
-                    sqr += (v - hi[i]) * (v - hi[i]);
-                }
-            }
-            return sqr;
-        }
 
         public bool IntersectRay(Ray ray)
         {

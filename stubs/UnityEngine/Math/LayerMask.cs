@@ -64,27 +64,6 @@ namespace UnityEngine
         }
 
         // Empty string when the layer has no name.
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_LayerNames.Length)
-            {
-                return string.Empty;
-            }
-            return s_LayerNames[layer] ?? string.Empty;
-        }
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
         public static float Log(float f, float p) { return (float)Math.Log(f, p); }
         public static float Log(float f) { return (float)Math.Log(f); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -162,14 +161,6 @@ namespace UnityEngine
             return a + delta * Clamp01(t);
         }
 
-        public static float InverseLerp(float from, float to, float value)
-        {
-            if (from == to)
-            {
-                return 0f;
-            }
-            return Clamp01((value - from) / (to - from));
-        }
 
         public static float MoveTowards(float current, float target, float maxDelta)
         {
@@ -180,18 +171,7 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            target = current + DeltaAngle(current, target);
-            return MoveTowards(current, target, maxDelta);
-        }
 
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
 
         // Unity's other overloads read Time.deltaTime; this stand-in only offers the explicit one.
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -216,11 +196,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            target = current + DeltaAngle(current, target);
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-        }
 
         public static bool Approximately(float a, float b)
         {
@@ -238,29 +213,7 @@ namespace UnityEngine
             return length - Abs(t - length);
         }
 
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            return delta;
-        }
 
-        public static bool IsPowerOfTwo(int value)
-        {
-            return value > 0 && (value & (value - 1)) == 0;
-        }
 
-        public static int NextPowerOfTwo(int value)
-        {
-            int p = 1;
-            while (p < value)
-            {
-                p <<= 1;
-            }
-            return p;
-        }
     }
 }

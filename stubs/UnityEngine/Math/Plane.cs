@@ -39,16 +39,7 @@ namespace UnityEngine
             set { m_Distance = value; }
         }
 
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = Vector3.Normalize(inNormal);
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
-        }
 
-        public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-        {
-            this = new Plane(a, b, c);
-        }
 
         public float GetDistanceToPoint(Vector3 inPt)
         {
@@ -60,12 +51,6 @@ namespace UnityEngine
             return Vector3.Dot(m_Normal, inPt) + m_Distance > 0f;
         }
 
-        public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-        {
-            float d0 = GetDistanceToPoint(inPt0);
-            float d1 = GetDistanceToPoint(inPt1);
-            return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
-        }
 
         public bool Raycast(Ray ray, out float enter)
         {

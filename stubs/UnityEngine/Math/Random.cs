@@ -79,20 +79,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = value * 2.0 - 1.0;
-                double angle = value * 2.0 * Math.PI;
-                double r = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
-                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
-            }
-        }
 
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
-        }
     }
 }

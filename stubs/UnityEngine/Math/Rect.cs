@@ -28,10 +28,6 @@ namespace UnityEngine
             m_Height = source.m_Height;
         }
 
-        public static Rect MinMaxRect(float left, float top, float right, float bottom)
-        {
-            return new Rect(left, top, right - left, bottom - top);
-        }
 
         public void Set(float left, float top, float width, float height)
         {

@@ -143,10 +143,6 @@ namespace UnityEngine
             return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
         }
 
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-        }
 
         public static Vector3 Project(Vector3 vector, Vector3 onNormal)
         {
@@ -158,10 +154,6 @@ namespace UnityEngine
             return onNormal * Dot(vector, onNormal) / sqr;
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            return vector - Project(vector, planeNormal);
-        }
 
         public static float Angle(Vector3 from, Vector3 to)
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Fenrivel.Events;
@@ -36,73 +37,63 @@ namespace Fenrivel
 			_clients.Remove(this);
 		}
 
+		private static void Register<T>(Dictionary<EMTBEventType, T> callbacks, T callback, EMTBEventType eventType) where T : class
+		{
+			T registered;
+			callbacks.TryGetValue(eventType, out registered);
+			callbacks[eventType] = Delegate.Combine(registered as Delegate, callback as Delegate) as T;
+		}
+
 		public void RegisterCallBackForEvent(OnEventWithNoArgument callback, EMTBEventType eventType)
 		{
-			OnEventWithNoArgument registered;
-			_callbacks.TryGetValue(eventType, out registered);
-			_callbacks[eventType] = registered + callback;
+			Register(_callbacks, callback, eventType);
 		}
 
 		public void RegisterCallBackForIntEvent(OnEventWithIntArgument callback, EMTBEventType eventType)
 		{
-			OnEventWithIntArgument registered;
-			_intCallbacks.TryGetValue(eventType, out registered);
-			_intCallbacks[eventType] = registered + callback;
+			Register(_intCallbacks, callback, eventType);
 		}
 
 		public void RegisterCallBackForIntFloatEvent(OnEventWithIntFloatArgument callback, EMTBEventType eventType)
 		{
-			OnEventWithIntFloatArgument registered;
-			_intFloatCallbacks.TryGetValue(eventType, out registered);
-			_intFloatCallbacks[eventType] = registered + callback;
+			Register(_intFloatCallbacks, callback, eventType);
 		}
 
 		public void RegisterCallBackForVector3fEvent(OnEventWithVector3Argument callback, EMTBEventType eventType)
 		{
-			OnEventWithVector3Argument registered;
-			_vector3Callbacks.TryGetValue(eventType, out registered);
-			_vector3Callbacks[eventType] = registered + callback;
+			Register(_vector3Callbacks, callback, eventType);
 		}
 
 		/// <summary>
-		/// The joined behaviours that are still alive, in the order they joined.
+		/// Delivers to the joined behaviours that are still alive, in the order they joined.
 		/// </summary>
-		private static List<EventMonoBehavior> Receivers()
+		private static void Send(Action<IEventClient> deliver)
 		{
 			_clients.RemoveAll(client => client == null);
-			return new List<EventMonoBehavior>(_clients);
+			foreach (IEventClient client in _clients.ToArray())
+			{
+				deliver(client);
+			}
 		}
 
 		public void SendEvent(EMTBEventType eventType)
 		{
-			foreach (IEventClient client in Receivers())
-			{
-				client.EventRecieved(eventType);
-			}
+			Send(client => client.EventRecieved(eventType));
 		}
 
 		public void SendEvent(EMTBEventType eventType, int intValue)
 		{
-			foreach (IEventClient client in Receivers())
-			{
-				client.EventRecieved(eventType, intValue);
-			}
+			Send(client => client.EventRecieved(eventType, intValue));
 		}
 
 		public void SendEvent(EMTBEventType eventType, int intValue, float floatValue)
 		{
-			foreach (IEventClient client in Receivers())
-			{
-				client.EventRecieved(eventType, intValue, floatValue);
-			}
+			Send(client => client.EventRecieved(eventType, intValue, floatValue));
 		}
 
 		public void SendEvent(EMTBEventType eventType, Vector3 vectorValue)
 		{
-			foreach (IEventClient client in Receivers())
-			{
-				client.EventRecieved(eventType, vectorValue);
-			}
+			Send(client => client.EventRecieved(eventType, vectorValue));
 		}
 
 		public void EventRecieved(EMTBEventType eventType)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -13,7 +14,8 @@ namespace Fenrivel.Host
 	/// The start: plays the Unity player's part. It starts the game's server stand-in on the port
 	/// of the AWS/AWSConfig asset's URL, loads the first scene, and reads typed commands that stand
 	/// in for the touch screen and keys:
-	///   tap NAME      touch the active object of that name ("parent/name" where names repeat)
+	///   tap NAME      touch the active object of that name ("parent/name" where names repeat,
+	///                 "NAME#2" for the second of that name)
 	///   key KEYCODE   hold a key down for one frame (e.g. key Escape)
 	///   type TEXT     type into the selected input
 	///   run SECONDS   run the game for that many seconds
@@ -60,7 +62,16 @@ namespace Fenrivel.Host
 			switch (words[0])
 			{
 				case "tap":
-					GameObject target = SceneBuilder.FindIn(UnityEngine.Object.FindObjectsOfType<Transform>(), argument);
+					// "NAME#N": the N-th of the objects that bear the name, in the order they were made.
+					string[] nth = argument.Split('#');
+					IEnumerable<Transform> live = UnityEngine.Object.FindObjectsOfType<Transform>();
+					GameObject target = SceneBuilder.FindIn(live, nth[0]);
+					for (int i = nth.Length > 1 ? int.Parse(nth[1]) : 1; i > 1 && target != null; i--)
+					{
+						GameObject previous = target;
+						live = live.SkipWhile(t => t.gameObject != previous).Skip(1);
+						target = SceneBuilder.FindIn(live, nth[0]);
+					}
 					if (!UICamera.Tap(target))
 					{
 						return "no active object to tap: " + argument + "\n";

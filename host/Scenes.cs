@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenrivel.Customization;
 using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingLanguage;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.GameReview;
+using Fenrivel.HUD.IGP.VirtualEconomic;
+using Fenrivel.HUD.IGP.VirtualEconomic.Tab;
 using Fenrivel.HUD.MainMenu;
 using Fenrivel.HUD.NewMainMenuHUD;
 using Fenrivel.HUD.NewMainMenuHUD.ItemShop;
@@ -70,6 +73,7 @@ namespace Fenrivel.Host
 					{
 						R<NewMainMenuHUD>(), R<NewMainMenuModelHUD>(), R<LeaderboardTab>(), R<OutfitterHUD>(active: false), R<NewMainMenuBroostAndUpgradeManager>(active: false),
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
+						R<NewMainMenuCustomizationButton>(),
 					},
 					Wire = s =>
 					{
@@ -89,6 +93,51 @@ namespace Fenrivel.Host
 						// The upgrade popup's skill labels fade.
 						s.Find("BikeUpgradePopup/_currentLevelSkillLabel").AddComponent<TweenAlpha>();
 						s.Find("BikeUpgradePopup/_nextLevelSkillLabel").AddComponent<TweenAlpha>();
+					},
+				}
+			},
+			{ SceneCollection.CustomizationScene, new Spec
+				{
+					Popups = new[] { typeof(SimpleCustomizeConfirmPopup), typeof(AdvanceCustomizeConfirmPopup) },
+					Roots = new[] { R<VirtualEconomicHUD>(), R<ModelCategoryButton>(), R<RotateButton>(), R<GenderDragButton>(), R<DragPanelMoveButton>(), R<BackgroundScrollDrawingHUD>(), R<VirtualEconomicBackbutton>(), R<GoToIAPSceneButton>() },
+					Wire = s =>
+					{
+						// One rider and one bike: the model panel shows them, the serialization reads and writes them, the rotate button turns them.
+						ModelPanel model = s.Find("_modelPanel").GetComponent<ModelPanel>();
+						CustomizeSerialization serialization = s.Find("_customizeSerialization").GetComponent<CustomizeSerialization>();
+						Share(serialization, "m_characterCustomization", model.m_characterCustomization);
+						Share(serialization, "m_bikeCustomization", model.m_bikeCustomization);
+						RotateButton rotate = s.Find("RotateButton").GetComponent<RotateButton>();
+						Share(rotate, "m_characterTransform", model.m_characterCustomization.transform);
+						Share(rotate, "m_bikeTransform", model.m_bikeCustomization.transform);
+						Share(s.Find("DragPanelMoveButton").GetComponent<DragPanelMoveButton>(), "m_uiDragablePanel", s.Find("_virtualGoodDragablePanel").GetComponent<UIDraggablePanel>());
+						model.m_bikeCustomization.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("frame", "_bikeCustomization") };
+						model.m_bikeCustomization.m_bikeWheels = new[] { s.Child<MeshRenderer>("wheels", "_bikeCustomization") };
+						// The colour tabs, one a mask, and the part and set tabs of each model.
+						foreach (EColorMask mask in new[] { EColorMask.RED, EColorMask.GREEN, EColorMask.BLUE })
+						{
+							ColorTabButton tab = s.Child<ColorTabButton>(mask + "Tab", "_colorTabManager");
+							tab.m_colorMask = mask;
+							tab.gameObject.AddComponent<BoxCollider>();
+						}
+						Tabs(s, "m_characterTabManager", EPart.SHIRT, EPart.HELMET, ESetType.OUTFIT_SET);
+						Tabs(s, "m_bikeTabManager", EPart.BIKE_FRAME, ESetType.BIKE_SET);
+						// The first colour tab starts shown and active.
+						SceneBuilder.Set(s.Find("REDTab").GetComponent<ColorTabButton>(), "_active", true);
+						SceneBuilder.Set(s.Find("REDTab").GetComponent<ColorTabButton>(), "_enable", true);
+						// The colour tabs switch their buy/use buttons' sprites as they wake: the scene holds each button's own image button.
+						foreach (ColorBuyUseButton button in s.Find("_colorTabManager").GetComponentsInChildren<ColorBuyUseButton>(true))
+						{
+							button.m_uiImageButton = button.GetComponent<UIImageButton>();
+						}
+						// An image button shows its sprite on a UISprite.
+						foreach (UIImageButton button in s.Find("VirtualEconomicHUD").GetComponentsInChildren<UIImageButton>(true).Concat(s.Find("GenderDragButton").GetComponentsInChildren<UIImageButton>(true)))
+						{
+							button.target = button.gameObject.AddComponent<UISprite>();
+						}
+						// The list items and colour swatches are prefabs: active, out of the scene.
+						Prefab(s, "_prefabVirtualGoodHud");
+						Prefab(s, "_prefabCustomizeColorHud");
 					},
 				}
 			},
@@ -114,6 +163,33 @@ namespace Fenrivel.Host
 				scene.Root(root.Type, root.Tag, root.Active);
 			}
 			scene.Build(spec.Wire);
+		}
+
+		/// <summary>Points the field at an object of the scene instead of the child made for it.</summary>
+		private static void Share(Component target, string field, Component value)
+		{
+			UnityEngine.Object.DestroyImmediate(((Component)SceneBuilder.Get(target, field)).gameObject);
+			SceneBuilder.Set(target, field, value);
+		}
+
+		/// <summary>A prefab field's object as Unity holds it: active, but outside the live scene.</summary>
+		private static void Prefab(SceneBuilder scene, string path)
+		{
+			GameObject prefab = scene.Find(path);
+			GameObject holder = new GameObject("prefabs");
+			holder.SetActive(false);
+			holder.transform.parent = prefab.transform.parent;
+			prefab.transform.parent = holder.transform;
+			prefab.SetActive(true);
+		}
+
+		/// <summary>Part or set tab buttons under a tab manager (which selects the first).</summary>
+		private static void Tabs(SceneBuilder scene, string manager, params Enum[] tabs)
+		{
+			foreach (Enum tab in tabs)
+			{
+				SceneBuilder.Set(scene.Child<UIPartTabButton>(tab + "Tab", manager), tab is EPart ? "_modelPart" : "_set", tab);
+			}
 		}
 
 		private static void ShowWith(SceneBuilder scene, string field, params string[] objects)

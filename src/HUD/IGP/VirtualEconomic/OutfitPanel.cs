@@ -153,11 +153,6 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 			ClearAndCreateVirtualGoodList(_virtualEconomicManager , m_currentCustomTab);
 		}
         
-        private void OnDestroy()
-        {
-            me_onOutfitPartSelect = null;
-        }
-		
 		private VirtualGoodHud CreateVirtualGoodHudPrototype(VirtualGoodHud prefabVirtualGoodHud , Transform gridTransform)
 		{
 			VirtualGoodHud virtualGoodHud = Instantiate(prefabVirtualGoodHud) as VirtualGoodHud;
@@ -312,7 +307,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 		}
         
         
-        void Destroy()
+        void OnDestroy()
         {
             me_onOutfitPartSelect = null;
             me_onSelectPartTab = null;

@@ -6,6 +6,7 @@ using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingLanguage;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.GameReview;
+using Fenrivel.HUD.IGP.IAP;
 using Fenrivel.HUD.IGP.VirtualEconomic;
 using Fenrivel.HUD.IGP.VirtualEconomic.Tab;
 using Fenrivel.HUD.MainMenu;
@@ -73,7 +74,7 @@ namespace Fenrivel.Host
 					{
 						R<NewMainMenuHUD>(), R<NewMainMenuModelHUD>(), R<LeaderboardTab>(), R<OutfitterHUD>(active: false), R<NewMainMenuBroostAndUpgradeManager>(active: false),
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
-						R<NewMainMenuCustomizationButton>(),
+						R<NewMainMenuCustomizationButton>(), R<NewMainMenuShopButton>(),
 					},
 					Wire = s =>
 					{
@@ -138,6 +139,27 @@ namespace Fenrivel.Host
 						// The list items and colour swatches are prefabs: active, out of the scene.
 						Prefab(s, "_prefabVirtualGoodHud");
 						Prefab(s, "_prefabCustomizeColorHud");
+					},
+				}
+			},
+			{ SceneCollection.IAPScene, new Spec
+				{
+					// The back button hands on the category of its model category button, so that button is in the scene too, set to the rider (the customization's own start).
+					Roots = new[] { R<IAPHud>(), R<CoinPanel>(), R<VirtualEconomicBackbutton>(), R<ModelCategoryButton>() },
+					Wire = s =>
+					{
+						SceneBuilder.Set(s.Find("ModelCategoryButton").GetComponent<ModelCategoryButton>(), "_modelCategory", EModelCategory.HUMANOID);
+						foreach (EIAPTabType type in new[] { EIAPTabType.COIN, EIAPTabType.ABILITY, EIAPTabType.TRICK })
+						{
+							s.Child<IAPTabButton>(type + "Tab", "m_iapTabManager").m_type = type;
+						}
+						// A row's coin panel holds its prices, its buy button takes the touch; a skill row lights a point a level.
+						IAPItemHUD item = s.Find("m_IAPItemPrefab").GetComponent<IAPItemHUD>();
+						item.m_nutPrice.transform.parent = item.m_coinPanel.transform;
+						item.m_wrenchPrice.transform.parent = item.m_coinPanel.transform;
+						Share(item, "m_buttonCallBack", item.m_buyButton.AddComponent<ButtonCallBack>());
+						item.m_progressPoints.m_points = Enumerable.Range(0, 5).Select(i => s.Child<UISprite>("point" + i, "m_progressPoints")).ToArray();
+						Prefab(s, "m_IAPItemPrefab");
 					},
 				}
 			},

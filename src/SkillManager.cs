@@ -137,14 +137,14 @@ namespace Fenrivel
 
             _trickPurchasedList = new List<Trick.ETrick>();
 
+            SetDefaultSkillLevels();
             Deserialize();
         }
 
         /// <summary>
-        /// Start runs after Awake, so these assignments overwrite the levels that Deserialize just
-        /// loaded.
+        /// Every skill starts at ESL_0; Deserialize then loads the saved levels over these.
         /// </summary>
-        private void Start()
+        private void SetDefaultSkillLevels()
         {
             m_trickSkillLevel = ESkillLevel.ESL_0;
             m_coinSkillLevel = ESkillLevel.ESL_0;

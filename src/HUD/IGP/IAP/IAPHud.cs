@@ -177,6 +177,7 @@ namespace Fenrivel.HUD.IGP.IAP
 				GA.API.Business.NewEvent("Purchase:" + skillType, "Coin", (int)nutCount);
 				GA.API.Business.NewEvent("Purchase:" + skillType, "Diamond", (int)wrenchCount);
 				m_skillManager.UpgradeSkill(skillType);
+				_vem.SavePurchaseInfo();
 			}
 			else
 			{
@@ -191,6 +192,7 @@ namespace Fenrivel.HUD.IGP.IAP
 				GA.API.Business.NewEvent("Purchase:" + trick, "Coin", (int)nutCount);
 				GA.API.Business.NewEvent("Purchase:" + trick, "Diamond", (int)wrenchCount);
 				m_skillManager.PurchaseTrick(trick);
+				_vem.SavePurchaseInfo();
 			}
 			else
 			{

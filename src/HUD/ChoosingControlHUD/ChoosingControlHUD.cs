@@ -51,9 +51,9 @@ namespace Fenrivel.HUD.ChoosingControlHUD
                 tweenAlpha.Reset();
                 tweenAlpha.Play(true);
             }
-            // Stored as the inverse of the checkbox. It is not saved here, since the input setting
-            // was saved before this line ran.
+            // Stored as the inverse of the checkbox.
             _inputSetting.m_alwaysShowControlScreen = !_doNotShowScreenCheckBox.isChecked;
+            _inputSetting.SaveSettingToLocalStorage();
             m_loadingSceneHUD.Show();
         }
 

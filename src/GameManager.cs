@@ -436,7 +436,7 @@ namespace Fenrivel
 			_gameDifficultyManager = new GameDifficultyManager(this, this);
 			if(m_difficultyFileName == string.Empty)
 			{
-				m_difficultyFileName = "test_difficulty_data.xml";
+				m_difficultyFileName = "test_difficulty_data";
 			}
 			_gameDifficultyManager.LoadXML(m_difficultyFileName);			
 			m_levelConstructor.SetGameDifficultyInfo(_gameDifficultyManager);
@@ -449,7 +449,7 @@ namespace Fenrivel
 			_gameDifficultyManager.Reset();			
 			if(m_environmentFileName == string.Empty)
 			{
-				m_environmentFileName = "test_environment_data.xml";				
+				m_environmentFileName = "test_environment_data";				
 			}
 			_environmentManager.LoadXML(m_environmentFileName);
 			_environmentManager.Reset();

@@ -111,6 +111,7 @@ namespace Fenrivel.HUD.WhilePlayHUD
                 RegisterCallBackForEvent(OnTrickEnd, EMTBEventType.TRICK_EVENT_SUCCESS);
                 RegisterCallBackForEvent(OnGamePause, EMTBEventType.GAME_PAUSE);
                 RegisterCallBackForEvent(OnGameResumeFromPause, EMTBEventType.GAME_RESUME_FROM_PAUSE);
+                RegisterCallBackForEvent(ShowGameOverPanel, EMTBEventType.GAME_CONTINUE_TIMEOUT);
 
                 // Find all the panels
                 Component[] panels = GetComponentsInChildren(typeof(UIPanel), true);

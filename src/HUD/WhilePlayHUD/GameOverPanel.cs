@@ -145,8 +145,9 @@ namespace Fenrivel.HUD.WhilePlayHUD
         /// <summary>
         /// On destroy
         /// </summary>
-        private void Destroy()
+        public override void OnDestroy()
         {
+            base.OnDestroy();
             SaveNewObjectiveStates();
         }
         #region PUBLIC MEMBER FUNCTIONS

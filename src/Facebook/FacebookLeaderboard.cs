@@ -181,7 +181,7 @@ namespace Fenrivel.Facebook {
 				return;
 			}
 			
-			// ranks are renumbered from the lowest valid rank in the list
+			// ranks are renumbered from the lowest valid rank in the list, or from 1 when none has one
 			int minRank = int.MaxValue;
 			for(int i = 0; i < score.Count; i++)
 			{
@@ -189,6 +189,10 @@ namespace Fenrivel.Facebook {
 				{
 					minRank = score[i].m_rank;
 				}
+			}
+			if(minRank == int.MaxValue)
+			{
+				minRank = 1;
 			}
 			
 			for(int i = 0; i < score.Count; i++)

@@ -137,20 +137,13 @@ namespace Fenrivel
 
             _trickPurchasedList = new List<Trick.ETrick>();
 
-            Deserialize();
-        }
-
-        /// <summary>
-        /// Start runs after Awake, so these assignments overwrite the levels that Deserialize just
-        /// loaded.
-        /// </summary>
-        private void Start()
-        {
+            // The starting levels, which the saved levels then replace.
             m_trickSkillLevel = ESkillLevel.ESL_0;
             m_coinSkillLevel = ESkillLevel.ESL_0;
             m_magnetSkillLevel = ESkillLevel.ESL_0;
             m_invincibleSkillLevel = ESkillLevel.ESL_0;
             m_fastForwardSkillLevel = ESkillLevel.ESL_0;
+            Deserialize();
         }
 
         /// <summary>

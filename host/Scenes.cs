@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fenrivel.HUD;
+using Fenrivel.HUD.ChoosingControlHUD;
 using Fenrivel.HUD.ChoosingLanguage;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.GameReview;
@@ -12,6 +13,15 @@ using Fenrivel.HUD.NewMainMenuHUD.Outfitter;
 using Fenrivel.HUD.RedeemCode;
 using Fenrivel.HUD.Setting;
 using Fenrivel.HUD.SplashScreen;
+using Fenrivel.HUD.NewSummaryScoreHUD;
+using Fenrivel.Audios;
+using Fenrivel.HUD.WhilePlayHUD;
+using Fenrivel.BikePlayer;
+using Fenrivel.Camera;
+using Fenrivel.Customization;
+using Fenrivel.Level;
+using Fenrivel.Objectives;
+using Fenrivel.PlayerInput;
 using Fenrivel.Scene;
 using Fenrivel.Version;
 using UnityEngine;
@@ -37,11 +47,14 @@ namespace Fenrivel.Host
 			public Type Type;
 			public string Tag;
 			public bool Active = true;
+			public string Parent;
+			public string Name;
+			public Type[] With = new Type[0];
 		}
 
-		private static Root R<T>(string tag = null, bool active = true)
+		private static Root R<T>(string tag = null, bool active = true, string parent = null, string name = null, params Type[] with)
 		{
-			return new Root { Type = typeof(T), Tag = tag, Active = active };
+			return new Root { Type = typeof(T), Tag = tag, Active = active, Parent = parent, Name = name, With = with };
 		}
 
 		private static readonly Type[] FacebookPopups = { typeof(FacebookLoginPopup), typeof(FacebookMessagePopup), typeof(FacebookLoginSuccessPopup), typeof(FacebookWarningPopup) };
@@ -92,6 +105,123 @@ namespace Fenrivel.Host
 					},
 				}
 			},
+			{ SceneCollection.ChoosingControlScene, new Spec
+				{
+					Popups = new[] { typeof(DialogPopUp) },
+					Roots = new[] { R<ChoosingControlHUD>() },
+					// "Don't show" starts unticked; ticking it opens the dialog through the checkbox's callback.
+					Wire = s =>
+					{
+						s.Find("_doNotShowScreenCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						s.Find("_doNotShowScreenCheckBox").AddComponent<ButtonCallBack>();
+					},
+				}
+			},
+			{ SceneCollection.GameScene, new Spec
+				{
+					Roots = new[]
+					{
+						// The objectives load when the run starts and are saved when it is left, while the
+						// run they measure is still there.
+						R<ObjectiveDataManager>(),
+						// The rider wakes and starts first: the camera and the game manager read it.
+						R<Player>("Player", with: new[] { typeof(Rigidbody), typeof(PlayerInputManager) }),
+						R<DynamicCamera>("PlayerMainCamera", with: typeof(UnityEngine.Camera)),
+						R<LevelConstructor>("LevelConstructor", with: typeof(ItemPlacementManager)),
+						// The game manager hands the HUD its game information before the HUD starts.
+						R<GameManager>("GameManager", with: typeof(SkillManager)),
+						R<HUDManager>(),
+						// HUDManager finds its panels among its children by name.
+						R<CountDownPanel>(parent: "HUDManager", name: "CountingDownPanel", with: typeof(UIPanel)),
+						R<RetryPanel>(parent: "HUDManager", name: "RetryPanel", with: typeof(UIPanel)),
+						R<GestureHUD>(parent: "HUDManager", name: "GesturePanel", with: typeof(UIPanel)),
+						R<GameOverPanel>(parent: "HUDManager", name: "GameOverPanel", with: typeof(UIPanel)),
+						R<EnergyPanel>(parent: "HUDManager", name: "EnergyAndCoinPanel", with: new[] { typeof(UIPanel), typeof(NutsPanel) }),
+						R<PausePanel>(parent: "HUDManager", name: "PausePanel", with: typeof(UIPanel)),
+						R<WhilePlayRacingRank>(parent: "HUDManager", name: "WhilePlayRankPanel", with: typeof(UIPanel)),
+						R<WhilePlayRacingSingleRank>(parent: "HUDManager", name: "WhilePlaySingleRankPanel", with: typeof(UIPanel)),
+						R<WhilePlayBroosterButtonPanels>(parent: "HUDManager", name: "WhilePlayBroosterButtonsPanel", with: typeof(UIPanel)),
+						R<LocalPlayerScorePanel>(parent: "HUDManager", name: "LocalPlayerScorePanel", with: typeof(UIPanel)),
+						R<InGameMenuPanel>(parent: "HUDManager", name: "InGameMenuPanel", with: new[] { typeof(UIPanel), typeof(Popup) }),
+						R<ThumbstickHUD>("ThumbstickHUD"), R<JumpAndDuckButtons>("JumpAndDuckButtons"),
+					},
+					Wire = s =>
+					{
+						Player player = s.Find("Player").GetComponent<Player>();
+						// The wheels are meshes; the drive train's clip turns with them.
+						s.Find("Player/m_FrontWheel").AddComponent<MeshRenderer>();
+						player.m_DriveTrainAnimation = new AnimationClip { length = 1f };
+						// The bike the rider rides: its frame is the bike whose level and upgrades the run uses.
+						BikeCustomization bike = s.Child<BikeCustomization>("Bike", "Player");
+						bike.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("Frame", "Player/Bike") };
+						bike.m_bikeWheels = new MeshRenderer[0];
+						// The energy bar is a slider that grows with the rider's energy; its sprites go by name.
+						GameObject energyBar = s.Find("EnergyAndCoinPanel/m_slider");
+						energyBar.name = "EnergyProgressBar";
+						s.Add<EnergyProgressBar>(energyBar);
+						s.Find("EnergyProgressBar/_foregroundSprite").name = "Foreground";
+						s.Find("EnergyProgressBar/_barCapSprite").name = "EnergyBarCap";
+						// The level streams the block groups of Resources/BlockPrefabs; a revived rider
+						// starts again on a forest group.
+						LevelConstructor level = s.Find("LevelConstructor").GetComponent<LevelConstructor>();
+						level.m_debugMode = false;
+						SceneBuilder.Set(level, "_revivingForestBlockGroupPrefab", Resources.Load<GameObject>("BlockPrefabs/ForestFlat"));
+						// The item prefabs the level places.
+						ItemPlacementManager items = level.GetComponent<ItemPlacementManager>();
+						items.m_coinPrefabs = Item("Coin");
+						items.m_blueCoinPrefab = Item("BlueCoin");
+						items.m_redCoinPrefab = Item("RedCoin");
+						items.m_scoreItemPrefab = Item("ScoreItem");
+						items.m_energyItemPrefab = Item("EnergyCan");
+						items.m_itemPrefabs = new[] { Item("Armor"), Item("Magnet"), Item("FastForward") };
+						// The racing rank's first-place marker is a sprite.
+						s.Child<UISprite>("NumberOne", "WhilePlayRankPanel/m_numberOneSymbol");
+						// The pause menu is the HUD's popup, on the popups' layer.
+						GameObject pauseMenu = s.Find("InGameMenuPanel");
+						SceneBuilder.Set(s.Find("HUDManager/_popupManager").GetComponent<PopupManager>(), "m_popups", new[] { pauseMenu.GetComponent<Popup>() });
+						// Its buttons sit on its two panels: resume and exit, or the quit question.
+						s.Find("m_duringPauseResumeButton").transform.parent = s.Find("_ingameButtonsPanel").transform;
+						s.Find("m_duringPauseExitButton").transform.parent = s.Find("_ingameButtonsPanel").transform;
+						s.Find("_quitYesButtonCallback").transform.parent = s.Find("_quitQuestionGamePanel").transform;
+						s.Find("_quitNoButtonCallback").transform.parent = s.Find("_quitQuestionGamePanel").transform;
+						foreach (Transform t in pauseMenu.GetComponentsInChildren<Transform>(true))
+						{
+							t.gameObject.layer = LayerMask.NameToLayer("HUDPopup");
+						}
+						// The game over panel holds no leaderboard of its own; its objectives show in three rows.
+						s.Find("GameOverPanel/m_facebookLeaderboardHUD").SetActive(false);
+						foreach (string label in new[] { "m_totalScore", "m_nutsCount", "m_distance" })
+						{
+							s.Find("GameOverPanel/" + label).transform.parent = s.Find("GameOverPanel/m_scoreResultPanel").transform;
+						}
+						s.Find("m_objectiveTabManager").GetComponent<ObjectiveTabManager>().m_objectiveTabList = Enumerable.Range(1, 3).Select(i => ObjectiveRow(s, "Objective" + i)).ToArray();
+					},
+				}
+			},
+			{ SceneCollection.NewScoreSummary, new Spec
+				{
+					Popups = FacebookPopups.Concat(new[] { typeof(LevelUpRewardPopUp), typeof(BragPopup) }).ToArray(),
+					Roots = new[] { R<NewSummaryScoreHUD>(), R<UIAudioManager>() },
+					Wire = s =>
+					{
+						// The UI sounds' player is a root of its own, kept across loads.
+						s.Find("UIAudioManager").transform.parent = null;
+						NewSummaryScoreHUD hud = s.Find("NewSummaryScoreHUD").GetComponent<NewSummaryScoreHUD>();
+						// The counts run up along a one-second curve.
+						SceneBuilder.Set(hud, "_scoreRunANimationCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+						// The bonus marks: double XP and the bike's XP upgrade; the bike's coin upgrade.
+						SceneBuilder.Set(hud, "_xpBonusSprites", new[] { s.Child<UISprite>("DoubleXP", "_levelBonusPanel"), s.Child<UISprite>("UpgradeXP", "_levelBonusPanel") });
+						SceneBuilder.Set(hud, "_coinBonusSprites", new[] { s.Child<UISprite>("UpgradeCoin", "_levelBonusPanel") });
+						// The level bonus shows after the base count, the buttons at the end.
+						s.Find("_levelBonusNumber").transform.parent = s.Find("_levelBonusPanel").transform;
+						s.Find("_levelBonusPanel").SetActive(false);
+						foreach (string button in new[] { "_onNextButtonCallBack", "_onBragButtonCallBack", "_onEveryplayButtonCallBack" })
+						{
+							s.Find(button).transform.parent = s.Find("_buttonsPanel").transform;
+						}
+					},
+				}
+			},
 		};
 
 		private static readonly HashSet<Type> _rootTypes = new HashSet<Type>(_table.Values.SelectMany(spec => spec.Roots.Select(root => root.Type)));
@@ -111,9 +241,27 @@ namespace Fenrivel.Host
 			}
 			foreach (Root root in spec.Roots)
 			{
-				scene.Root(root.Type, root.Tag, root.Active);
+				scene.Root(root.Type, root.Tag, root.Active, root.Parent, root.Name, root.With);
 			}
 			scene.Build(spec.Wire);
+		}
+
+		private static ObjectiveTab ObjectiveRow(SceneBuilder scene, string name)
+		{
+			ObjectiveTab row = scene.Child<ObjectiveTab>(name, "m_objectiveTabManager");
+			string path = "m_objectiveTabManager/" + name;
+			scene.Child<UISprite>("Icon", path);
+			scene.Child<UISlider>("Progress Bar", path);
+			foreach (string label in new[] { "Name", "Desc", "Completed" })
+			{
+				scene.Child<UILabel>(label, path);
+			}
+			return row;
+		}
+
+		private static Transform Item(string name)
+		{
+			return Resources.Load<GameObject>("Items/" + name).transform;
 		}
 
 		private static void ShowWith(SceneBuilder scene, string field, params string[] objects)

@@ -1,0 +1,78 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Fenrivel.Tests
+{
+	public class RunTests
+	{
+		private static readonly string[] FirstLaunch = { "tap _englishButton", "run 4" };
+		private static readonly string[] Declined = { "tap m_cancleButtonCallBack", "run 3", "tap EnterGameButton", "run 2" };
+		private static readonly string[] SignedIn = { "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "tap EnterGameButton", "run 3" };
+		private static readonly string[] ToTheGame = { "tap _readyButton", "run 1", "tap _playButton", "run 2" };
+
+		private static string[] Commands(params string[][] parts)
+		{
+			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(parts, part => part));
+		}
+
+		private static string Label(string output, string name)
+		{
+			return Regex.Match(output, name + " \"([^\"]*)\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void ARunThatEndsOutOfEnergyShowsTheGameOverPanelThenTheSummaryAndItsDistanceIsSavedAsXP()
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			// A returning player: the tutorial is done and the distance objective is active.
+			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
+			File.WriteAllText(Path.Combine(data, "objective_data.json"), "{\"ObjectiveStatus\":{\"1\":{\"state\":1,\"intProgressValue\":0}}}");
+			string[] output = HostProcess.Run(data, Commands(FirstLaunch, Declined, ToTheGame, new[]
+			{
+				"tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1", "tap _chooseGamePadButtonCallback",
+				"run 98.8", "show", "run 4.2", "show", "tap _onNextButtonCallBack", "run 2", "show",
+			})).Split("scene ");
+
+			string gameOver = output[1];
+			Assert.StartsWith("Game", gameOver);
+			Assert.Contains("GameOverPanel", gameOver);
+			Assert.Contains("Name \"Trail Rider\"", gameOver);
+			Assert.DoesNotContain("EnergyAndCoinPanel", gameOver);
+			Assert.StartsWith("NewScoreSummary", output[2]);
+			int distance = int.Parse(Label(output[2], "_xpNumberLabel"));
+			Assert.True(distance > 500);
+			Assert.StartsWith("NewMainMenuScene", output[3]);
+			Assert.StartsWith("Next heart in 04:5", Label(output[3], "_nextHeartTimeLeft"));
+
+			string profile = File.ReadAllText(Path.Combine(data, "localProfile.sav"));
+			Assert.Contains("\"XP\":" + distance + ",", profile);
+			Assert.Contains("\"HeartCount\":4,", profile);
+			Assert.Contains("\"1\":{\"state\":2", File.ReadAllText(Path.Combine(data, "objective_data.json")));
+			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));
+		}
+
+		[Fact]
+		public void ASignedInRiderWhoQuitsFromThePauseMenuPostsTheRunsScoreAndTheLeaderboardRanksItFirst()
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "facebook.json"), "{\"id\": \"1001\", \"first_name\": \"Ana\", \"last_name\": \"Rider\", \"access_token\": \"token-1001\"}");
+			string[] output = HostProcess.Run(data, Commands(FirstLaunch, SignedIn, ToTheGame, new[]
+			{
+				"tap _chooseGamePadButtonCallback", "run 7", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
+				"tap _quitYesButtonCallback", "run 7", "show", "tap _onNextButtonCallBack", "run 4", "show",
+			})).Split("scene ");
+
+			Assert.StartsWith("NewScoreSummary", output[1]);
+			Assert.Equal("0", Label(output[1], "_scoreNumberLabel"));
+			Assert.StartsWith("NewMainMenuScene", output[2]);
+			Assert.Equal("Ana Rider", Label(output[2], "_nameLabel"));
+			Assert.Equal("0", Label(output[2], "_scoreLabel"));
+			Assert.Equal("1", Label(output[2], "_rankLabel"));
+			string server = File.ReadAllText(Path.Combine(data, "server", "gameserver.json"));
+			Assert.Matches("\"Scores\": \\{\\s*\"[0-9-]+/0\": \\{\\s*\"1001\": 0", server);
+		}
+	}
+}

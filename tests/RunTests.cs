@@ -22,17 +22,18 @@ namespace Fenrivel.Tests
 		}
 
 		[Fact]
-		public void ARunThatEndsOutOfEnergyShowsTheGameOverPanelThenTheSummaryAndItsDistanceIsSavedAsXP()
+		public void ARunThatEndsOutOfEnergyShowsTheGameOverPanelThenTheSummaryWhoseDistanceLevelsTheRiderUpWithItsReward()
 		{
 			string data = HostProcess.NewDataFolder();
 			Directory.CreateDirectory(data);
-			// A returning player: the tutorial is done and the distance objective is active.
+			// A returning rider 700 XP short of level 2: the tutorial is done and the distance objective is active.
 			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
 			File.WriteAllText(Path.Combine(data, "objective_data.json"), "{\"ObjectiveStatus\":{\"1\":{\"state\":1,\"intProgressValue\":0}}}");
+			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":200,\"HeartCount\":5}}");
 			string[] output = HostProcess.Run(data, Commands(FirstLaunch, Declined, ToTheGame, new[]
 			{
 				"tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1", "tap _chooseGamePadButtonCallback",
-				"run 98.8", "show", "run 4.2", "show", "tap _onNextButtonCallBack", "run 2", "show",
+				"run 98.8", "show", "run 4.2", "show", "tap m_closeButton", "run 1", "tap _onNextButtonCallBack", "run 2", "show",
 			})).Split("scene ");
 
 			string gameOver = output[1];
@@ -42,12 +43,17 @@ namespace Fenrivel.Tests
 			Assert.DoesNotContain("EnergyAndCoinPanel", gameOver);
 			Assert.StartsWith("NewScoreSummary", output[2]);
 			int distance = int.Parse(Label(output[2], "_xpNumberLabel"));
-			Assert.True(distance > 500);
+			Assert.True(distance > 700);
+			Assert.Equal("1", Label(output[2], "m_diamondCountLabel"));
+			Assert.Equal("1500", Label(output[2], "m_coinCountLabel"));
 			Assert.StartsWith("NewMainMenuScene", output[3]);
+			Assert.Equal("2", Label(output[3], "_levelLabel"));
+			Assert.Equal("1,500", Label(output[3], "_coinLabel"));
+			Assert.Equal("1", Label(output[3], "_diamondLabel"));
 			Assert.StartsWith("Next heart in 04:5", Label(output[3], "_nextHeartTimeLeft"));
 
 			string profile = File.ReadAllText(Path.Combine(data, "localProfile.sav"));
-			Assert.Contains("\"XP\":" + distance + ",", profile);
+			Assert.Contains("\"Level\":2,\"XP\":" + (200 + distance - 900) + ",\"Coin\":1500,\"Diamond\":1,", profile);
 			Assert.Contains("\"HeartCount\":4,", profile);
 			Assert.Contains("\"1\":{\"state\":2", File.ReadAllText(Path.Combine(data, "objective_data.json")));
 			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenrivel.Audios;
 using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingLanguage;
 using Fenrivel.HUD.Facebook;
@@ -70,9 +71,12 @@ namespace Fenrivel.Host
 					{
 						R<NewMainMenuHUD>(), R<NewMainMenuModelHUD>(), R<LeaderboardTab>(), R<OutfitterHUD>(active: false), R<NewMainMenuBroostAndUpgradeManager>(active: false),
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
+						R<UIAudioManager>(),
 					},
 					Wire = s =>
 					{
+						// The UI sounds are a root of their own, kept from scene to scene.
+						s.Find("UIAudioManager").transform.parent = null;
 						// The heart bar lights one sprite a heart.
 						SceneBuilder.Set(s.Find("_heartBar").GetComponent<NewMainMenuHeartBar>(), "_countLightList", Enumerable.Range(0, 5).Select(i => s.Child<UISprite>("light" + i, "_heartBar")).ToArray());
 						// The objects that each state of the menu shows.
@@ -89,6 +93,32 @@ namespace Fenrivel.Host
 						// The upgrade popup's skill labels fade.
 						s.Find("BikeUpgradePopup/_currentLevelSkillLabel").AddComponent<TweenAlpha>();
 						s.Find("BikeUpgradePopup/_nextLevelSkillLabel").AddComponent<TweenAlpha>();
+						// A shop row's buy button takes the clicks.
+						s.Find("ItemShopPopup/_itemBuyHUDPrefab/_buyButton").AddComponent<ButtonCallBack>();
+						s.Find("_itemBuyHUDPrefab/_bonusLabel").transform.parent = s.Find("_itemBuyHUDPrefab/_extraBonusParent").transform;
+						// The upgrade and booster panel: its info assets, and the buttons that show them.
+						NewMainMenuBroostAndUpgradeManager upgrades = s.Find("NewMainMenuBroostAndUpgradeManager").GetComponent<NewMainMenuBroostAndUpgradeManager>();
+						foreach (string[] info in new[] { new[] { "_scoreUpgradeInfo", "Upgrades/ScoreUpgrade" }, new[] { "_trickTimeUpgradeInfo", "Upgrades/TrickTimeUpgrade" }, new[] { "_energyUpgradeInfo", "Upgrades/EnergyUpgrade" },
+							new[] { "_broosterDoubleXPInfo", "Boosters/DoubleXP" }, new[] { "_broosterSecondChanceInfo", "Boosters/SecondChance" }, new[] { "_broosterPowerUpTimeInfo", "Boosters/PowerUpTime" }, new[] { "_broosterFastStartInfo", "Boosters/FastStart" } })
+						{
+							SceneBuilder.Set(upgrades, info[0], Resources.Load(info[1]));
+						}
+						foreach (string button in new[] { "_upgradeScoreButton", "_upgradePowerUpTimeButton", "_upgradeEnergyButton" })
+						{
+							s.Add<UpgradeButton>(button);
+						}
+						foreach (string button in new[] { "_broosterDoubleXPButton", "_broosterSecondChanceButton", "_broosterPowerUpTimeButton", "_broosterFastStartButton", "_rewardBroosterCallback" })
+						{
+							s.Add<BroosterButton>(button);
+						}
+						s.Find("_rewardBroosterCallback").AddComponent<UICheckbox>();
+						s.Find("_watchAdColonyButtonCallback").AddComponent<UIButton>();
+						s.Child<UILabel>("_buttonLabel", "_upgradeAndBroostInfoPanel/_buttonCallBack");
+						// What the popup for too little money says.
+						NotEnoughCoinsPopUp notEnough = s.Find("NotEnoughCoinsPopUp").GetComponent<NotEnoughCoinsPopUp>();
+						SceneBuilder.Set(notEnough, "_coinsTextStringKey", "NeedMoreCoins1");
+						SceneBuilder.Set(notEnough, "_diamondsTextStringKey", "NeedMoreDiamonds1");
+						SceneBuilder.Set(notEnough, "_heartsTextStringKey", "NextProteinBarTime");
 					},
 				}
 			},

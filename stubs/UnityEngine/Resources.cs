@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources, TextAsset and ScriptableObject (Unity 4). Assets are read
 // from the Resources folder beside the program (src/Resources, copied to the output):
 //   a text file (.txt .xml .json .bytes .csv)  -> a TextAsset
+//   NAME.png    -> a Texture2D (its size only)
 //   NAME.asset  -> a ScriptableObject: JSON {"class": "Full.Type.Name", "field": value, ...}
 //   NAME.prefab -> a GameObject: JSON {"name": "...", "components": [{"class": ..., fields}],
 //                  "children": [prefab...]}
@@ -78,6 +79,7 @@ namespace UnityEngine
                 using (var doc = JsonDocument.Parse(File.ReadAllText(file)))
                     asset = ext == ".asset" ? (Object)AssetReader.ReadScriptableObject(doc.RootElement) : AssetReader.ReadPrefab(doc.RootElement, null);
             }
+            else if (ext == ".png") { var texture = new Texture2D(0, 0); texture.LoadImage(File.ReadAllBytes(file)); asset = texture; }
             else return null;
             asset.name = Path.GetFileNameWithoutExtension(file);
             _loaded[file] = asset;

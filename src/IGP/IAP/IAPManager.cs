@@ -137,12 +137,10 @@ namespace Fenrivel.IGP.IAP {
 		//	FUNCTIONS
 		//-------------------------------------------------
 		private void			onTransactionsRestored( bool success) {
-			// The restored flag is set only when a listener is subscribed; without one a
-			// successful restore is not recorded.
+			if( success) {
+				_alreadyRestoreTransaction	= true;
+			}
 			if( this.m_onTransactionsRestored != null) {
-				if( success) {
-					_alreadyRestoreTransaction	= true;
-				}
 				this.m_onTransactionsRestored( success);
 			}
 		}
@@ -190,6 +188,10 @@ namespace Fenrivel.IGP.IAP {
 				this.m_state	= EIAPState.CRITICAL_ERROR;
 			}
 
+			// Earlier purchases are restored once the biller is ready; real-money goods wait on it.
+			if( this.m_isReady && !_alreadyRestoreTransaction) {
+				this.RestoreTransaction();
+			}
 			// The ready event fires only for SUCCESS or SUCCESS_WITH_ERRORS, not for
 			// CRITICAL_ERROR.
 			if( this.m_isReady && this.m_onIAPManagerReady != null) {

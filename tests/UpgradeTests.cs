@@ -1,0 +1,43 @@
+using Xunit;
+
+namespace Fenrivel.Tests
+{
+	public class UpgradeTests
+	{
+		[Fact]
+		public void AnUpgradeCostsCoinsAndRaisesItsLevelAndTheNextOneCostsMore()
+		{
+			string[] shown = MainMenu.Run(MainMenu.Profile("\"Coin\": 1000, \"HeartCount\": 5"),
+				"tap _readyButton", "run 1", "show", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show",
+				"run 2", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show");
+
+			Assert.Contains("_itemName \"Score Lv.2\"", shown[0]);
+			Assert.Contains("_priceLabel \"800\"", shown[0]);
+			Assert.Contains("_messageLabel \"Upgrade completed!\"", shown[1]);
+			Assert.Contains("_coinLabel \"200\"", shown[1]);
+			Assert.Contains("_upgradeScoreButton\n        _levelLabel \"Lv 2\"", shown[1]);
+			Assert.Contains("_itemName \"Score Lv.3\"", shown[1]);
+			Assert.Contains("_priceLabel \"1300\"", shown[1]);
+			Assert.Contains("_textQuestionLabel \"You need more coins.\"", shown[2]);
+			Assert.Contains("_coinLabel \"200\"", shown[2]);
+		}
+
+		[Fact]
+		public void ABoosterReservesItsPriceUntilItIsRemovedAndOneTooDearIsRefused()
+		{
+			string[] shown = MainMenu.Run(MainMenu.Profile("\"Coin\": 500, \"HeartCount\": 5"),
+				"tap _readyButton", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show",
+				"tap _broosterFastStartButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show",
+				"tap m_noButtonCallback", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show");
+
+			Assert.Contains("_coinLabel \"200\"", shown[0]);
+			Assert.Contains("_broosterDoubleXPButton\n        _countLabel \"1\"", shown[0]);
+			Assert.Contains("_buttonLabel \"Remove\"", shown[0]);
+			Assert.Contains("_textQuestionLabel \"You need more coins.\"", shown[1]);
+			Assert.Contains("_broosterFastStartButton\n        _countLabel \"0\"", shown[1]);
+			Assert.Contains("_coinLabel \"500\"", shown[2]);
+			Assert.Contains("_broosterDoubleXPButton\n        _countLabel \"0\"", shown[2]);
+			Assert.Contains("_buttonLabel \"Use\"", shown[2]);
+		}
+	}
+}

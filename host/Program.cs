@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -13,7 +14,8 @@ namespace Fenrivel.Host
 	/// The start: plays the Unity player's part. It starts the game's server stand-in on the port
 	/// of the AWS/AWSConfig asset's URL, loads the first scene, and reads typed commands that stand
 	/// in for the touch screen and keys:
-	///   tap NAME      touch the active object of that name ("parent/name" where names repeat)
+	///   tap NAME      touch the active object of that name ("parent/name" where names repeat,
+	///                 "name#2" for the second of them)
 	///   key KEYCODE   hold a key down for one frame (e.g. key Escape)
 	///   type TEXT     type into the selected input
 	///   run SECONDS   run the game for that many seconds
@@ -60,7 +62,7 @@ namespace Fenrivel.Host
 			switch (words[0])
 			{
 				case "tap":
-					GameObject target = SceneBuilder.FindIn(UnityEngine.Object.FindObjectsOfType<Transform>(), argument);
+					GameObject target = Find(argument);
 					if (!UICamera.Tap(target))
 					{
 						return "no active object to tap: " + argument + "\n";
@@ -88,6 +90,28 @@ namespace Fenrivel.Host
 				default:
 					return "commands: tap NAME, key KEYCODE, type TEXT, run SECONDS, show, quit\n";
 			}
+		}
+
+		/// <summary>The active object that the path ends at; "path#N" is the N-th of them.</summary>
+		private static GameObject Find(string path)
+		{
+			int hash = path.LastIndexOf('#'), nth;
+			if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out nth))
+			{
+				nth = 1;
+			}
+			else
+			{
+				path = path.Substring(0, hash);
+			}
+			IEnumerable<Transform> all = UnityEngine.Object.FindObjectsOfType<Transform>();
+			GameObject found = null;
+			for (int i = 0; i < nth; i++)
+			{
+				found = SceneBuilder.FindIn(all, path);
+				all = all.SkipWhile(t => t.gameObject != found).Skip(1);
+			}
+			return found;
 		}
 
 		/// <summary>The scene's active objects as a tree, with the text of their labels.</summary>

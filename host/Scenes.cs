@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fenrivel.Audios;
+using Fenrivel.Customization;
 using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingLanguage;
 using Fenrivel.HUD.Facebook;
@@ -114,6 +115,36 @@ namespace Fenrivel.Host
 						s.Find("_rewardBroosterCallback").AddComponent<UICheckbox>();
 						s.Find("_watchAdColonyButtonCallback").AddComponent<UIButton>();
 						s.Child<UILabel>("_buttonLabel", "_upgradeAndBroostInfoPanel/_buttonCallBack");
+						// The menu's rider and bike carry the look: one customisation that the outfitter and the profile view share.
+						CustomizeSerialization look = s.Find("NewMainMenuModelHUD").AddComponent<CustomizeSerialization>();
+						look.m_characterCustomization = s.Add<CharacterCustomization>("NewMainMenuModelHUD/m_humanGO");
+						look.m_bikeCustomization = s.Add<BikeCustomization>("NewMainMenuModelHUD/m_bikeGO");
+						look.m_bikeCustomization.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("_frame", "NewMainMenuModelHUD/m_bikeGO") };
+						look.m_bikeCustomization.m_bikeWheels = new[] { s.Child<MeshRenderer>("_wheels", "NewMainMenuModelHUD/m_bikeGO") };
+						object outfitterModel = SceneBuilder.Get(s.Find("OutfitterHUD").GetComponent<OutfitterHUD>(), "_outfitterModelHUD");
+						Share(outfitterModel, "_customizeSerialization", look);
+						Share(outfitterModel, "_characterCustomization", look.m_characterCustomization);
+						Share(outfitterModel, "_bikeCustomization", look.m_bikeCustomization);
+						Share(s.Find("NewMainMenuProfile").GetComponent<NewMainMenuProfile>(), "m_customizeSerialization", look);
+						// The rider or bike is chosen in Start; the shop buttons of the right panel are the menu's.
+						s.Find("m_bikeCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						s.Find("m_humanCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						NewMainMenuRightButtonsPanel rightButtons = s.Find("m_rightButtonPanel").GetComponent<NewMainMenuRightButtonsPanel>();
+						Share(rightButtons, "_bikeShopButton", s.Find("NewMainMenuHUD/_bikeShopButton").AddComponent<UIImageButton>());
+						Share(rightButtons, "_outfitterButton", s.Find("NewMainMenuHUD/_outfitterButton").AddComponent<UIImageButton>());
+						// An outfit row: its bike details show in bike mode only, its labels sit on their panels, its bonus text fades from one bonus to the next.
+						s.Find("_outfitBuyHUDPrefab/_specialSkillLabel").AddComponent<TweenAlpha>();
+						GameObject bikeMode = new GameObject("_bikeMode");
+						bikeMode.transform.parent = s.Find("_outfitBuyHUDPrefab").transform;
+						Under(s, bikeMode, "_levelNumberLabel", "_energyNumberLabel", "_specialSkillLabel", "_levelSlider", "_upgradeButtonCallback");
+						SceneBuilder.Set(s.Find("_outfitBuyHUDPrefab").GetComponent<OutfitBuyHUD>(), "_bikeBuyModeObjects", new[] { bikeMode });
+						Under(s, s.Find("_outfitBuyHUDPrefab/_exclusivePanel"), "_exclusiveLabel");
+						Under(s, s.Find("_outfitBuyHUDPrefab/_lockInfoPanel"), "_lockInfoLabel");
+						// A buy button's sprite shows its price or its caption.
+						foreach (string button in new[] { "_outfitBuyHUDPrefab/_outfitBuyButtonHUD/_imageButton", "_itemBuyHUDPrefab/_buyButton/_imageButton" })
+						{
+							s.Find(button).GetComponent<UIImageButton>().target = s.Find(button).AddComponent<UISprite>();
+						}
 						// What the popup for too little money says.
 						NotEnoughCoinsPopUp notEnough = s.Find("NotEnoughCoinsPopUp").GetComponent<NotEnoughCoinsPopUp>();
 						SceneBuilder.Set(notEnough, "_coinsTextStringKey", "NeedMoreCoins1");
@@ -144,6 +175,25 @@ namespace Fenrivel.Host
 				scene.Root(root.Type, root.Tag, root.Active);
 			}
 			scene.Build(spec.Wire);
+		}
+
+		/// <summary>A field that refers to an object of the scene made for another field: the object made for it goes.</summary>
+		private static void Share(object target, string field, Component value)
+		{
+			Component made = (Component)SceneBuilder.Get(target, field);
+			SceneBuilder.Set(target, field, value);
+			if (made != null && made.gameObject != value.gameObject)
+			{
+				UnityEngine.Object.DestroyImmediate(made.gameObject);
+			}
+		}
+
+		private static void Under(SceneBuilder scene, GameObject parent, params string[] children)
+		{
+			foreach (string child in children)
+			{
+				scene.Find(parent.transform.parent.name + "/" + child).transform.parent = parent.transform;
+			}
 		}
 
 		private static void ShowWith(SceneBuilder scene, string field, params string[] objects)

@@ -28,6 +28,12 @@ namespace Fenrivel.Tests
 			return output.Split(new[] { "scene " }, StringSplitOptions.RemoveEmptyEntries);
 		}
 
+		/// <summary>The row of the shop list that shows this set.</summary>
+		public static string Row(string shown, string setName)
+		{
+			return shown.Split("_outfitBuyHUDPrefab(Clone)").Single(row => row.Contains("_setLabel \"" + setName + "\""));
+		}
+
 		public static string Saved(string data)
 		{
 			return File.ReadAllText(Path.Combine(data, "localProfile.sav"));

@@ -109,7 +109,8 @@ namespace Fenrivel.Host
 			for (int i = 0; i < nth; i++)
 			{
 				found = SceneBuilder.FindIn(all, path);
-				all = all.SkipWhile(t => t.gameObject != found).Skip(1);
+				GameObject skipped = found;
+				all = all.SkipWhile(t => t.gameObject != skipped).Skip(1).ToArray();
 			}
 			return found;
 		}

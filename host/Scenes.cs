@@ -72,7 +72,7 @@ namespace Fenrivel.Host
 					{
 						R<NewMainMenuHUD>(), R<NewMainMenuModelHUD>(), R<LeaderboardTab>(), R<OutfitterHUD>(active: false), R<NewMainMenuBroostAndUpgradeManager>(active: false),
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
-						R<UIAudioManager>(),
+						R<UIAudioManager>(), R<TrickSlotPanel>(), R<TrickLessonChooserPanel>(active: false),
 					},
 					Wire = s =>
 					{
@@ -86,6 +86,8 @@ namespace Fenrivel.Host
 						ShowWith(s, "_showWithProfileMode", "NewMainMenuProfile", "_profileBackButton");
 						ShowWith(s, "_showWithTrickInventoryMode", "TrickInventoryPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
+						ShowWith(s, "_showWithTrickShopMode", "TrickSlotPanel", "_trickCustomizeBackButton");
+						ShowWith(s, "_showWithTrickDeckMode", "TrickLessonChooserPanel", "_trickCustomizeBackButton");
 						// The this-week tab lies in front of the last-week one.
 						s.Find("LeaderboardTab/_thisWeekButtonCallBack").transform.localPosition = new Vector3(0f, 0f, -1f);
 						// The coin and diamond counts pop when they change.
@@ -140,8 +142,25 @@ namespace Fenrivel.Host
 						SceneBuilder.Set(s.Find("_outfitBuyHUDPrefab").GetComponent<OutfitBuyHUD>(), "_bikeBuyModeObjects", new[] { bikeMode });
 						Under(s, s.Find("_outfitBuyHUDPrefab/_exclusivePanel"), "_exclusiveLabel");
 						Under(s, s.Find("_outfitBuyHUDPrefab/_lockInfoPanel"), "_lockInfoLabel");
+						// The trick shop: one trick card prefab, the model's trick preview, a row of the inventory, the buttons that send their message.
+						TrickCard cardPrefab = s.Find("TrickSlotPanel/_trickCardPrefab").GetComponent<TrickCard>();
+						Card(s, cardPrefab);
+						Card(s, s.Find("TrickGetPopUp/_trickCard").GetComponent<TrickCard>());
+						Share(s.Find("TrickLessonLearnPanel").GetComponent<TrickLessonLearnPanel>(), "_trickCardPrefab", cardPrefab.gameObject);
+						TrickInventoryPanelButton row = s.Add<TrickInventoryPanelButton>("TrickInventoryPanel/_trickInfoButtonPrefab");
+						Share(row, "_cardPrefab", cardPrefab);
+						OutfitBuyButtonHUD rowBuy = (OutfitBuyButtonHUD)SceneBuilder.Get(row, "_buyButton");
+						Share(row, "_buyButtonCallback", rowBuy.gameObject.AddComponent<ButtonCallBack>());
+						Message(s.Child<UIButtonMessage>("_useButton", "_trickInfoButtonPrefab").gameObject, row.gameObject, "OnUseButtonClick");
+						Message(s.Find("TrickSlotPanel/_learnNewTrickButtonCallback"), s.Find("TrickSlotPanel"), "OnLearnNewTrickClick");
+						Message(s.Find("TrickInventoryPanel/_learnNewTrickButtonCallback"), s.Find("TrickInventoryPanel"), "OnClickLearnNewTrickButton");
+						SavedActive(cardPrefab.gameObject);
+						SavedActive(row.gameObject);
+						object preview = SceneBuilder.Get(s.Find("NewMainMenuModelHUD").GetComponent<NewMainMenuModelHUD>(), "m_trickPreviewAnimation");
+						Share(s.Find("TrickSlotPanel").GetComponent<TrickSlotPanel>(), "_trickPreviewAnimation", (Component)preview);
+						Share(s.Find("TrickInventoryPanel").GetComponent<TrickInventoryPanel>(), "_trickPreviewAnimation", (Component)preview);
 						// A buy button's sprite shows its price or its caption.
-						foreach (string button in new[] { "_outfitBuyHUDPrefab/_outfitBuyButtonHUD/_imageButton", "_itemBuyHUDPrefab/_buyButton/_imageButton" })
+						foreach (string button in new[] { "_outfitBuyHUDPrefab/_outfitBuyButtonHUD/_imageButton", "_itemBuyHUDPrefab/_buyButton/_imageButton", "_trickInfoButtonPrefab/_buyButton/_imageButton" })
 						{
 							s.Find(button).GetComponent<UIImageButton>().target = s.Find(button).AddComponent<UISprite>();
 						}
@@ -178,14 +197,58 @@ namespace Fenrivel.Host
 		}
 
 		/// <summary>A field that refers to an object of the scene made for another field: the object made for it goes.</summary>
-		private static void Share(object target, string field, Component value)
+		private static void Share(object target, string field, UnityEngine.Object value)
 		{
-			Component made = (Component)SceneBuilder.Get(target, field);
+			GameObject made = ObjectOf(SceneBuilder.Get(target, field));
 			SceneBuilder.Set(target, field, value);
-			if (made != null && made.gameObject != value.gameObject)
+			if (made != null && made != ObjectOf(value))
 			{
-				UnityEngine.Object.DestroyImmediate(made.gameObject);
+				UnityEngine.Object.DestroyImmediate(made);
 			}
+		}
+
+		private static GameObject ObjectOf(object value)
+		{
+			Component component = value as Component;
+			return component != null ? component.gameObject : value as GameObject;
+		}
+
+		/// <summary>A prefab saved active, whose clones come out active: it stays out of the scene under an inactive holder.</summary>
+		private static void SavedActive(GameObject prefab)
+		{
+			GameObject holder = new GameObject(prefab.name + "Asset");
+			holder.SetActive(false);
+			holder.transform.parent = prefab.transform.parent;
+			prefab.transform.parent = holder.transform;
+			prefab.SetActive(true);
+		}
+
+		/// <summary>A button that sends its message to the target when clicked.</summary>
+		private static void Message(GameObject button, GameObject target, string function)
+		{
+			UIButtonMessage message = button.GetComponent<UIButtonMessage>() ?? button.AddComponent<UIButtonMessage>();
+			message.target = target;
+			message.functionName = function;
+		}
+
+		/// <summary>A trick card: its front shows the trick and its nine pattern points in a grid; the faces flip.</summary>
+		private static void Card(SceneBuilder scene, TrickCard card)
+		{
+			Transform points = ((GameObject)SceneBuilder.Get(card, "_patternParent")).transform;
+			SceneBuilder.Set(card, "_trickPoints", Enumerable.Range(0, 9).Select(i =>
+			{
+				GameObject point = new GameObject("_point" + i);
+				point.transform.parent = points;
+				point.transform.localPosition = new Vector3(i % 3 * 40f, -(i / 3) * 40f, 0f);
+				return point.AddComponent<UISprite>();
+			}).ToArray());
+			GameObject front = (GameObject)SceneBuilder.Get(card, "_frontCard");
+			foreach (string field in new[] { "_frontCardSprite", "_trickIcon", "_trickName", "_trickDesc", "_patternParent" })
+			{
+				ObjectOf(SceneBuilder.Get(card, field)).transform.parent = front.transform;
+			}
+			front.AddComponent<TweenScale>();
+			((Component)SceneBuilder.Get(card, "_backCardSprite")).gameObject.AddComponent<TweenScale>();
 		}
 
 		private static void Under(SceneBuilder scene, GameObject parent, params string[] children)

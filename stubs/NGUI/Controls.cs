@@ -1,5 +1,5 @@
-// Stand-in for NGUI 2's controls: UIButtonColor, UIButton, UIImageButton, UICheckbox, UISlider,
-// UIInput, UIPopupList and UISpriteAnimation. They answer the touch events that UICamera.Tap
+// Stand-in for NGUI 2's controls: UIButtonColor, UIButton, UIButtonMessage, UIImageButton,
+// UICheckbox, UISlider, UIInput, UIPopupList and UISpriteAnimation. They answer the touch events that UICamera.Tap
 // sends (OnPress, OnClick) and keep the value they are set to.
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +46,15 @@ public class UIButton : UIButtonColor
     }
 
     public override void OnPress(bool isPressed) { if (isEnabled) base.OnPress(isPressed); }
+}
+
+/// <summary>Sends the named message to its target when clicked (a scene's way to wire a button).</summary>
+public class UIButtonMessage : MonoBehaviour
+{
+    public GameObject target;
+    public string functionName;
+
+    void OnClick() { if (enabled) (target ?? gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
 }
 
 /// <summary>A button that shows one of its sprites on its target for its state.</summary>

@@ -196,6 +196,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
             _redeemCodeNotice = new RedeemCodeNotice(_popupManager, null);
             _broostAndUpgradePanel.SetINewMainMenu(this);
             _trickInventoryPanel.SetNewMainMenu(this);
+            (FindObjectOfType(typeof(TrickSlotPanel)) as TrickSlotPanel).SetINewMainMenu(this);
             _outfitterHUD.Initialize(_popupManager);
             // _state starts at the enum's default value. If LEADERBOARD is that default,
             // ChangeState does nothing here and the views are not refreshed on startup.

@@ -164,6 +164,8 @@ namespace Fenrivel.Host
 						{
 							s.Find(button).GetComponent<UIImageButton>().target = s.Find(button).AddComponent<UISprite>();
 						}
+						// The settings' control screen checkbox tells the popup its clicks.
+						s.Find("SettingMainMenuPopup/_alwaysShowControlScreenCheckBox").AddComponent<ButtonCallBack>();
 						// What the popup for too little money says.
 						NotEnoughCoinsPopUp notEnough = s.Find("NotEnoughCoinsPopUp").GetComponent<NotEnoughCoinsPopUp>();
 						SceneBuilder.Set(notEnough, "_coinsTextStringKey", "NeedMoreCoins1");

@@ -116,6 +116,13 @@ public class UISlider : MonoBehaviour
     public Vector2 fullSize = Vector2.zero;
     [SerializeField] float rawValue = 1f;
 
+    /// <summary>While selected, the left and right arrow keys move it an eighth (NGUI's step without numberOfSteps).</summary>
+    void OnKey(KeyCode key)
+    {
+        if (key == KeyCode.LeftArrow) sliderValue -= 0.125f;
+        else if (key == KeyCode.RightArrow) sliderValue += 0.125f;
+    }
+
     /// <summary>From 0 to 1; a change calls onValueChange.</summary>
     public float sliderValue
     {
@@ -155,9 +162,35 @@ public class UIInput : MonoBehaviour
     }
 }
 
-/// <summary>A list to choose from; a change of selection calls onSelectionChange.</summary>
+/// <summary>A list to choose from; a change of selection calls onSelectionChange. A click opens
+/// the list: a child "Drop-down List" with one label an item, named after its item; a click on one
+/// selects it and closes the list.</summary>
 public class UIPopupList : MonoBehaviour
 {
+    GameObject _list;
+
+    void OnClick()
+    {
+        if (_list != null) { Object.Destroy(_list); _list = null; return; }
+        _list = new GameObject("Drop-down List");
+        _list.transform.parent = transform;
+        _list.layer = gameObject.layer;
+        foreach (var item in items)
+        {
+            var label = new GameObject(item).AddComponent<UILabel>();
+            label.transform.parent = _list.transform;
+            label.gameObject.layer = gameObject.layer;
+            label.text = item;
+            label.gameObject.AddComponent<Item>().list = this;
+        }
+    }
+
+    class Item : MonoBehaviour
+    {
+        public UIPopupList list;
+        void OnClick() { list.selection = GetComponent<UILabel>().text; list.OnClick(); }
+    }
+
     public delegate void OnSelectionChange(string item);
 
     public UIFont font;

@@ -26,6 +26,16 @@ public class UICamera : MonoBehaviour
         return null;
     }
 
+    static readonly KeyCode[] Keys = { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.DownArrow };
+
+    /// <summary>The arrow keys go to the selected object as OnKey(key).</summary>
+    void Update()
+    {
+        if (current != this && current != null) return;
+        foreach (var key in Keys)
+            if (Input.GetKeyDown(key) && selectedObject != null) selectedObject.SendMessage("OnKey", key, SendMessageOptions.DontRequireReceiver);
+    }
+
     /// <summary>Touches the object and lifts the finger, as NGUI tells it: OnPress(true), the focus
     /// moved to it (OnSelect), OnPress(false), OnClick. The touch misses (false) an inactive object, one whose collider is
     /// disabled, and one whose layer the event mask of the UI camera that draws it leaves out.</summary>

@@ -10,7 +10,8 @@ namespace UnityEngine
         None = 0, Space = 32, Escape = 27,
         Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
         C = 99, L = 108, N = 110, R = 114, Z = 122,
-        Keypad1 = 257, Keypad2 = 258, Keypad3 = 259
+        Keypad1 = 257, Keypad2 = 258, Keypad3 = 259,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
     }
 
     public class AndroidJavaObject : IDisposable

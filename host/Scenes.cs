@@ -144,8 +144,8 @@ namespace Fenrivel.Host
 						Under(s, s.Find("_outfitBuyHUDPrefab/_lockInfoPanel"), "_lockInfoLabel");
 						// The trick shop: one trick card prefab, the model's trick preview, a row of the inventory, the buttons that send their message.
 						TrickCard cardPrefab = s.Find("TrickSlotPanel/_trickCardPrefab").GetComponent<TrickCard>();
-						Card(s, cardPrefab);
-						Card(s, s.Find("TrickGetPopUp/_trickCard").GetComponent<TrickCard>());
+						Card(cardPrefab);
+						Card(s.Find("TrickGetPopUp/_trickCard").GetComponent<TrickCard>());
 						Share(s.Find("TrickLessonLearnPanel").GetComponent<TrickLessonLearnPanel>(), "_trickCardPrefab", cardPrefab.gameObject);
 						TrickInventoryPanelButton row = s.Add<TrickInventoryPanelButton>("TrickInventoryPanel/_trickInfoButtonPrefab");
 						Share(row, "_cardPrefab", cardPrefab);
@@ -234,7 +234,7 @@ namespace Fenrivel.Host
 		}
 
 		/// <summary>A trick card: its front shows the trick and its nine pattern points in a grid; the faces flip.</summary>
-		private static void Card(SceneBuilder scene, TrickCard card)
+		private static void Card(TrickCard card)
 		{
 			Transform points = ((GameObject)SceneBuilder.Get(card, "_patternParent")).transform;
 			SceneBuilder.Set(card, "_trickPoints", Enumerable.Range(0, 9).Select(i =>

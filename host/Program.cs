@@ -16,7 +16,7 @@ namespace Fenrivel.Host
 	/// in for the touch screen and keys:
 	///   tap NAME      touch the active object of that name ("parent/name" where names repeat,
 	///                 "NAME#2" for the second of that name)
-	///   key KEYCODE   hold a key down for one frame (e.g. key Escape)
+	///   key KEYCODE   press a key for one frame and let it go in the next (e.g. key Escape)
 	///   type TEXT     type into the selected input
 	///   run SECONDS   run the game for that many seconds
 	///   show          print the active objects with their labels' text
@@ -80,6 +80,7 @@ namespace Fenrivel.Host
 					return string.Empty;
 				case "key":
 					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), argument));
+					Engine.Step();
 					Engine.Step();
 					return string.Empty;
 				case "type":

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenrivel.Audios;
 using Fenrivel.Customization;
 using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingControlHUD;
@@ -88,9 +89,12 @@ namespace Fenrivel.Host
 						R<NewMainMenuHUD>(), R<NewMainMenuModelHUD>(), R<LeaderboardTab>(), R<OutfitterHUD>(active: false), R<NewMainMenuBroostAndUpgradeManager>(active: false),
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
 						R<NewMainMenuCustomizationButton>(), R<NewMainMenuShopButton>(),
+						R<UIAudioManager>(), R<TrickSlotPanel>(), R<TrickLessonChooserPanel>(active: false),
 					},
 					Wire = s =>
 					{
+						// The UI sounds are a root of their own, kept from scene to scene.
+						s.Find("UIAudioManager").transform.parent = null;
 						// The heart bar lights one sprite a heart.
 						SceneBuilder.Set(s.Find("_heartBar").GetComponent<NewMainMenuHeartBar>(), "_countLightList", Enumerable.Range(0, 5).Select(i => s.Child<UISprite>("light" + i, "_heartBar")).ToArray());
 						// The objects that each state of the menu shows.
@@ -99,6 +103,8 @@ namespace Fenrivel.Host
 						ShowWith(s, "_showWithProfileMode", "NewMainMenuProfile", "_profileBackButton");
 						ShowWith(s, "_showWithTrickInventoryMode", "TrickInventoryPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
+						ShowWith(s, "_showWithTrickShopMode", "TrickSlotPanel", "_trickCustomizeBackButton");
+						ShowWith(s, "_showWithTrickDeckMode", "TrickLessonChooserPanel", "_trickCustomizeBackButton");
 						// The this-week tab lies in front of the last-week one.
 						s.Find("LeaderboardTab/_thisWeekButtonCallBack").transform.localPosition = new Vector3(0f, 0f, -1f);
 						// The coin and diamond counts pop when they change.
@@ -107,6 +113,81 @@ namespace Fenrivel.Host
 						// The upgrade popup's skill labels fade.
 						s.Find("BikeUpgradePopup/_currentLevelSkillLabel").AddComponent<TweenAlpha>();
 						s.Find("BikeUpgradePopup/_nextLevelSkillLabel").AddComponent<TweenAlpha>();
+						// A shop row's buy button takes the clicks.
+						s.Find("ItemShopPopup/_itemBuyHUDPrefab/_buyButton").AddComponent<ButtonCallBack>();
+						s.Find("_itemBuyHUDPrefab/_bonusLabel").transform.parent = s.Find("_itemBuyHUDPrefab/_extraBonusParent").transform;
+						// The upgrade and booster panel: its info assets, and the buttons that show them.
+						NewMainMenuBroostAndUpgradeManager upgrades = s.Find("NewMainMenuBroostAndUpgradeManager").GetComponent<NewMainMenuBroostAndUpgradeManager>();
+						foreach (string[] info in new[] { new[] { "_scoreUpgradeInfo", "Upgrades/ScoreUpgrade" }, new[] { "_trickTimeUpgradeInfo", "Upgrades/TrickTimeUpgrade" }, new[] { "_energyUpgradeInfo", "Upgrades/EnergyUpgrade" },
+							new[] { "_broosterDoubleXPInfo", "Boosters/DoubleXP" }, new[] { "_broosterSecondChanceInfo", "Boosters/SecondChance" }, new[] { "_broosterPowerUpTimeInfo", "Boosters/PowerUpTime" }, new[] { "_broosterFastStartInfo", "Boosters/FastStart" } })
+						{
+							SceneBuilder.Set(upgrades, info[0], Resources.Load(info[1]));
+						}
+						foreach (string button in new[] { "_upgradeScoreButton", "_upgradePowerUpTimeButton", "_upgradeEnergyButton" })
+						{
+							s.Add<UpgradeButton>(button);
+						}
+						foreach (string button in new[] { "_broosterDoubleXPButton", "_broosterSecondChanceButton", "_broosterPowerUpTimeButton", "_broosterFastStartButton", "_rewardBroosterCallback" })
+						{
+							s.Add<BroosterButton>(button);
+						}
+						s.Find("_rewardBroosterCallback").AddComponent<UICheckbox>();
+						s.Find("_watchAdColonyButtonCallback").AddComponent<UIButton>();
+						s.Child<UILabel>("_buttonLabel", "_upgradeAndBroostInfoPanel/_buttonCallBack");
+						// The menu's rider and bike carry the look: one customisation that the outfitter and the profile view share.
+						CustomizeSerialization look = s.Find("NewMainMenuModelHUD").AddComponent<CustomizeSerialization>();
+						look.m_characterCustomization = s.Add<CharacterCustomization>("NewMainMenuModelHUD/m_humanGO");
+						look.m_bikeCustomization = s.Add<BikeCustomization>("NewMainMenuModelHUD/m_bikeGO");
+						look.m_bikeCustomization.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("_frame", "NewMainMenuModelHUD/m_bikeGO") };
+						look.m_bikeCustomization.m_bikeWheels = new[] { s.Child<MeshRenderer>("_wheels", "NewMainMenuModelHUD/m_bikeGO") };
+						object outfitterModel = SceneBuilder.Get(s.Find("OutfitterHUD").GetComponent<OutfitterHUD>(), "_outfitterModelHUD");
+						Share(outfitterModel, "_customizeSerialization", look);
+						Share(outfitterModel, "_characterCustomization", look.m_characterCustomization);
+						Share(outfitterModel, "_bikeCustomization", look.m_bikeCustomization);
+						Share(s.Find("NewMainMenuProfile").GetComponent<NewMainMenuProfile>(), "m_customizeSerialization", look);
+						// The rider or bike is chosen in Start; the shop buttons of the right panel are the menu's.
+						s.Find("m_bikeCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						s.Find("m_humanCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						NewMainMenuRightButtonsPanel rightButtons = s.Find("m_rightButtonPanel").GetComponent<NewMainMenuRightButtonsPanel>();
+						Share(rightButtons, "_bikeShopButton", s.Find("NewMainMenuHUD/_bikeShopButton").AddComponent<UIImageButton>());
+						Share(rightButtons, "_outfitterButton", s.Find("NewMainMenuHUD/_outfitterButton").AddComponent<UIImageButton>());
+						// An outfit row: its bike details show in bike mode only, its labels sit on their panels, its bonus text fades from one bonus to the next.
+						s.Find("_outfitBuyHUDPrefab/_specialSkillLabel").AddComponent<TweenAlpha>();
+						GameObject bikeMode = new GameObject("_bikeMode");
+						bikeMode.transform.parent = s.Find("_outfitBuyHUDPrefab").transform;
+						Under(s, bikeMode, "_levelNumberLabel", "_energyNumberLabel", "_specialSkillLabel", "_levelSlider", "_upgradeButtonCallback");
+						SceneBuilder.Set(s.Find("_outfitBuyHUDPrefab").GetComponent<OutfitBuyHUD>(), "_bikeBuyModeObjects", new[] { bikeMode });
+						Under(s, s.Find("_outfitBuyHUDPrefab/_exclusivePanel"), "_exclusiveLabel");
+						Under(s, s.Find("_outfitBuyHUDPrefab/_lockInfoPanel"), "_lockInfoLabel");
+						// The trick shop: one trick card prefab, the model's trick preview, a row of the inventory, the buttons that send their message.
+						TrickCard cardPrefab = s.Find("TrickSlotPanel/_trickCardPrefab").GetComponent<TrickCard>();
+						Card(cardPrefab);
+						Card(s.Find("TrickGetPopUp/_trickCard").GetComponent<TrickCard>());
+						Share(s.Find("TrickLessonLearnPanel").GetComponent<TrickLessonLearnPanel>(), "_trickCardPrefab", cardPrefab.gameObject);
+						TrickInventoryPanelButton row = s.Add<TrickInventoryPanelButton>("TrickInventoryPanel/_trickInfoButtonPrefab");
+						Share(row, "_cardPrefab", cardPrefab);
+						OutfitBuyButtonHUD rowBuy = (OutfitBuyButtonHUD)SceneBuilder.Get(row, "_buyButton");
+						Share(row, "_buyButtonCallback", rowBuy.gameObject.AddComponent<ButtonCallBack>());
+						Message(s.Child<UIButtonMessage>("_useButton", "_trickInfoButtonPrefab").gameObject, row.gameObject, "OnUseButtonClick");
+						Message(s.Find("TrickSlotPanel/_learnNewTrickButtonCallback"), s.Find("TrickSlotPanel"), "OnLearnNewTrickClick");
+						Message(s.Find("TrickInventoryPanel/_learnNewTrickButtonCallback"), s.Find("TrickInventoryPanel"), "OnClickLearnNewTrickButton");
+						SavedActive(cardPrefab.gameObject);
+						SavedActive(row.gameObject);
+						object preview = SceneBuilder.Get(s.Find("NewMainMenuModelHUD").GetComponent<NewMainMenuModelHUD>(), "m_trickPreviewAnimation");
+						Share(s.Find("TrickSlotPanel").GetComponent<TrickSlotPanel>(), "_trickPreviewAnimation", (Component)preview);
+						Share(s.Find("TrickInventoryPanel").GetComponent<TrickInventoryPanel>(), "_trickPreviewAnimation", (Component)preview);
+						// A buy button's sprite shows its price or its caption.
+						foreach (string button in new[] { "_outfitBuyHUDPrefab/_outfitBuyButtonHUD/_imageButton", "_itemBuyHUDPrefab/_buyButton/_imageButton", "_trickInfoButtonPrefab/_buyButton/_imageButton" })
+						{
+							s.Find(button).GetComponent<UIImageButton>().target = s.Find(button).AddComponent<UISprite>();
+						}
+						// The settings' control screen checkbox tells the popup its clicks.
+						s.Find("SettingMainMenuPopup/_alwaysShowControlScreenCheckBox").AddComponent<ButtonCallBack>();
+						// What the popup for too little money says.
+						NotEnoughCoinsPopUp notEnough = s.Find("NotEnoughCoinsPopUp").GetComponent<NotEnoughCoinsPopUp>();
+						SceneBuilder.Set(notEnough, "_coinsTextStringKey", "NeedMoreCoins1");
+						SceneBuilder.Set(notEnough, "_diamondsTextStringKey", "NeedMoreDiamonds1");
+						SceneBuilder.Set(notEnough, "_heartsTextStringKey", "NextProteinBarTime");
 					},
 				}
 			},
@@ -150,8 +231,8 @@ namespace Fenrivel.Host
 							button.target = button.gameObject.AddComponent<UISprite>();
 						}
 						// The list items and colour swatches are prefabs: active, out of the scene.
-						Prefab(s, "_prefabVirtualGoodHud");
-						Prefab(s, "_prefabCustomizeColorHud");
+						SavedActive(s.Find("_prefabVirtualGoodHud"));
+						SavedActive(s.Find("_prefabCustomizeColorHud"));
 					},
 				}
 			},
@@ -172,7 +253,7 @@ namespace Fenrivel.Host
 						item.m_wrenchPrice.transform.parent = item.m_coinPanel.transform;
 						Share(item, "m_buttonCallBack", item.m_buyButton.AddComponent<ButtonCallBack>());
 						item.m_progressPoints.m_points = Enumerable.Range(0, 5).Select(i => s.Child<UISprite>("point" + i, "m_progressPoints")).ToArray();
-						Prefab(s, "m_IAPItemPrefab");
+						SavedActive(s.Find("m_IAPItemPrefab"));
 					},
 				}
 			},
@@ -317,18 +398,27 @@ namespace Fenrivel.Host
 			scene.Build(spec.Wire);
 		}
 
-		/// <summary>Points the field at an object of the scene instead of the child made for it.</summary>
-		private static void Share(Component target, string field, Component value)
+		/// <summary>A field that refers to an object of the scene made for another field: the object made for it goes.</summary>
+		private static void Share(object target, string field, UnityEngine.Object value)
 		{
-			UnityEngine.Object.DestroyImmediate(((Component)SceneBuilder.Get(target, field)).gameObject);
+			GameObject made = ObjectOf(SceneBuilder.Get(target, field));
 			SceneBuilder.Set(target, field, value);
+			if (made != null && made != ObjectOf(value))
+			{
+				UnityEngine.Object.DestroyImmediate(made);
+			}
 		}
 
-		/// <summary>A prefab field's object as Unity holds it: active, but outside the live scene.</summary>
-		private static void Prefab(SceneBuilder scene, string path)
+		private static GameObject ObjectOf(object value)
 		{
-			GameObject prefab = scene.Find(path);
-			GameObject holder = new GameObject("prefabs");
+			Component component = value as Component;
+			return component != null ? component.gameObject : value as GameObject;
+		}
+
+		/// <summary>A prefab saved active, whose clones come out active: it stays out of the scene under an inactive holder.</summary>
+		private static void SavedActive(GameObject prefab)
+		{
+			GameObject holder = new GameObject(prefab.name + "Asset");
 			holder.SetActive(false);
 			holder.transform.parent = prefab.transform.parent;
 			prefab.transform.parent = holder.transform;
@@ -360,6 +450,42 @@ namespace Fenrivel.Host
 		private static Transform Item(string name)
 		{
 			return Resources.Load<GameObject>("Items/" + name).transform;
+		}
+
+		/// <summary>A button that sends its message to the target when clicked.</summary>
+		private static void Message(GameObject button, GameObject target, string function)
+		{
+			UIButtonMessage message = button.GetComponent<UIButtonMessage>() ?? button.AddComponent<UIButtonMessage>();
+			message.target = target;
+			message.functionName = function;
+		}
+
+		/// <summary>A trick card: its front shows the trick and its nine pattern points in a grid; the faces flip.</summary>
+		private static void Card(TrickCard card)
+		{
+			Transform points = ((GameObject)SceneBuilder.Get(card, "_patternParent")).transform;
+			SceneBuilder.Set(card, "_trickPoints", Enumerable.Range(0, 9).Select(i =>
+			{
+				GameObject point = new GameObject("_point" + i);
+				point.transform.parent = points;
+				point.transform.localPosition = new Vector3(i % 3 * 40f, -(i / 3) * 40f, 0f);
+				return point.AddComponent<UISprite>();
+			}).ToArray());
+			GameObject front = (GameObject)SceneBuilder.Get(card, "_frontCard");
+			foreach (string field in new[] { "_frontCardSprite", "_trickIcon", "_trickName", "_trickDesc", "_patternParent" })
+			{
+				ObjectOf(SceneBuilder.Get(card, field)).transform.parent = front.transform;
+			}
+			front.AddComponent<TweenScale>();
+			((Component)SceneBuilder.Get(card, "_backCardSprite")).gameObject.AddComponent<TweenScale>();
+		}
+
+		private static void Under(SceneBuilder scene, GameObject parent, params string[] children)
+		{
+			foreach (string child in children)
+			{
+				scene.Find(parent.transform.parent.name + "/" + child).transform.parent = parent.transform;
+			}
 		}
 
 		private static void ShowWith(SceneBuilder scene, string field, params string[] objects)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input (Unity 4): no touch screen, mouse or tilt; the host presses
-// keys for one frame through PressKey.
+// keys for one frame through PressKey: down in that frame, up in the next.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,16 +18,23 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
 
         /// <summary>Holds the key down for the next frame (the host's "key" command).</summary>
         public static void PressKey(KeyCode key) { _down.Add(key); }
         /// <summary>Types the text in the next frame ('\b' deletes, '\n' is Return).</summary>
         public static void TypeText(string text) { inputString += text; }
-        internal static void EndFrame() { _down.Clear(); inputString = ""; }
+        internal static void EndFrame()
+        {
+            _up.Clear();
+            _up.UnionWith(_down);
+            _down.Clear();
+            inputString = "";
+        }
 
         public static string inputString { get; private set; } = "";
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }

@@ -53,7 +53,8 @@ namespace Fenrivel.Tests
 			Assert.StartsWith("Next heart in 04:5", Label(output[3], "_nextHeartTimeLeft"));
 
 			string profile = File.ReadAllText(Path.Combine(data, "localProfile.sav"));
-			Assert.Contains("\"Level\":2,\"XP\":" + (200 + distance - 900) + ",\"Coin\":1500,\"Diamond\":1,", profile);
+			// The free bike's first level adds 1% of the distance's XP, floored.
+			Assert.Contains("\"Level\":2,\"XP\":" + (200 + distance + distance / 100 - 900) + ",\"Coin\":1500,\"Diamond\":1,", profile);
 			Assert.Contains("\"HeartCount\":4,", profile);
 			Assert.Contains("\"1\":{\"state\":2", File.ReadAllText(Path.Combine(data, "objective_data.json")));
 			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));

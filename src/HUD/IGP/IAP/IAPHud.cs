@@ -28,8 +28,8 @@ namespace Fenrivel.HUD.IGP.IAP
 		void Awake()
 		{
 			_trickItems = new List<IAPTrick>();
-			// Every asset in each folder is cast directly to its type. One asset of any other type
-			// makes the cast throw.
+			// Every asset in the tricks and skills folders is cast directly to its type. One asset
+			// of any other type makes the cast throw.
 			UnityEngine.Object[] iapTricks = Resources.LoadAll("IAPItems/Tricks");
 			for (int i = 0; i < iapTricks.Length; ++i)
 			{
@@ -46,7 +46,9 @@ namespace Fenrivel.HUD.IGP.IAP
 			}
 			
 			_coinIcons = new List<IAPIcon>();
-			UnityEngine.Object[] coinIcons = Resources.LoadAll("IAPItems/Coins");
+			// The coin folder also holds the main menu's coin shop items (IAPShopItem): only the
+			// IAPIcon coin packs are taken.
+			UnityEngine.Object[] coinIcons = Resources.LoadAll("IAPItems/Coins", typeof(IAPIcon));
 			for (int i = 0; i < coinIcons.Length; ++i)
 			{
 				ScriptableObject scriptableObject = (ScriptableObject)coinIcons[i];

@@ -53,11 +53,11 @@ namespace UnityEngine.Internal
             Application.loadedLevel = -1;
         }
 
-        /// <summary>Loads the first scene, as the player does at its start.</summary>
+        /// <summary>Loads the first scene, as the player does at its start (no OnLevelWasLoaded for it, as in Unity).</summary>
         public static void LoadFirstLevel(string name)
         {
             Application.LoadLevel(name);
-            LoadPendingLevel();
+            LoadPendingLevel(false);
         }
 
         /// <summary>Runs frames for the given seconds of unscaled time, or until the game quits.</summary>
@@ -228,7 +228,7 @@ namespace UnityEngine.Internal
 
         internal static void RequestLevel(string name) { _pendingLevel = name; }
 
-        static void LoadPendingLevel()
+        static void LoadPendingLevel(bool notify = true)
         {
             if (_pendingLevel == null) return;
             var name = _pendingLevel;
@@ -239,6 +239,7 @@ namespace UnityEngine.Internal
             Application.loadedLevel = Array.IndexOf(LevelNames, name);
             if (SceneBuilder != null) SceneBuilder(name);
             else Debug.LogError("Level '" + name + "' couldn't be loaded: no scene builder");
+            if (!notify) return;
             foreach (var mb in _behaviours.ToArray())
                 if (!mb._destroyed && mb.gameObject.activeInHierarchy) Messages.Call(mb, "OnLevelWasLoaded", Application.loadedLevel);
         }

@@ -91,47 +91,7 @@ namespace UnityEngine
         }
 
 
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
 
-        // Slab test; distance is where the ray enters the box (0 when it starts inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (lo[i] - o[i]) / d[i];
-                float t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2)
-                {
-                    float t = t1;
-                    t1 = t2;
-                    t2 = t;
-                }
-                tMin = Math.Max(tMin, t1);
-                tMax = Math.Min(tMax, t2);
-            }
-            if (tMax < 0f || tMin > tMax)
-            {
-                distance = 0f;
-                return false;
-            }
-            distance = Math.Max(tMin, 0f);
-            return true;
-        }
 
         public static bool operator ==(Bounds lhs, Bounds rhs)
         {

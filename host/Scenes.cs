@@ -364,6 +364,8 @@ namespace Fenrivel.Host
 						// The bonus marks: double XP and the bike's XP upgrade; the bike's coin upgrade.
 						SceneBuilder.Set(hud, "_xpBonusSprites", new[] { s.Child<UISprite>("DoubleXP", "_levelBonusPanel"), s.Child<UISprite>("UpgradeXP", "_levelBonusPanel") });
 						SceneBuilder.Set(hud, "_coinBonusSprites", new[] { s.Child<UISprite>("UpgradeCoin", "_levelBonusPanel") });
+						// The boosters that a run may have booked, charged once the summary ends.
+						SceneBuilder.Set(hud, "_broosterInfoList", new[] { "DoubleXP", "SecondChance", "PowerUpTime", "FastStart" }.Select(b => Resources.Load<Fenrivel.Brooster.BroosterInfo>("Boosters/" + b)).ToArray());
 						// The level bonus shows after the base count, the buttons at the end.
 						s.Find("_levelBonusNumber").transform.parent = s.Find("_levelBonusPanel").transform;
 						s.Find("_levelBonusPanel").SetActive(false);

@@ -42,8 +42,9 @@ namespace Fenrivel.Tests
 			Assert.Contains("Name \"Trail Rider\"", gameOver);
 			Assert.DoesNotContain("EnergyAndCoinPanel", gameOver);
 			Assert.StartsWith("NewScoreSummary", output[2]);
-			int distance = int.Parse(Label(output[2], "_xpNumberLabel"));
-			Assert.True(distance > 700);
+			// The XP count ends with the free bike's first-level bonus (1% of the distance's XP, floored).
+			int xp = int.Parse(Label(output[2], "_xpNumberLabel"), System.Globalization.NumberStyles.AllowThousands);
+			Assert.True(xp > 700);
 			Assert.Equal("1", Label(output[2], "m_diamondCountLabel"));
 			Assert.Equal("1500", Label(output[2], "m_coinCountLabel"));
 			Assert.StartsWith("NewMainMenuScene", output[3]);
@@ -53,11 +54,32 @@ namespace Fenrivel.Tests
 			Assert.StartsWith("Next heart in 04:5", Label(output[3], "_nextHeartTimeLeft"));
 
 			string profile = File.ReadAllText(Path.Combine(data, "localProfile.sav"));
-			// The free bike's first level adds 1% of the distance's XP, floored.
-			Assert.Contains("\"Level\":2,\"XP\":" + (200 + distance + distance / 100 - 900) + ",\"Coin\":1500,\"Diamond\":1,", profile);
+			Assert.Contains("\"Level\":2,\"XP\":" + (200 + xp - 900) + ",\"Coin\":1500,\"Diamond\":1,", profile);
 			Assert.Contains("\"HeartCount\":4,", profile);
 			Assert.Contains("\"1\":{\"state\":2", File.ReadAllText(Path.Combine(data, "objective_data.json")));
 			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));
+		}
+
+		[Fact]
+		public void ABookedDoubleXPBoosterIsChargedAfterTheRunAndTheSummaryCountsTheDoubledXP()
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
+			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":0,\"Coin\":500,\"HeartCount\":5}}");
+			string[] output = HostProcess.Run(data, Commands(FirstLaunch, Declined, new[]
+			{
+				"tap _readyButton", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1",
+				"tap _playButton", "run 2", "tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1",
+				"tap _chooseGamePadButtonCallback", "run 103", "tap m_closeButton", "run 2", "show", "tap _onNextButtonCallBack", "run 2",
+			})).Split("scene ");
+
+			Assert.StartsWith("NewScoreSummary", output[1]);
+			Assert.Contains("DoubleXP", output[1]);
+			int coins = int.Parse(Label(output[1], "_coinNutNumberLabel"), System.Globalization.NumberStyles.AllowThousands);
+			int xp = int.Parse(Label(output[1], "_xpNumberLabel"), System.Globalization.NumberStyles.AllowThousands);
+			// Level 2 takes 900 XP and rewards 1500 coins; the booster costs 300.
+			Assert.Contains("\"Level\":2,\"XP\":" + (xp - 900) + ",\"Coin\":" + (500 + coins + 1500 - 300) + ",", File.ReadAllText(Path.Combine(data, "localProfile.sav")));
 		}
 
 		[Fact]

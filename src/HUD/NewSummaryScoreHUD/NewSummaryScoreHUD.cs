@@ -593,7 +593,9 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 				// Requiring the shown score to not drop guards against finishing on a frame where
 				// the curve dips.
 				if ( oldShowScore <= this._currentShowScore &&
-				     this._currentShowScore >= this._finalScoreWithLevelBonus)
+				     this._currentShowScore >= this._finalScoreWithLevelBonus &&
+				     this._currentShowXP >= this._finalXPValue &&
+				     this._currentShowNut >= this._finalCoinsValue )
 				{
 					if (this.DoWeGetNewHighScore())
 					{

@@ -23,6 +23,17 @@ namespace Fenrivel.Tests
 		}
 
 		[Fact]
+		public void AnUpgradeBoughtInThePanelIsStillThereAfterARestart()
+		{
+			string data = MainMenu.Profile("\"Coin\": 1000, \"HeartCount\": 5");
+			MainMenu.Run(data, "tap _readyButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1");
+			string next = HostProcess.Run(data, "run 4", "tap EnterGameButton", "run 2", "tap _readyButton", "run 1", "show");
+
+			Assert.Contains("_coinLabel \"200\"", next);
+			Assert.Contains("_upgradeScoreButton\n        _levelLabel \"Lv 2\"", next);
+		}
+
+		[Fact]
 		public void ABoosterReservesItsPriceUntilItIsRemovedAndOneTooDearIsRefused()
 		{
 			string[] shown = MainMenu.Run(MainMenu.Profile("\"Coin\": 500, \"HeartCount\": 5"),

@@ -252,6 +252,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
                     }
                     break;
                 }
+                _playerProfile.SaveProfile();
                 // Re-selecting repaints the new level after a successful upgrade; on failure it
                 // just redraws the same level.
                 SelectUpgradeInfo(_selectedUpgradeType);

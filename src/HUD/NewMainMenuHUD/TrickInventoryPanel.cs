@@ -205,6 +205,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
             // Stores the trick in the slot most recently passed to SetSelectedTrick; the default
             // is slot 0.
             localPlayerProfile.SetTrickAtSlot(_slotIdx, trick);
+            localPlayerProfile.SaveProfile();
             OnClickBack();
         }
 

@@ -491,6 +491,7 @@ namespace Fenrivel.IGP.VirtualEconomic
 
                 // order is important. we need update level after consume nuts / wrenches to keep score database consistency
                 playerProfile.SetBikeLevel(bikeFrameKey, bikeLevel + 1);
+                SavePurchaseInfo();
 
                 return EBuyVirtualGoodErrorCode.SUCCESS;
             }

@@ -26,6 +26,8 @@ namespace Fenrivel.Tests
 			Assert.Contains("m_nutNumLabel \"200\"", bought[1]);
 			Assert.StartsWith("NewMainMenuScene", bought[2]);
 			Assert.Contains("_coinLabel \"200\"", bought[2]);
+			// The trick is the profile's own too, which the trick shop and a run's gestures read.
+			Assert.Contains("\"OwnTricks\":[\"TRICK1\"]", File.ReadAllText(Path.Combine(data, "localProfile.sav")));
 
 			string[] next = Screens(HostProcess.Run(data, "run 4", "tap EnterGameButton", "run 2", "show", "tap NewMainMenuShopButton", "run 2", "tap TRICKTab", "run 1", "show", "tap ABILITYTab", "run 1", "show"));
 			Assert.Contains("_coinLabel \"200\"", next[0]);

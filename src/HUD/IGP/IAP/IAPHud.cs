@@ -194,6 +194,7 @@ namespace Fenrivel.HUD.IGP.IAP
 				GA.API.Business.NewEvent("Purchase:" + trick, "Coin", (int)nutCount);
 				GA.API.Business.NewEvent("Purchase:" + trick, "Diamond", (int)wrenchCount);
 				m_skillManager.PurchaseTrick(trick);
+				ApplicationFactory.GetLocalPlayerProfile().AddOwnTrick(trick);
 				_vem.SavePurchaseInfo();
 			}
 			else

@@ -11,7 +11,8 @@ namespace Fenrivel.IGP {
 	public class ShopItemAssetCollection {
 		/// <summary>
 		/// Arrays keep the length of all loaded assets; an asset that is not an IAPShopItem leaves
-		/// a null entry at its index.
+		/// a null entry at its index. The coin folder also holds the shop scene's coin packs
+		/// (IAPIcon), so only its IAPShopItems are loaded.
 		/// </summary>
 		public IAPShopItem[]			m_shopHeartItems;
 		public IAPShopItem[]			m_shopCoinItems;
@@ -29,7 +30,7 @@ namespace Fenrivel.IGP {
 				}
 			}
 
-			UnityEngine.Object[]	coinAssets		= Resources.LoadAll( "IAPItems/Coins");
+			UnityEngine.Object[]	coinAssets		= Resources.LoadAll( "IAPItems/Coins", typeof(IAPShopItem));
 			m_shopCoinItems					= new IAPShopItem[ coinAssets.Length];
 
 			for( int i = 0; i < coinAssets.Length; ++i) {

@@ -145,9 +145,13 @@ namespace Fenrivel.Host
 						Share(outfitterModel, "_characterCustomization", look.m_characterCustomization);
 						Share(outfitterModel, "_bikeCustomization", look.m_bikeCustomization);
 						Share(s.Find("NewMainMenuProfile").GetComponent<NewMainMenuProfile>(), "m_customizeSerialization", look);
-						// The rider or bike is chosen in Start; the shop buttons of the right panel are the menu's.
-						s.Find("m_bikeCheckBox").GetComponent<UICheckbox>().startsChecked = false;
-						s.Find("m_humanCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						// The rider or bike is chosen in Start, the two boxes one radio group; the shop buttons of the right panel are the menu's.
+						foreach (string box in new[] { "m_bikeCheckBox", "m_humanCheckBox" })
+						{
+							UICheckbox checkbox = s.Find(box).GetComponent<UICheckbox>();
+							checkbox.startsChecked = false;
+							checkbox.radioButtonRoot = s.Find("NewMainMenuModelHUD").transform;
+						}
 						NewMainMenuRightButtonsPanel rightButtons = s.Find("m_rightButtonPanel").GetComponent<NewMainMenuRightButtonsPanel>();
 						Share(rightButtons, "_bikeShopButton", s.Find("NewMainMenuHUD/_bikeShopButton").AddComponent<UIImageButton>());
 						Share(rightButtons, "_outfitterButton", s.Find("NewMainMenuHUD/_outfitterButton").AddComponent<UIImageButton>());

@@ -1,6 +1,7 @@
 // Stand-in for NGUI 2's controls: UIButtonColor, UIButton, UIButtonMessage, UIImageButton,
 // UICheckbox, UISlider, UIInput, UIPopupList and UISpriteAnimation. They answer the touch events that UICamera.Tap
-// sends (OnPress, OnClick) and keep the value they are set to.
+// sends (OnPress, OnClick) and keep the value they are set to; checkboxes under a radioButtonRoot
+// are one radio group.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -83,12 +84,15 @@ public class UIImageButton : MonoBehaviour
     void OnPress(bool pressed) { if (isEnabled) Show(pressed ? pressedSprite : normalSprite); }
 }
 
-/// <summary>A checkbox: a click toggles it; a change of state calls onStateChange.</summary>
+/// <summary>A checkbox: a click toggles it; a change of state calls onStateChange. The checkboxes
+/// under a radioButtonRoot that name it are a radio group: checking one unchecks the others, and
+/// a checked one is not unchecked by a click or by setting it.</summary>
 public class UICheckbox : MonoBehaviour
 {
     public delegate void OnStateChange(bool state);
 
     public bool startsChecked = true;
+    public Transform radioButtonRoot;
     public OnStateChange onStateChange;
     bool _checked;
 
@@ -97,10 +101,18 @@ public class UICheckbox : MonoBehaviour
         get { return _checked; }
         set
         {
-            if (_checked == value) return;
-            _checked = value;
-            if (onStateChange != null) onStateChange(value);
+            if (_checked == value || (radioButtonRoot != null && !value)) return;
+            Set(value);
+            if (radioButtonRoot == null) return;
+            foreach (UICheckbox other in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
+                if (other != this && other.radioButtonRoot == radioButtonRoot && other._checked) other.Set(false);
         }
+    }
+
+    void Set(bool value)
+    {
+        _checked = value;
+        if (onStateChange != null) onStateChange(value);
     }
 
     void Awake() { _checked = startsChecked; }

@@ -61,13 +61,16 @@ namespace Fenrivel
         }
 
         /// <summary>
-        /// The code depends on string.GetHashCode, so it only matches while that hash stays the
-        /// same for a given string on this runtime.
+        /// The seed is hashed by its characters, not by string.GetHashCode, which differs from one
+        /// process to the next, so a code saved by one start still matches at the next.
         /// </summary>
         private int GetScoreSecurityCode(int score)
         {
             string seed = SystemInfo.deviceUniqueIdentifier + score;
-            System.Random seedRandom = new System.Random(seed.GetHashCode());
+            int hash = 0;
+            foreach (char c in seed)
+                hash = unchecked(hash * 31 + c);
+            System.Random seedRandom = new System.Random(hash);
             return seedRandom.Next();
         }
     }

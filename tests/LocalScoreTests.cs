@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,16 @@ namespace Fenrivel.Tests
 
 			PlayerPrefs.SetInt("localScore", 999);
 			Assert.Equal(0, new LocalScore().GetLocalHighScore());
+		}
+
+		[Fact]
+		public void AHighScoreKeptByTheGameShowsInTheSignedOutMenuAtEachOfTwoStarts()
+		{
+			new LocalScore().SetLocalHighScore(480);
+			string data = UnityEngine.Internal.Engine.DataPath;
+
+			Assert.Contains("_scoreLabel \"480\"", HostProcess.Run(data, MainMenu.Enter.Concat(new[] { "show" }).ToArray()));
+			Assert.Contains("_scoreLabel \"480\"", HostProcess.Run(data, "run 4", "tap EnterGameButton", "run 2", "show"));
 		}
 	}
 }

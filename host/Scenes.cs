@@ -145,9 +145,13 @@ namespace Fenrivel.Host
 						Share(outfitterModel, "_characterCustomization", look.m_characterCustomization);
 						Share(outfitterModel, "_bikeCustomization", look.m_bikeCustomization);
 						Share(s.Find("NewMainMenuProfile").GetComponent<NewMainMenuProfile>(), "m_customizeSerialization", look);
-						// The rider or bike is chosen in Start; the shop buttons of the right panel are the menu's.
-						s.Find("m_bikeCheckBox").GetComponent<UICheckbox>().startsChecked = false;
-						s.Find("m_humanCheckBox").GetComponent<UICheckbox>().startsChecked = false;
+						// The rider or bike is chosen in Start, the two boxes one radio group; the shop buttons of the right panel are the menu's.
+						foreach (string box in new[] { "m_bikeCheckBox", "m_humanCheckBox" })
+						{
+							UICheckbox checkbox = s.Find(box).GetComponent<UICheckbox>();
+							checkbox.startsChecked = false;
+							checkbox.radioButtonRoot = s.Find("NewMainMenuModelHUD").transform;
+						}
 						NewMainMenuRightButtonsPanel rightButtons = s.Find("m_rightButtonPanel").GetComponent<NewMainMenuRightButtonsPanel>();
 						Share(rightButtons, "_bikeShopButton", s.Find("NewMainMenuHUD/_bikeShopButton").AddComponent<UIImageButton>());
 						Share(rightButtons, "_outfitterButton", s.Find("NewMainMenuHUD/_outfitterButton").AddComponent<UIImageButton>());
@@ -364,6 +368,8 @@ namespace Fenrivel.Host
 						// The bonus marks: double XP and the bike's XP upgrade; the bike's coin upgrade.
 						SceneBuilder.Set(hud, "_xpBonusSprites", new[] { s.Child<UISprite>("DoubleXP", "_levelBonusPanel"), s.Child<UISprite>("UpgradeXP", "_levelBonusPanel") });
 						SceneBuilder.Set(hud, "_coinBonusSprites", new[] { s.Child<UISprite>("UpgradeCoin", "_levelBonusPanel") });
+						// The boosters that a run may have booked, charged once the summary ends.
+						SceneBuilder.Set(hud, "_broosterInfoList", new[] { "DoubleXP", "SecondChance", "PowerUpTime", "FastStart" }.Select(b => Resources.Load<Fenrivel.Brooster.BroosterInfo>("Boosters/" + b)).ToArray());
 						// The level bonus shows after the base count, the buttons at the end.
 						s.Find("_levelBonusNumber").transform.parent = s.Find("_levelBonusPanel").transform;
 						s.Find("_levelBonusPanel").SetActive(false);

@@ -303,6 +303,7 @@ namespace Fenrivel.Host
 						// The wheels are meshes; the drive train's clip turns with them.
 						s.Find("Player/m_FrontWheel").AddComponent<MeshRenderer>();
 						player.m_DriveTrainAnimation = new AnimationClip { length = 1f };
+						player.m_PlayerAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/Rider");
 						// The bike the rider rides: its frame is the bike whose level and upgrades the run uses.
 						BikeCustomization bike = s.Child<BikeCustomization>("Bike", "Player");
 						bike.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("Frame", "Player/Bike") };

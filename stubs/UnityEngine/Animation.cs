@@ -1,6 +1,9 @@
-// Stand-in for UnityEngine's animation types (Unity 4): no animation plays over time. An
-// Animator keeps the parameters that the scripts set; an Animation or ParticleSystem keeps
-// whether it was told to play.
+// Stand-in for UnityEngine's animation types (Unity 4): nothing is drawn. An Animator keeps the
+// parameters that the scripts set and, when its controller (a RuntimeAnimatorController asset:
+// layers, each with its idle state and the states that a parameter's value starts) is set, its
+// layers' states: on a layer at its idle state, the first state whose parameter holds its value
+// starts; it ends after its clip's length of game time, back to the idle state. No blending, no
+// other transitions. An Animation or ParticleSystem keeps whether it was told to play.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,9 +28,36 @@ namespace UnityEngine
         public bool IsName(string name) { return nameHash == Animator.StringToHash(name); }
     }
 
+    /// <summary>An Animator's states, as the controller asset holds them.</summary>
+    public class RuntimeAnimatorController : ScriptableObject
+    {
+        public AnimatorLayer[] m_layers = new AnimatorLayer[0];
+    }
+
+    [System.Serializable]
+    public class AnimatorLayer
+    {
+        /// <summary>The full name ("Layer.State") of the state the layer rests in.</summary>
+        public string m_idle;
+        public AnimatorState[] m_states = new AnimatorState[0];
+    }
+
+    /// <summary>A state that starts when its parameter holds the value (a bool holds 1 when true).</summary>
+    [System.Serializable]
+    public class AnimatorState
+    {
+        public string m_name;
+        public string m_parameter;
+        public int m_value;
+        /// <summary>Its clip's length, in seconds.</summary>
+        public float m_length;
+    }
+
     public class Animator : Behaviour
     {
         readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+        readonly Dictionary<int, KeyValuePair<AnimatorState, float>> _playing = new Dictionary<int, KeyValuePair<AnimatorState, float>>();
+        public RuntimeAnimatorController runtimeAnimatorController;
         readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
 
         public static int StringToHash(string name) { return name.GetHashCode(); }
@@ -43,7 +73,25 @@ namespace UnityEngine
         public int GetInteger(int id) { return Get<int>(id); }
         public void SetLayerWeight(int layerIndex, float weight) { _layerWeights[layerIndex] = weight; }
         public bool IsInTransition(int layerIndex) { return false; }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            if (runtimeAnimatorController == null || layerIndex >= runtimeAnimatorController.m_layers.Length) return new AnimatorStateInfo();
+            AnimatorLayer layer = runtimeAnimatorController.m_layers[layerIndex];
+            KeyValuePair<AnimatorState, float> playing;
+            if (_playing.TryGetValue(layerIndex, out playing) && Time.time >= playing.Value + playing.Key.m_length) _playing.Remove(layerIndex);
+            if (!_playing.ContainsKey(layerIndex))
+                foreach (AnimatorState state in layer.m_states)
+                    if (Holds(state)) { _playing[layerIndex] = new KeyValuePair<AnimatorState, float>(state, Time.time); break; }
+            if (!_playing.TryGetValue(layerIndex, out playing)) return new AnimatorStateInfo { nameHash = layer.m_idle == null ? 0 : StringToHash(layer.m_idle) };
+            return new AnimatorStateInfo { nameHash = StringToHash(playing.Key.m_name), normalizedTime = (Time.time - playing.Value) / playing.Key.m_length };
+        }
+
+        bool Holds(AnimatorState state)
+        {
+            object value;
+            if (!_parameters.TryGetValue(StringToHash(state.m_parameter), out value)) return false;
+            return value is bool ? ((bool)value ? 1 : 0) == state.m_value : value is int && (int)value == state.m_value;
+        }
     }
 
     public class ParticleSystem : Component

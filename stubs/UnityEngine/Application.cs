@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Application (Unity 4): the desktop player; levels load at the end of
-// the frame through the player loop; the data folder is the one the host chose, made on first use.
+// Stand-in for UnityEngine.Application (Unity 4): the desktop player, or an Android phone when the
+// host says so (Engine.Platform); levels load at the end of the frame through the player loop; the
+// data folder is the one the host chose, made on first use.
 using System;
 using System.IO;
 using UnityEngine.Internal;
@@ -14,7 +15,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return Engine.Platform; } }
         public static bool isPlaying { get { return true; } }
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
         public static string loadedLevelName { get; internal set; }

@@ -32,6 +32,8 @@ namespace UnityEngine.Internal
         public static string DataPath = Path.Combine(Path.GetTempPath(), "unity-standin-data");
         /// <summary>The folder that Resources.Load reads.</summary>
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        /// <summary>The platform the player runs on (Application.platform): the desktop player, or a phone.</summary>
+        public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
         public static bool QuitRequested { get; internal set; }
         /// <summary>Exceptions that scripts threw and the player logged, as Unity does, before going on.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();

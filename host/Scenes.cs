@@ -347,6 +347,13 @@ namespace Fenrivel.Host
 						{
 							s.Find("GameOverPanel/" + label).transform.parent = s.Find("GameOverPanel/m_scoreResultPanel").transform;
 						}
+						// The phone's controls, in screen pixels from the centre: the thumbstick's 80-pixel knob at the
+						// bottom left; the jump button above the duck button on the right.
+						s.Find("ThumbstickHUD").transform.localPosition = new Vector3(-440f, -200f, 0f);
+						s.Find("ThumbstickHUD/_innerCenterWidget").transform.localScale = new Vector3(80f, 80f, 1f);
+						s.Find("JumpAndDuckButtons").transform.localPosition = new Vector3(440f, 0f, 0f);
+						s.Find("JumpAndDuckButtons/_jumpButtonTransform").transform.localPosition = new Vector3(0f, 180f, 0f);
+						s.Find("JumpAndDuckButtons/_duckButtonTransform").transform.localPosition = new Vector3(0f, -180f, 0f);
 						s.Find("m_objectiveTabManager").GetComponent<ObjectiveTabManager>().m_objectiveTabList = Enumerable.Range(1, 3).Select(i => ObjectiveRow(s, "Objective" + i)).ToArray();
 					},
 				}

@@ -17,8 +17,14 @@ namespace Fenrivel.Tests
 
 		public static string Run(string dataFolder, params string[] commands)
 		{
+			return RunWith("", dataFolder, commands);
+		}
+
+		/// <summary>As Run, with the host's options after the data folder (e.g. "--phone").</summary>
+		public static string RunWith(string options, string dataFolder, params string[] commands)
+		{
 			string host = typeof(Fenrivel.Host.Program).Assembly.Location;
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + host + "\" \"" + dataFolder + "\"")
+			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + host + "\" \"" + dataFolder + "\" " + options)
 			{
 				RedirectStandardInput = true,
 				RedirectStandardOutput = true,

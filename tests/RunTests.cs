@@ -81,5 +81,33 @@ namespace Fenrivel.Tests
 			string server = File.ReadAllText(Path.Combine(data, "server", "gameserver.json"));
 			Assert.Matches("\"Scores\": \\{\\s*\"[0-9-]+/0\": \\{\\s*\"1001\": 0", server);
 		}
+
+		/// <summary>A returning rider (no tutorial) in a run, with the host's options, after the control choice.</summary>
+		private static string[] Run(string options, string control, params string[] commands)
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
+			return HostProcess.RunWith(options, data, Commands(FirstLaunch, Declined, ToTheGame, new[] { "tap " + control, "run 7" }, commands)).Split("scene ");
+		}
+
+		[Fact]
+		public void ATrickPlayedByKeyEndsAndTheGameGoesBackToFullSpeedSoTheRunEndsOutOfEnergyInItsUsualTime()
+		{
+			// Left at the trick's quarter speed, the run would still be going.
+			string[] output = Run("", "_chooseGamePadButtonCallback", "key Alpha1", "run 100", "show");
+			Assert.StartsWith("NewScoreSummary", output[1]);
+		}
+
+		[Theory]
+		[InlineData("", "_chooseGamePadButtonCallback", "key LeftArrow 1")]
+		[InlineData("--phone", "_chooseGamePadButtonCallback", "hold 100,160 1")]
+		[InlineData("--phone", "_chooseTiltAndTouchButtonCallback", "tilt -0.3")]
+		public void TheRiderIsSteeredLeftByTheArrowKeysByTheThumbstickOnThePhonesLeftHalfAndByTilt(string options, string control, string steer)
+		{
+			string[] output = Run(options, control, "show", steer, "run 1", "show");
+			Assert.Contains("Player (0.0, 0.0, ", output[1]);
+			Assert.Matches("Player \\(-[1-9]", output[2]);
+		}
 	}
 }

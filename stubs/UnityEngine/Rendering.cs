@@ -197,14 +197,15 @@ namespace UnityEngine
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
-            var local = transform.InverseTransformPoint(position);
+            // The view has the camera's position and rotation; its scale (a scaled UI root's) is not part of it.
+            var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float h = HalfHeightAt(local.z);
             return h == 0f ? new Vector3(0.5f, 0.5f, local.z) : new Vector3(0.5f + 0.5f * local.x / (h * aspect), 0.5f + 0.5f * local.y / h, local.z);
         }
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
             float h = HalfHeightAt(position.z);
-            return transform.TransformPoint(new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z));
+            return transform.position + transform.rotation * new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 position)
         {

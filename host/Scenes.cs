@@ -205,6 +205,9 @@ namespace Fenrivel.Host
 						RotateButton rotate = s.Find("RotateButton").GetComponent<RotateButton>();
 						Share(rotate, "m_characterTransform", model.m_characterCustomization.transform);
 						Share(rotate, "m_bikeTransform", model.m_bikeCustomization.transform);
+						// A finger's drag turns the models.
+						model.m_characterCustomization.gameObject.AddComponent<CustomizationControl>();
+						model.m_bikeCustomization.gameObject.AddComponent<CustomizationControl>();
 						Share(s.Find("DragPanelMoveButton").GetComponent<DragPanelMoveButton>(), "m_uiDragablePanel", s.Find("_virtualGoodDragablePanel").GetComponent<UIDraggablePanel>());
 						model.m_bikeCustomization.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("frame", "_bikeCustomization") };
 						model.m_bikeCustomization.m_bikeWheels = new[] { s.Child<MeshRenderer>("wheels", "_bikeCustomization") };

@@ -290,6 +290,8 @@ namespace Fenrivel.Host
 						R<CountDownPanel>(parent: "HUDManager", name: "CountingDownPanel", with: typeof(UIPanel)),
 						R<RetryPanel>(parent: "HUDManager", name: "RetryPanel", with: typeof(UIPanel)),
 						R<GestureHUD>(parent: "HUDManager", name: "GesturePanel", with: typeof(UIPanel)),
+						// The gesture manager lays the gesture grid out for the rider's unlocked tricks.
+						R<GestureManager>(parent: "HUDManager"),
 						R<GameOverPanel>(parent: "HUDManager", name: "GameOverPanel", with: typeof(UIPanel)),
 						R<EnergyPanel>(parent: "HUDManager", name: "EnergyAndCoinPanel", with: new[] { typeof(UIPanel), typeof(NutsPanel) }),
 						R<PausePanel>(parent: "HUDManager", name: "PausePanel", with: typeof(UIPanel)),
@@ -350,6 +352,17 @@ namespace Fenrivel.Host
 						{
 							s.Find("GameOverPanel/" + label).transform.parent = s.Find("GameOverPanel/m_scoreResultPanel").transform;
 						}
+						// The trick gesture grid: its points are sprites that pulse; its guide lines and progress bar.
+						GameObject point = s.Find("GesturePanel/m_prefabGesturePoint");
+						point.AddComponent<UISprite>();
+						point.AddComponent<TweenScale>();
+						point.AddComponent<BoxCollider>();
+						point.transform.localScale = new Vector3(64f, 64f, 1f);
+						foreach (string prefab in new[] { "m_prefabGesturePoint", "m_prefabGuideLine", "m_prefabFailedGuideLine", "m_prefabSuccessGuideLine", "m_prefabAnimateGuideLine" })
+						{
+							SavedActive(s.Find("GesturePanel/" + prefab));
+						}
+						s.Child<UISprite>("Foreground", "GesturePanel/m_progressBar");
 						// The phone's controls, in screen pixels from the centre: the thumbstick's 80-pixel knob at the
 						// bottom left; the jump button above the duck button on the right.
 						s.Find("ThumbstickHUD").transform.localPosition = new Vector3(-440f, -200f, 0f);

@@ -1,5 +1,6 @@
 // Stand-in for NGUI 2's UICamera: the camera that sends touch events to the UI objects it draws.
-// There is no touch screen: Tap is the host's way to touch an object.
+// Tap is the host's way to touch an object; while the pointer (a finger or the mouse's left button)
+// is down, the object under it is the hovered one; it gets no events.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -34,6 +35,21 @@ public class UICamera : MonoBehaviour
         if (current != this && current != null) return;
         foreach (var key in Keys)
             if (Input.GetKeyDown(key) && selectedObject != null) selectedObject.SendMessage("OnKey", key, SendMessageOptions.DontRequireReceiver);
+        if (Input.touchCount > 0 || Input.GetMouseButton(0)) hoveredObject = ObjectAt(Input.mousePosition);
+    }
+
+    /// <summary>The active object with an enabled collider, on a layer this camera draws and sends
+    /// events to, whose widgets' screen bounds hold the point.</summary>
+    GameObject ObjectAt(Vector3 point)
+    {
+        foreach (var c in FindObjectsOfType<Collider>())
+        {
+            if (!c.enabled || !c.gameObject.activeInHierarchy || ((cachedCamera.cullingMask & eventReceiverMask) & (1 << c.gameObject.layer)) == 0) continue;
+            Bounds b = NGUIMath.CalculateAbsoluteWidgetBounds(c.transform);
+            Vector3 min = cachedCamera.WorldToScreenPoint(b.min), max = cachedCamera.WorldToScreenPoint(b.max);
+            if (point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y) return c.gameObject;
+        }
+        return null;
     }
 
     /// <summary>Touches the object and lifts the finger, as NGUI tells it: OnPress(true), the focus

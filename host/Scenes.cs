@@ -209,6 +209,9 @@ namespace Fenrivel.Host
 						RotateButton rotate = s.Find("RotateButton").GetComponent<RotateButton>();
 						Share(rotate, "m_characterTransform", model.m_characterCustomization.transform);
 						Share(rotate, "m_bikeTransform", model.m_bikeCustomization.transform);
+						// A finger's drag turns the models.
+						model.m_characterCustomization.gameObject.AddComponent<CustomizationControl>();
+						model.m_bikeCustomization.gameObject.AddComponent<CustomizationControl>();
 						Share(s.Find("DragPanelMoveButton").GetComponent<DragPanelMoveButton>(), "m_uiDragablePanel", s.Find("_virtualGoodDragablePanel").GetComponent<UIDraggablePanel>());
 						model.m_bikeCustomization.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("frame", "_bikeCustomization") };
 						model.m_bikeCustomization.m_bikeWheels = new[] { s.Child<MeshRenderer>("wheels", "_bikeCustomization") };
@@ -291,6 +294,8 @@ namespace Fenrivel.Host
 						R<CountDownPanel>(parent: "HUDManager", name: "CountingDownPanel", with: typeof(UIPanel)),
 						R<RetryPanel>(parent: "HUDManager", name: "RetryPanel", with: typeof(UIPanel)),
 						R<GestureHUD>(parent: "HUDManager", name: "GesturePanel", with: typeof(UIPanel)),
+						// The gesture manager lays the gesture grid out for the rider's unlocked tricks.
+						R<GestureManager>(parent: "HUDManager"),
 						R<GameOverPanel>(parent: "HUDManager", name: "GameOverPanel", with: typeof(UIPanel)),
 						R<EnergyPanel>(parent: "HUDManager", name: "EnergyAndCoinPanel", with: new[] { typeof(UIPanel), typeof(NutsPanel) }),
 						R<PausePanel>(parent: "HUDManager", name: "PausePanel", with: typeof(UIPanel)),
@@ -307,6 +312,7 @@ namespace Fenrivel.Host
 						// The wheels are meshes; the drive train's clip turns with them.
 						s.Find("Player/m_FrontWheel").AddComponent<MeshRenderer>();
 						player.m_DriveTrainAnimation = new AnimationClip { length = 1f };
+						player.m_PlayerAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/Rider");
 						// The bike the rider rides: its frame is the bike whose level and upgrades the run uses.
 						BikeCustomization bike = s.Child<BikeCustomization>("Bike", "Player");
 						bike.m_bikeFrame = new[] { s.Child<SkinnedMeshRenderer>("Frame", "Player/Bike") };
@@ -350,6 +356,24 @@ namespace Fenrivel.Host
 						{
 							s.Find("GameOverPanel/" + label).transform.parent = s.Find("GameOverPanel/m_scoreResultPanel").transform;
 						}
+						// The trick gesture grid: its points are sprites that pulse; its guide lines and progress bar.
+						GameObject point = s.Find("GesturePanel/m_prefabGesturePoint");
+						point.AddComponent<UISprite>();
+						point.AddComponent<TweenScale>();
+						point.AddComponent<BoxCollider>();
+						point.transform.localScale = new Vector3(64f, 64f, 1f);
+						foreach (string prefab in new[] { "m_prefabGesturePoint", "m_prefabGuideLine", "m_prefabFailedGuideLine", "m_prefabSuccessGuideLine", "m_prefabAnimateGuideLine" })
+						{
+							SavedActive(s.Find("GesturePanel/" + prefab));
+						}
+						s.Child<UISprite>("Foreground", "GesturePanel/m_progressBar");
+						// The phone's controls, in screen pixels from the centre: the thumbstick's 80-pixel knob at the
+						// bottom left; the jump button above the duck button on the right.
+						s.Find("ThumbstickHUD").transform.localPosition = new Vector3(-440f, -200f, 0f);
+						s.Find("ThumbstickHUD/_innerCenterWidget").transform.localScale = new Vector3(80f, 80f, 1f);
+						s.Find("JumpAndDuckButtons").transform.localPosition = new Vector3(440f, 0f, 0f);
+						s.Find("JumpAndDuckButtons/_jumpButtonTransform").transform.localPosition = new Vector3(0f, 180f, 0f);
+						s.Find("JumpAndDuckButtons/_duckButtonTransform").transform.localPosition = new Vector3(0f, -180f, 0f);
 						s.Find("m_objectiveTabManager").GetComponent<ObjectiveTabManager>().m_objectiveTabList = Enumerable.Range(1, 3).Select(i => ObjectiveRow(s, "Objective" + i)).ToArray();
 					},
 				}

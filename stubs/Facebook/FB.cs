@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (FB, FBResult, its delegates, Facebook.HttpMethod and
 // OGActionType): Login signs in the one local user set in facebook.json in the data folder, e.g.
 // {"id": "1", "first_name": "Ann", "last_name": "Lee", "email": "...", "access_token": "..."}
-// (no file: the login is cancelled), and Graph calls about that user answer from it. Posts and app
+// (no file: the login is cancelled), and Graph calls about that user answer from it. The sign-in is
+// kept in facebook-session.json in the data folder, which Init restores, until Logout. Posts and app
 // requests are accepted and printed. Callbacks come in the next frame, as the SDK's do.
 using System.Collections.Generic;
 using System.IO;
@@ -47,9 +48,11 @@ public static class FB
         return fields != null && fields.TryGetValue(key, out value) ? value : "";
     }
 
-    static Dictionary<string, string> ReadSettings()
+    static string SessionPath { get { return Path.Combine(Engine.DataPath, "facebook-session.json"); } }
+
+    static Dictionary<string, string> ReadSettings(string file = "facebook.json")
     {
-        var path = Path.Combine(Engine.DataPath, "facebook.json");
+        var path = Path.Combine(Engine.DataPath, file);
         if (!File.Exists(path)) return null;
         using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
             return doc.RootElement.EnumerateObject().ToDictionary(p => p.Name,
@@ -65,6 +68,7 @@ public static class FB
 
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
     {
+        _user = ReadSettings("facebook-session.json");
         if (onInitComplete != null) Engine.SendPluginMessage(() => onInitComplete());
     }
 
@@ -77,11 +81,12 @@ public static class FB
             Answer(callback, new FBResult(Json(new { is_logged_in = false, cancelled = true })));
             return;
         }
+        File.WriteAllText(SessionPath, Json(_user));
         Debug.Log("Facebook: signed in as " + Field(_user, "first_name") + " " + Field(_user, "last_name") + " (" + UserId + ")");
         Answer(callback, new FBResult(Json(new { is_logged_in = true, user_id = UserId, access_token = AccessToken })));
     }
 
-    public static void Logout() { _user = null; }
+    public static void Logout() { _user = null; File.Delete(SessionPath); }
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
     {

@@ -105,6 +105,8 @@ namespace Fenrivel.Host
 						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickShopMode", "TrickSlotPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickDeckMode", "TrickLessonChooserPanel", "_trickCustomizeBackButton");
+						// The leaderboard's invite button sends the app request.
+						s.Add<NewMainMenuAddFriendButton>("m_addFriendButtonTransform");
 						// The this-week tab lies in front of the last-week one.
 						s.Find("LeaderboardTab/_thisWeekButtonCallBack").transform.localPosition = new Vector3(0f, 0f, -1f);
 						// The coin and diamond counts pop when they change.

@@ -418,6 +418,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
 				m_facebookManager.me_onLogout -= OnLogout;
 				m_leaderboardManager.me_onBothLeaderboardReady -= OnBothLeaderboardReady;
 				m_tabs.me_onTabChange -= OnTabChange;
+				m_profileManager.me_onFinishLoadingEachProfile -= OnFinishLoadingEachProfile;
 			}
 		}
 	}

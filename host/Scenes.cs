@@ -6,6 +6,7 @@ using Fenrivel.Customization;
 using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingControlHUD;
 using Fenrivel.HUD.ChoosingLanguage;
+using Fenrivel.HUD.DailyBonus;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.GameReview;
 using Fenrivel.HUD.IGP.IAP;
@@ -79,6 +80,12 @@ namespace Fenrivel.Host
 				{
 					Popups = FacebookPopups.Concat(new[] { typeof(SettingMainMenuPopup), typeof(RedeemCodeSubmitPopup), typeof(SummaryLastWeekWinnerHUD), typeof(QuitGameNowPopUp), typeof(NewVersionNoticeHUD), typeof(DailyBonusPopup) }).ToArray(),
 					Roots = new[] { R<BundleVersionChecker>("BundleVersionChecker"), R<TitleHUD>(), R<EnterGameButton>(), R<VersionLabel>() },
+					Wire = s =>
+					{
+						// Last week's top five, one row each.
+						SceneBuilder.Set(s.Find("SummaryLastWeekWinnerHUD").GetComponent<SummaryLastWeekWinnerHUD>(), "_leaderboardRowHUDs", Enumerable.Range(1, 5).Select(i => s.Child<FacebookLeaderboardRowHUD>("Row" + i, "SummaryLastWeekWinnerHUD")).ToArray());
+						DayPanels(s);
+					},
 				}
 			},
 			{ SceneCollection.NewMainMenuScene, new Spec
@@ -105,6 +112,7 @@ namespace Fenrivel.Host
 						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickShopMode", "TrickSlotPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickDeckMode", "TrickLessonChooserPanel", "_trickCustomizeBackButton");
+						DayPanels(s);
 						// The leaderboard's invite button sends the app request.
 						s.Add<NewMainMenuAddFriendButton>("m_addFriendButtonTransform");
 						// The this-week tab lies in front of the last-week one.
@@ -434,6 +442,12 @@ namespace Fenrivel.Host
 			{
 				SceneBuilder.Set(scene.Child<UIPartTabButton>(tab + "Tab", manager), tab is EPart ? "_modelPart" : "_set", tab);
 			}
+		}
+
+		/// <summary>The daily bonus popup's five days.</summary>
+		private static void DayPanels(SceneBuilder scene)
+		{
+			SceneBuilder.Set(scene.Find("DailyBonusPopup").GetComponent<DailyBonusPopup>(), "_dailyDayPanelList", Enumerable.Range(1, 5).Select(i => scene.Child<DailyDayPanel>("Day" + i, "DailyBonusPopup")).ToArray());
 		}
 
 		private static ObjectiveTab ObjectiveRow(SceneBuilder scene, string name)

@@ -21,7 +21,7 @@ namespace Fenrivel.Host
 	///   run SECONDS   run the game for that many seconds
 	///   show          print the active objects with their labels' text
 	///   quit          quit the game
-	/// Usage: Host DATA_FOLDER [--codes REDEEM_CODES_FILE]
+	/// Usage: Host DATA_FOLDER [--codes REDEEM_CODES_FILE] [--version SERVER_VERSION]
 	/// </summary>
 	public static class Program
 	{
@@ -30,9 +30,12 @@ namespace Fenrivel.Host
 			string data = Path.GetFullPath(args.Length > 0 ? args[0] : "data");
 			int codes = Array.IndexOf(args, "--codes");
 			string codesFile = codes >= 0 ? args[codes + 1] : Path.Combine(AppContext.BaseDirectory, "redeem-codes.json");
+			int version = Array.IndexOf(args, "--version");
 			Start(data);
 			Uri server = new Uri(Resources.Load<AWSConfig>("AWS/AWSConfig").m_elasticBeanStalkURL);
-			using (new GameServer(server.Port, codesFile, Path.Combine(data, "server")) { Log = Console.Error.WriteLine }.Start())
+			GameServer gameServer = new GameServer(server.Port, codesFile, Path.Combine(data, "server"), Path.Combine(AppContext.BaseDirectory, "login-bonus.json")) { Log = Console.Error.WriteLine };
+			gameServer.Version = version >= 0 ? args[version + 1] : gameServer.Version;
+			using (gameServer.Start())
 			{
 				Engine.LoadFirstLevel(SceneCollection.ChoosingLanguageScene);
 				Engine.Step();

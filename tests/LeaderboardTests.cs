@@ -7,7 +7,7 @@ namespace Fenrivel.Tests
 {
 	public class LeaderboardTests
 	{
-		private static readonly string[] SignInAndEnter = { "tap _englishButton", "run 4", "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "tap EnterGameButton", "run 3" };
+		private static readonly string[] SignInAndEnter = { "tap _englishButton", "run 4", "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "tap DailyBonusPopup/_okButtonCallback", "run 1", "tap EnterGameButton", "run 3" };
 
 		[Fact]
 		public void SignedInTheTabsShowThisAndLastWeeksScoresARowShowsItsPlayerAndLogoutLeavesTheLocalRow()

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -25,6 +26,37 @@ namespace Fenrivel.Tests
 			Assert.DoesNotContain("FacebookLoginPopup", second);
 
 			Assert.Contains("FacebookLoginPopup\n        m_loginButtonCallback", HostProcess.Run(data, "run 4", "show"));
+		}
+
+		private static readonly string[] SignInAndShow = { "tap _englishButton", "run 4", "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "show" };
+
+		private static string Server(string data)
+		{
+			return File.ReadAllText(Path.Combine(data, "server", "gameserver.json"));
+		}
+
+		[Fact]
+		public void AFirstSignInShowsTheFirstLoginBonusAndTheServerCreditsIt()
+		{
+			string data = SignedUp();
+			string shown = HostProcess.Run(data, SignInAndShow);
+
+			Assert.Contains("_bonusTitleLabel \"First Login Bonus\"\n        _prizeItemGotLabel \"Welcome! Here are 5 diamonds and 500 coins.\"", shown);
+			Assert.Matches("\"1001\": \\{[^}]*\"Coin\": 500,\\s*\"Diamond\": 5", Server(data));
+		}
+
+		[Fact]
+		public void TheFirstSignInOfTheNextDayShowsTheDailyBonusOfTheThirdDayInARowAndTheServerCreditsIt()
+		{
+			string data = SignedUp();
+			Directory.CreateDirectory(Path.Combine(data, "server"));
+			File.WriteAllText(Path.Combine(data, "server", "gameserver.json"), "{\"Profiles\": {\"1001\": {\"Level\": 2, \"Coin\": 100, \"Diamond\": 2}}, "
+				+ "\"Logins\": {\"1001\": {\"Day\": \"" + DateTime.UtcNow.Date.AddDays(-1).ToString("yyyy-MM-dd") + "\", \"Days\": 2}}}");
+			string shown = HostProcess.Run(data, SignInAndShow);
+
+			Assert.Contains("_bonusTitleLabel \"Daily Bonus\"\n        _prizeItemGotLabel \"You got 300 coins!\"", shown);
+			Assert.Contains("Day3\n          _dayNumberLabel \"Day 3\"\n          _itemCount \"300\"", shown);
+			Assert.Matches("\"1001\": \\{[^}]*\"Coin\": 400,\\s*\"Diamond\": 2", Server(data));
 		}
 	}
 }

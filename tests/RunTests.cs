@@ -8,7 +8,7 @@ namespace Fenrivel.Tests
 	{
 		private static readonly string[] FirstLaunch = { "tap _englishButton", "run 4" };
 		private static readonly string[] Declined = { "tap m_cancleButtonCallBack", "run 3", "tap EnterGameButton", "run 2" };
-		private static readonly string[] SignedIn = { "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "tap EnterGameButton", "run 3" };
+		private static readonly string[] SignedIn = { "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "tap DailyBonusPopup/_okButtonCallback", "run 1", "tap EnterGameButton", "run 3" };
 		private static readonly string[] ToTheGame = { "tap _readyButton", "run 1", "tap _playButton", "run 2" };
 
 		private static string[] Commands(params string[][] parts)

@@ -128,8 +128,8 @@ namespace Fenrivel.GameReview
         private void OnRemind()
         {
             _isShowingPopup = false;
-            // Resets the 7-day wait. _waitTime is not reset, so the popup can return as soon as
-            // that wait is over.
+            // Starts the 7-day wait and the play time count again.
+            _waitTime = 0f;
             this._gameReviewSetting.m_remindTimestamp = System.DateTime.Now;
             this._gameReviewSetting.SaveSettingToLocalStorage();
         }

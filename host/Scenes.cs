@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenrivel.Analytics;
 using Fenrivel.Audios;
 using Fenrivel.Customization;
 using Fenrivel.HUD;
@@ -28,6 +29,7 @@ using Fenrivel.Customization;
 using Fenrivel.Level;
 using Fenrivel.Objectives;
 using Fenrivel.PlayerInput;
+using Fenrivel.Replay;
 using Fenrivel.Scene;
 using Fenrivel.Version;
 using UnityEngine;
@@ -97,6 +99,7 @@ namespace Fenrivel.Host
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
 						R<NewMainMenuCustomizationButton>(), R<NewMainMenuShopButton>(),
 						R<UIAudioManager>(), R<TrickSlotPanel>(), R<TrickLessonChooserPanel>(active: false),
+						R<NewMainMenuChartBoostManager>(),
 					},
 					Wire = s =>
 					{
@@ -144,6 +147,7 @@ namespace Fenrivel.Host
 						s.Find("_rewardBroosterCallback").AddComponent<UICheckbox>();
 						s.Find("_watchAdColonyButtonCallback").AddComponent<UIButton>();
 						s.Child<UILabel>("_buttonLabel", "_upgradeAndBroostInfoPanel/_buttonCallBack");
+						Share(s.Find("_upgradeAndBroostInfoPanel").GetComponent<UpgradeAndBroostInfoPanel>(), "_uiButton", s.Find("_upgradeAndBroostInfoPanel/_buttonCallBack").AddComponent<UIButton>());
 						// The menu's rider and bike carry the look: one customisation that the outfitter and the profile view share.
 						CustomizeSerialization look = s.Find("NewMainMenuModelHUD").AddComponent<CustomizeSerialization>();
 						look.m_characterCustomization = s.Add<CharacterCustomization>("NewMainMenuModelHUD/m_humanGO");
@@ -306,6 +310,7 @@ namespace Fenrivel.Host
 						R<LocalPlayerScorePanel>(parent: "HUDManager", name: "LocalPlayerScorePanel", with: typeof(UIPanel)),
 						R<InGameMenuPanel>(parent: "HUDManager", name: "InGameMenuPanel", with: new[] { typeof(UIPanel), typeof(Popup) }),
 						R<ThumbstickHUD>("ThumbstickHUD"), R<JumpAndDuckButtons>("JumpAndDuckButtons"),
+						R<EveryplayRecordManager>(),
 					},
 					Wire = s =>
 					{
@@ -405,6 +410,8 @@ namespace Fenrivel.Host
 			{
 				scene.Root(root.Type, root.Tag, root.Active, root.Parent, root.Name, root.With);
 			}
+			// Every scene tracks its visit.
+			scene.Root(typeof(ScreenTracker), null, true);
 			scene.Build(spec.Wire);
 		}
 
@@ -456,10 +463,11 @@ namespace Fenrivel.Host
 			string path = "m_objectiveTabManager/" + name;
 			scene.Child<UISprite>("Icon", path);
 			scene.Child<UISlider>("Progress Bar", path);
-			foreach (string label in new[] { "Name", "Desc", "Completed" })
+			foreach (string label in new[] { "Name", "Desc" })
 			{
 				scene.Child<UILabel>(label, path);
 			}
+			scene.Child<UILabel>("Completed", path).text = "Completed";
 			return row;
 		}
 

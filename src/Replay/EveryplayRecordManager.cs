@@ -45,11 +45,9 @@ namespace Fenrivel.Replay
 			}
 		}
 		
-		/// <summary>
-		/// This is an ordinary private method, not a Unity message, so it runs only when called.
-		/// </summary>
-		private void Destroy()
+		public override void OnDestroy()
 		{
+			base.OnDestroy();
 			if (_everyplayEnabled)
 			{
 				Everyplay.ReadyForRecording -= OnReadyForRecording;					

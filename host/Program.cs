@@ -26,7 +26,7 @@ namespace Fenrivel.Host
 	///   run SECONDS   run the game for that many seconds
 	///   show          print the active objects with their labels' text
 	///   quit          quit the game
-	/// Usage: Host DATA_FOLDER [--codes REDEEM_CODES_FILE] [--phone]
+	/// Usage: Host DATA_FOLDER [--codes REDEEM_CODES_FILE] [--version SERVER_VERSION] [--phone]
 	/// --phone starts the game as an Android phone: the touch screen and tilt controls.
 	/// </summary>
 	public static class Program
@@ -40,9 +40,12 @@ namespace Fenrivel.Host
 			{
 				Engine.Platform = RuntimePlatform.Android;
 			}
+			int version = Array.IndexOf(args, "--version");
 			Start(data);
 			Uri server = new Uri(Resources.Load<AWSConfig>("AWS/AWSConfig").m_elasticBeanStalkURL);
-			using (new GameServer(server.Port, codesFile, Path.Combine(data, "server")) { Log = Console.Error.WriteLine }.Start())
+			GameServer gameServer = new GameServer(server.Port, codesFile, Path.Combine(data, "server"), Path.Combine(AppContext.BaseDirectory, "login-bonus.json")) { Log = Console.Error.WriteLine };
+			gameServer.Version = version >= 0 ? args[version + 1] : gameServer.Version;
+			using (gameServer.Start())
 			{
 				Engine.LoadFirstLevel(SceneCollection.ChoosingLanguageScene);
 				Engine.Step();

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenrivel.Analytics;
 using Fenrivel.Audios;
 using Fenrivel.Customization;
 using Fenrivel.HUD;
 using Fenrivel.HUD.ChoosingControlHUD;
 using Fenrivel.HUD.ChoosingLanguage;
+using Fenrivel.HUD.DailyBonus;
 using Fenrivel.HUD.Facebook;
 using Fenrivel.HUD.GameReview;
 using Fenrivel.HUD.IGP.IAP;
@@ -27,6 +29,7 @@ using Fenrivel.Customization;
 using Fenrivel.Level;
 using Fenrivel.Objectives;
 using Fenrivel.PlayerInput;
+using Fenrivel.Replay;
 using Fenrivel.Scene;
 using Fenrivel.Version;
 using UnityEngine;
@@ -79,6 +82,12 @@ namespace Fenrivel.Host
 				{
 					Popups = FacebookPopups.Concat(new[] { typeof(SettingMainMenuPopup), typeof(RedeemCodeSubmitPopup), typeof(SummaryLastWeekWinnerHUD), typeof(QuitGameNowPopUp), typeof(NewVersionNoticeHUD), typeof(DailyBonusPopup) }).ToArray(),
 					Roots = new[] { R<BundleVersionChecker>("BundleVersionChecker"), R<TitleHUD>(), R<EnterGameButton>(), R<VersionLabel>() },
+					Wire = s =>
+					{
+						// Last week's top five, one row each.
+						SceneBuilder.Set(s.Find("SummaryLastWeekWinnerHUD").GetComponent<SummaryLastWeekWinnerHUD>(), "_leaderboardRowHUDs", Enumerable.Range(1, 5).Select(i => s.Child<FacebookLeaderboardRowHUD>("Row" + i, "SummaryLastWeekWinnerHUD")).ToArray());
+						DayPanels(s);
+					},
 				}
 			},
 			{ SceneCollection.NewMainMenuScene, new Spec
@@ -90,6 +99,7 @@ namespace Fenrivel.Host
 						R<TrickInventoryPanel>(active: false), R<TrickLessonLearnPanel>(active: false), R<NewMainMenuProfile>(active: false),
 						R<NewMainMenuCustomizationButton>(), R<NewMainMenuShopButton>(),
 						R<UIAudioManager>(), R<TrickSlotPanel>(), R<TrickLessonChooserPanel>(active: false),
+						R<NewMainMenuChartBoostManager>(),
 					},
 					Wire = s =>
 					{
@@ -105,6 +115,9 @@ namespace Fenrivel.Host
 						ShowWith(s, "_showWithTrickLearnMode", "TrickLessonLearnPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickShopMode", "TrickSlotPanel", "_trickCustomizeBackButton");
 						ShowWith(s, "_showWithTrickDeckMode", "TrickLessonChooserPanel", "_trickCustomizeBackButton");
+						DayPanels(s);
+						// The leaderboard's invite button sends the app request.
+						s.Add<NewMainMenuAddFriendButton>("m_addFriendButtonTransform");
 						// The this-week tab lies in front of the last-week one.
 						s.Find("LeaderboardTab/_thisWeekButtonCallBack").transform.localPosition = new Vector3(0f, 0f, -1f);
 						// The coin and diamond counts pop when they change.
@@ -134,6 +147,7 @@ namespace Fenrivel.Host
 						s.Find("_rewardBroosterCallback").AddComponent<UICheckbox>();
 						s.Find("_watchAdColonyButtonCallback").AddComponent<UIButton>();
 						s.Child<UILabel>("_buttonLabel", "_upgradeAndBroostInfoPanel/_buttonCallBack");
+						Share(s.Find("_upgradeAndBroostInfoPanel").GetComponent<UpgradeAndBroostInfoPanel>(), "_uiButton", s.Find("_upgradeAndBroostInfoPanel/_buttonCallBack").AddComponent<UIButton>());
 						// The menu's rider and bike carry the look: one customisation that the outfitter and the profile view share.
 						CustomizeSerialization look = s.Find("NewMainMenuModelHUD").AddComponent<CustomizeSerialization>();
 						look.m_characterCustomization = s.Add<CharacterCustomization>("NewMainMenuModelHUD/m_humanGO");
@@ -305,6 +319,7 @@ namespace Fenrivel.Host
 						R<LocalPlayerScorePanel>(parent: "HUDManager", name: "LocalPlayerScorePanel", with: typeof(UIPanel)),
 						R<InGameMenuPanel>(parent: "HUDManager", name: "InGameMenuPanel", with: new[] { typeof(UIPanel), typeof(Popup) }),
 						R<ThumbstickHUD>("ThumbstickHUD"), R<JumpAndDuckButtons>("JumpAndDuckButtons"),
+						R<EveryplayRecordManager>(),
 					},
 					Wire = s =>
 					{
@@ -425,6 +440,8 @@ namespace Fenrivel.Host
 			{
 				scene.Root(root.Type, root.Tag, root.Active, root.Parent, root.Name, root.With);
 			}
+			// Every scene tracks its visit.
+			scene.Root(typeof(ScreenTracker), null, true);
 			scene.Build(spec.Wire);
 		}
 
@@ -464,16 +481,23 @@ namespace Fenrivel.Host
 			}
 		}
 
+		/// <summary>The daily bonus popup's five days.</summary>
+		private static void DayPanels(SceneBuilder scene)
+		{
+			SceneBuilder.Set(scene.Find("DailyBonusPopup").GetComponent<DailyBonusPopup>(), "_dailyDayPanelList", Enumerable.Range(1, 5).Select(i => scene.Child<DailyDayPanel>("Day" + i, "DailyBonusPopup")).ToArray());
+		}
+
 		private static ObjectiveTab ObjectiveRow(SceneBuilder scene, string name)
 		{
 			ObjectiveTab row = scene.Child<ObjectiveTab>(name, "m_objectiveTabManager");
 			string path = "m_objectiveTabManager/" + name;
 			scene.Child<UISprite>("Icon", path);
 			scene.Child<UISlider>("Progress Bar", path);
-			foreach (string label in new[] { "Name", "Desc", "Completed" })
+			foreach (string label in new[] { "Name", "Desc" })
 			{
 				scene.Child<UILabel>(label, path);
 			}
+			scene.Child<UILabel>("Completed", path).text = "Completed";
 			return row;
 		}
 

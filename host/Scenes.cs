@@ -318,6 +318,12 @@ namespace Fenrivel.Host
 						LevelConstructor level = s.Find("LevelConstructor").GetComponent<LevelConstructor>();
 						level.m_debugMode = false;
 						SceneBuilder.Set(level, "_revivingForestBlockGroupPrefab", Resources.Load<GameObject>("BlockPrefabs/ForestFlat"));
+						// A new rider's first run starts on the tutorial group; the rider's body, standing on the road, sets off its triggers.
+						level.m_tutorialBlockGroupList = new[] { Resources.Load<GameObject>("BlockPrefabs/Tutorial") };
+						player.m_PlayerCollider.gameObject.tag = "EventActivator";
+						player.m_PlayerCollider.center = Vector3.up;
+						// The obstacle marks of the blocks name their obstacles in this table.
+						level.m_obstacleTable = new[] { "Rock", "Log" }.Select(key => new ObstacleMapping { Key = key, Prefabs = new[] { Resources.Load<GameObject>("Obstacles/" + key).GetComponent<ObstacleInfo>() } }).ToArray();
 						// The item prefabs the level places.
 						ItemPlacementManager items = level.GetComponent<ItemPlacementManager>();
 						items.m_coinPrefabs = Item("Coin");
@@ -367,6 +373,8 @@ namespace Fenrivel.Host
 						// The level bonus shows after the base count, the buttons at the end.
 						s.Find("_levelBonusNumber").transform.parent = s.Find("_levelBonusPanel").transform;
 						s.Find("_levelBonusPanel").SetActive(false);
+						// A new high score fades its label in.
+						s.Find("_animation/_tweenSequence").GetComponent<TweenSequence>().m_tweenGroups = new[] { new TweenGroup { m_tweens = new UITweener[] { s.Child<UILabel>("NewHighScore", "_animation").gameObject.AddComponent<TweenAlpha>() } } };
 						foreach (string button in new[] { "_onNextButtonCallBack", "_onBragButtonCallBack", "_onEveryplayButtonCallBack" })
 						{
 							s.Find(button).transform.parent = s.Find("_buttonsPanel").transform;

@@ -22,42 +22,63 @@ namespace Fenrivel.Tests
 		}
 
 		[Fact]
-		public void ARunThatEndsOutOfEnergyShowsTheGameOverPanelThenTheSummaryWhoseDistanceLevelsTheRiderUpWithItsReward()
+		public void ARunThatEndsOnTheFatalObstacleShowsTheGameOverPanelThenTheSummaryWhoseScoreAndDistanceLevelTheRiderUpWithItsReward()
 		{
 			string data = HostProcess.NewDataFolder();
 			Directory.CreateDirectory(data);
-			// A returning rider 700 XP short of level 2: the tutorial is done and the distance objective is active.
+			// A returning rider 600 XP short of level 2: the tutorial is done and the distance objective is active.
 			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
 			File.WriteAllText(Path.Combine(data, "objective_data.json"), "{\"ObjectiveStatus\":{\"1\":{\"state\":1,\"intProgressValue\":0}}}");
-			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":200,\"HeartCount\":5}}");
+			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":300,\"HeartCount\":5}}");
+			// The second stage's first obstacle block: a rock takes energy, then a log ends the run, about 80 s in
+			// (the game over panel shows 2.5 s sooner after a fast-forward power-up).
 			string[] output = HostProcess.Run(data, Commands(FirstLaunch, Declined, ToTheGame, new[]
 			{
 				"tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1", "tap _chooseGamePadButtonCallback",
-				"run 98.8", "show", "run 4.2", "show", "tap m_closeButton", "run 1", "tap _onNextButtonCallBack", "run 2", "show",
+				"run 79.5", "show", "run 2.5", "show", "run 8", "show", "tap m_closeButton", "run 1", "tap _onNextButtonCallBack", "run 2", "show",
 			})).Split("scene ");
 
-			string gameOver = output[1];
+			string gameOver = output[1].Contains("GameOverPanel") ? output[1] : output[2];
 			Assert.StartsWith("Game", gameOver);
 			Assert.Contains("GameOverPanel", gameOver);
 			Assert.Contains("Name \"Trail Rider\"", gameOver);
 			Assert.DoesNotContain("EnergyAndCoinPanel", gameOver);
-			Assert.StartsWith("NewScoreSummary", output[2]);
-			int distance = int.Parse(Label(output[2], "_xpNumberLabel"));
-			Assert.True(distance > 700);
-			Assert.Equal("1", Label(output[2], "m_diamondCountLabel"));
-			Assert.Equal("1500", Label(output[2], "m_coinCountLabel"));
-			Assert.StartsWith("NewMainMenuScene", output[3]);
-			Assert.Equal("2", Label(output[3], "_levelLabel"));
-			Assert.Equal("1,500", Label(output[3], "_coinLabel"));
-			Assert.Equal("1", Label(output[3], "_diamondLabel"));
-			Assert.StartsWith("Next heart in 04:5", Label(output[3], "_nextHeartTimeLeft"));
+			Assert.StartsWith("NewScoreSummary", output[3]);
+			Assert.True(int.Parse(Label(output[3], "_scoreNumberLabel").Replace(",", "")) > 0);
+			int coins = int.Parse(Label(output[3], "_coinNutNumberLabel"));
+			int distance = int.Parse(Label(output[3], "_xpNumberLabel"));
+			Assert.True(distance > 600);
+			Assert.Equal("1", Label(output[3], "m_diamondCountLabel"));
+			Assert.Equal("1500", Label(output[3], "m_coinCountLabel"));
+			Assert.StartsWith("NewMainMenuScene", output[4]);
+			Assert.Equal("2", Label(output[4], "_levelLabel"));
+			Assert.Equal((1500 + coins).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Label(output[4], "_coinLabel"));
+			Assert.Equal("1", Label(output[4], "_diamondLabel"));
+			Assert.StartsWith("Next heart in 04:5", Label(output[4], "_nextHeartTimeLeft"));
 
 			string profile = File.ReadAllText(Path.Combine(data, "localProfile.sav"));
 			// The free bike's first level adds 1% of the distance's XP, floored.
-			Assert.Contains("\"Level\":2,\"XP\":" + (200 + distance + distance / 100 - 900) + ",\"Coin\":1500,\"Diamond\":1,", profile);
+			Assert.Contains("\"Level\":2,\"XP\":" + (300 + distance + distance / 100 - 900) + ",\"Coin\":" + (1500 + coins) + ",\"Diamond\":1,", profile);
 			Assert.Contains("\"HeartCount\":4,", profile);
 			Assert.Contains("\"1\":{\"state\":2", File.ReadAllText(Path.Combine(data, "objective_data.json")));
 			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));
+		}
+
+		[Fact]
+		public void ANewRidersFirstRunEndsItsTutorialAndTheNextRunHasNone()
+		{
+			string[] output = HostProcess.Run(HostProcess.NewDataFolder(), Commands(FirstLaunch, Declined, ToTheGame, new[]
+			{
+				"tap _chooseGamePadButtonCallback", "run 5", "show", "run 25", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
+				"tap _quitYesButtonCallback", "run 7", "show", "tap _onNextButtonCallBack", "run 4",
+			}, ToTheGame, new[] { "tap _chooseGamePadButtonCallback", "run 5", "show" })).Split("scene ");
+
+			Assert.Contains("TutorialStraight(Clone)", output[1]);
+			// The distance counts once the tutorial has ended.
+			Assert.StartsWith("NewScoreSummary", output[2]);
+			Assert.True(int.Parse(Label(output[2], "_xpNumberLabel")) > 0);
+			Assert.StartsWith("Game", output[3]);
+			Assert.DoesNotContain("TutorialStraight(Clone)", output[3]);
 		}
 
 		[Fact]

@@ -3,7 +3,8 @@
 //   a text file (.txt .xml .json .bytes .csv)  -> a TextAsset
 //   NAME.png    -> a Texture2D (its size only)
 //   NAME.asset  -> a ScriptableObject: JSON {"class": "Full.Type.Name", "field": value, ...}
-//   NAME.prefab -> a GameObject: JSON {"name": "...", "position": {"x": .., "y": .., "z": ..},
+//   NAME.prefab -> a GameObject: JSON {"name": "...", "tag": "...", "layer": "LayerName",
+//                  "position": {"x": .., "y": .., "z": ..},
 //                  "components": [{"class": ..., fields}], "children": [prefab...]}
 // Field values fill the serialized fields (public or [SerializeField]); a string given for a
 // field of an Object type is the resource path of the asset to load into it.
@@ -109,6 +110,7 @@ namespace UnityEngine.Internal
             go.transform.SetParent(parent, false);
             if (json.TryGetProperty("active", out value)) go._activeSelf = value.GetBoolean();
             if (json.TryGetProperty("tag", out value)) go.tag = value.GetString();
+            if (json.TryGetProperty("layer", out value)) go.layer = LayerMask.NameToLayer(value.GetString());
             if (json.TryGetProperty("position", out value)) go.transform.localPosition = (Vector3)Read(value, typeof(Vector3));
             if (json.TryGetProperty("components", out value))
                 foreach (var c in value.EnumerateArray()) Fill(go.AddComponent(ClassOf(c)), c);

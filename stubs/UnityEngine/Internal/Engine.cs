@@ -1,7 +1,7 @@
 // The stand-in's player loop: what the Unity player does between the scripts. It keeps the live
-// objects, calls Awake/OnEnable/Start/Update/LateUpdate/FixedUpdate/OnDisable/OnDestroy, runs
-// coroutines and Invoke, destroys objects at the end of the frame and loads levels through the
-// scene builder that the host gives it. Not a Unity class: the host and the tests drive it.
+// objects, calls Awake/OnEnable/Start/Update/LateUpdate/FixedUpdate/OnDisable/OnDestroy, steps the
+// physics after each FixedUpdate pass, runs coroutines and Invoke, destroys objects at the end of
+// the frame and loads levels through the scene builder that the host gives it. Not a Unity class: the host and the tests drive it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,7 +44,7 @@ namespace UnityEngine.Internal
             foreach (var go in _gameObjects) go._destroyed = true;
             foreach (var mb in _behaviours) mb._destroyed = true;
             _gameObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invocations.Clear(); _pluginMessages.Clear(); _pendingDestroys.Clear();
-            _pendingLevel = null; _fixedTimeLeft = 0f; QuitRequested = false; Exceptions.Clear();
+            _pendingLevel = null; _fixedTimeLeft = 0f; QuitRequested = false; Exceptions.Clear(); Physics._touching.Clear();
             Time.Reset();
             Input.EndFrame();
             PlayerPrefs.Unload();
@@ -90,6 +90,7 @@ namespace UnityEngine.Internal
                 Time._inFixedUpdate = true;
                 CallOnRunning("FixedUpdate");
                 Time._inFixedUpdate = false;
+                Physics.Simulate();
             }
             var messages = _pluginMessages.ToArray();
             _pluginMessages.Clear();

@@ -302,6 +302,9 @@ namespace Fenrivel.Host
 						Player player = s.Find("Player").GetComponent<Player>();
 						// The wheels are meshes; the drive train's clip turns with them.
 						s.Find("Player/m_FrontWheel").AddComponent<MeshRenderer>();
+						// A landing plays the wheels' hit particles.
+						s.Find("Player/m_frontWheelHitParticleFXPrefab").AddComponent<ParticleSystem>();
+						s.Find("Player/m_rearWheelHitParticleFXPrefab").AddComponent<ParticleSystem>();
 						player.m_DriveTrainAnimation = new AnimationClip { length = 1f };
 						// The bike the rider rides: its frame is the bike whose level and upgrades the run uses.
 						BikeCustomization bike = s.Child<BikeCustomization>("Bike", "Player");

@@ -69,14 +69,14 @@ namespace Fenrivel.Tests
 		{
 			string[] output = HostProcess.Run(HostProcess.NewDataFolder(), Commands(FirstLaunch, Declined, ToTheGame, new[]
 			{
-				"tap _chooseGamePadButtonCallback", "run 5", "show", "run 25", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
+				"tap _chooseGamePadButtonCallback", "run 5", "show", "run 65", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
 				"tap _quitYesButtonCallback", "run 7", "show", "tap _onNextButtonCallBack", "run 4",
 			}, ToTheGame, new[] { "tap _chooseGamePadButtonCallback", "run 5", "show" })).Split("scene ");
 
 			Assert.Contains("TutorialStraight(Clone)", output[1]);
-			// The distance counts once the tutorial has ended.
+			// The distance counts once the tutorial has ended, and the road goes on past the ten blocks laid before.
 			Assert.StartsWith("NewScoreSummary", output[2]);
-			Assert.True(int.Parse(Label(output[2], "_xpNumberLabel")) > 0);
+			Assert.True(int.Parse(Label(output[2], "_xpNumberLabel")) > 300);
 			Assert.StartsWith("Game", output[3]);
 			Assert.DoesNotContain("TutorialStraight(Clone)", output[3]);
 		}

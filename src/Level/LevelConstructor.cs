@@ -378,6 +378,7 @@ namespace Fenrivel.Level{
 			_environmentManager.OnTutorialEnd();
 			_itemPlacementManager.OnTutorailEnd();
 			_mainBlockPath.EndCheckPointMode();
+			SetNewEnvironment(_environmentManager.GetCurrentEnvironmentInfo());
 		}
 
 		public void SetGameDifficultyInfo(IGameDifficultyInfo difficultyInformation){

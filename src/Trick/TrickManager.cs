@@ -50,6 +50,7 @@ namespace Fenrivel.Trick
 
             _slowPeriodTime = 0;
             _trickState = ETrickState.REST;
+            _defaultGravity = Physics.gravity;
             if (trickTable != null)
             {
                 //build a hash table data structure
@@ -79,8 +80,7 @@ namespace Fenrivel.Trick
             _currentTrick = ETrick.NONE;
             _slowPeriodTime = 0;
             _trickState = ETrickState.REST;
-            // This restores the gravity saved at trick start. If no trick began, _defaultGravity
-            // is still zero.
+            // This restores the gravity saved at trick start, or at construction if no trick began.
             Physics.gravity = _defaultGravity;
         }
 

@@ -7,7 +7,9 @@
 //                  "position": {"x": .., "y": .., "z": ..},
 //                  "components": [{"class": ..., fields}], "children": [prefab...]}
 // Field values fill the serialized fields (public or [SerializeField]); a string given for a
-// field of an Object type is the resource path of the asset to load into it.
+// field of an Object type is the resource path of the asset to load into it (for a component type,
+// that component of the prefab's root object); in a prefab, "." names the object that the field's
+// component is on and "./A/B" an object below it (for a component type, its component).
 // A path loads once; later loads return the same object, as in Unity.
 using System;
 using System.Collections;
@@ -55,6 +57,7 @@ namespace UnityEngine
             foreach (var file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f))
             {
                 var asset = LoadFile(file);
+                if (asset is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance)) asset = ((GameObject)asset).GetComponent(systemTypeInstance);
                 if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
             }
             return null;
@@ -97,7 +100,7 @@ namespace UnityEngine.Internal
         internal static ScriptableObject ReadScriptableObject(JsonElement json)
         {
             var so = (ScriptableObject)Activator.CreateInstance(ClassOf(json), true);
-            Fill(so, json);
+            Fill(so, json, null);
             Messages.Call(so, "OnEnable", null);
             return so;
         }
@@ -111,11 +114,14 @@ namespace UnityEngine.Internal
             if (json.TryGetProperty("active", out value)) go._activeSelf = value.GetBoolean();
             if (json.TryGetProperty("tag", out value)) go.tag = value.GetString();
             if (json.TryGetProperty("layer", out value)) go.layer = LayerMask.NameToLayer(value.GetString());
-            if (json.TryGetProperty("position", out value)) go.transform.localPosition = (Vector3)Read(value, typeof(Vector3));
+            if (json.TryGetProperty("position", out value)) go.transform.localPosition = (Vector3)Read(value, typeof(Vector3), null);
+            var components = new List<KeyValuePair<Component, JsonElement>>();
             if (json.TryGetProperty("components", out value))
-                foreach (var c in value.EnumerateArray()) Fill(go.AddComponent(ClassOf(c)), c);
+                foreach (var c in value.EnumerateArray()) components.Add(new KeyValuePair<Component, JsonElement>(go.AddComponent(ClassOf(c)), c));
             if (json.TryGetProperty("children", out value))
                 foreach (var child in value.EnumerateArray()) ReadPrefab(child, go.transform);
+            // Filled once the objects below are there, for the fields that name them.
+            foreach (var c in components) Fill(c.Key, c.Value, go.transform);
             return go;
         }
 
@@ -127,20 +133,28 @@ namespace UnityEngine.Internal
             return type;
         }
 
-        static void Fill(object target, JsonElement json)
+        static void Fill(object target, JsonElement json, Transform self)
         {
             var fields = Cloner.SerializedFields(target.GetType()).ToList();
             foreach (var property in json.EnumerateObject())
             {
                 var field = fields.FirstOrDefault(f => f.Name == property.Name);
-                if (field != null) field.SetValue(target, Read(property.Value, field.FieldType));
+                if (field != null) field.SetValue(target, Read(property.Value, field.FieldType, self));
             }
         }
 
-        static object Read(JsonElement json, Type type)
+        /// <summary>An object of the prefab, by a path from the object that holds the field ("." or "./A/B"), or an asset.</summary>
+        static Object Reference(string path, Type type, Transform self)
+        {
+            if (self == null || !path.StartsWith(".")) return Resources.Load(path, type);
+            var t = path == "." ? self : self.Find(path.Substring(2));
+            return type == typeof(GameObject) ? (Object)t.gameObject : t.GetComponent(type);
+        }
+
+        static object Read(JsonElement json, Type type, Transform self)
         {
             if (json.ValueKind == JsonValueKind.Null) return null;
-            if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(json.GetString(), type);
+            if (typeof(Object).IsAssignableFrom(type)) return Reference(json.GetString(), type, self);
             if (type == typeof(string)) return json.GetString();
             if (type.IsEnum) return json.ValueKind == JsonValueKind.String ? Enum.Parse(type, json.GetString()) : Enum.ToObject(type, json.GetInt64());
             if (type == typeof(bool)) return json.GetBoolean();
@@ -149,20 +163,20 @@ namespace UnityEngine.Internal
             {
                 var items = json.EnumerateArray().ToArray();
                 var array = Array.CreateInstance(type.GetElementType(), items.Length);
-                for (int i = 0; i < items.Length; i++) array.SetValue(Read(items[i], type.GetElementType()), i);
+                for (int i = 0; i < items.Length; i++) array.SetValue(Read(items[i], type.GetElementType(), self), i);
                 return array;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
-                foreach (var item in json.EnumerateArray()) list.Add(Read(item, type.GetGenericArguments()[0]));
+                foreach (var item in json.EnumerateArray()) list.Add(Read(item, type.GetGenericArguments()[0], self));
                 return list;
             }
             var value = Activator.CreateInstance(type, true);
             foreach (var property in json.EnumerateObject())
             {
                 var field = type.GetField(property.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-                if (field != null) field.SetValue(value, Read(property.Value, field.FieldType));
+                if (field != null) field.SetValue(value, Read(property.Value, field.FieldType, self));
             }
             return value;
         }

@@ -319,6 +319,8 @@ namespace Fenrivel.Host
 						R<LocalPlayerScorePanel>(parent: "HUDManager", name: "LocalPlayerScorePanel", with: typeof(UIPanel)),
 						R<InGameMenuPanel>(parent: "HUDManager", name: "InGameMenuPanel", with: new[] { typeof(UIPanel), typeof(Popup) }),
 						R<ThumbstickHUD>("ThumbstickHUD"), R<JumpAndDuckButtons>("JumpAndDuckButtons"),
+						// The tutorial's hints sit at the HUD's bottom centre or centre.
+						R<UIAnchor>("UIAnchorBottomCenter", name: "BottomCenterAnchor"), R<UIAnchor>("UIAnchorCenter", name: "CenterAnchor"),
 						R<EveryplayRecordManager>(),
 					},
 					Wire = s =>
@@ -401,6 +403,9 @@ namespace Fenrivel.Host
 						s.Find("JumpAndDuckButtons").transform.localPosition = new Vector3(440f, 0f, 0f);
 						s.Find("JumpAndDuckButtons/_jumpButtonTransform").transform.localPosition = new Vector3(0f, 180f, 0f);
 						s.Find("JumpAndDuckButtons/_duckButtonTransform").transform.localPosition = new Vector3(0f, -180f, 0f);
+						// The buttons tint when pressed; the tutorial's hint makes its button blink.
+						s.Find("JumpAndDuckButtons/_jumpButtonTransform").AddComponent<UIButtonColor>();
+						s.Find("JumpAndDuckButtons/_duckButtonTransform").AddComponent<UIButtonColor>();
 						s.Find("m_objectiveTabManager").GetComponent<ObjectiveTabManager>().m_objectiveTabList = Enumerable.Range(1, 3).Select(i => ObjectiveRow(s, "Objective" + i)).ToArray();
 					},
 				}

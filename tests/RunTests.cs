@@ -91,11 +91,13 @@ namespace Fenrivel.Tests
 		{
 			string[] output = HostProcess.Run(HostProcess.NewDataFolder(), Commands(FirstLaunch, Declined, ToTheGame, new[]
 			{
-				"tap _chooseGamePadButtonCallback", "run 5", "show", "run 65", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
+				"tap _chooseGamePadButtonCallback", "run 11", "show", "run 59", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
 				"tap _quitYesButtonCallback", "run 7", "show", "tap _onNextButtonCallBack", "run 4",
 			}, ToTheGame, new[] { "tap _chooseGamePadButtonCallback", "run 5", "show" })).Split("scene ");
 
 			Assert.Contains("TutorialStraight(Clone)", output[1]);
+			// The tutorial's turning step shows its hint on the thumbstick.
+			Assert.Contains("Label \"Turn left\"", output[1]);
 			// The distance counts once the tutorial has ended, and the road goes on past the ten blocks laid before.
 			Assert.StartsWith("NewScoreSummary", output[2]);
 			Assert.True(int.Parse(Label(output[2], "_xpNumberLabel")) > 300);

@@ -55,7 +55,8 @@ namespace Fenrivel.Tests
 			Assert.Equal("2", Label(output[4], "_levelLabel"));
 			Assert.Equal((1500 + coins).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Label(output[4], "_coinLabel"));
 			Assert.Equal("1", Label(output[4], "_diamondLabel"));
-			Assert.StartsWith("Next heart in 04:5", Label(output[4], "_nextHeartTimeLeft"));
+			// The next heart counts five minutes of real time from the run's start.
+			Assert.StartsWith("Next heart in 04:", Label(output[4], "_nextHeartTimeLeft"));
 
 			string profile = File.ReadAllText(Path.Combine(data, "localProfile.sav"));
 			Assert.Contains("\"Level\":2,\"XP\":" + (300 + xp - 900) + ",\"Coin\":" + (1500 + coins) + ",\"Diamond\":1,", profile);

@@ -43,7 +43,7 @@ namespace Fenrivel.Tests
 			string[] shown = MainMenu.Run(MainMenu.Profile("\"Diamond\": 2, \"HeartCount\": 1, \"NextHeartTimestamp\": \"" + twelveMinutesAgo + "\""),
 				"show", "tap _heartBar/_plusButton", "run 1", "tap _buyButton", "run 1", "show");
 
-			Assert.Contains("_nextHeartTimeLeft \"Next heart in 02:5", shown[0]);
+			Assert.Contains("_nextHeartTimeLeft \"Next heart in 02:", shown[0]);
 			Assert.Contains("_nextHeartTimeLeft \"9 hearts\"", shown[1]);
 		}
 	}

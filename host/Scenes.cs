@@ -345,6 +345,9 @@ namespace Fenrivel.Host
 						// starts again on a forest group.
 						LevelConstructor level = s.Find("LevelConstructor").GetComponent<LevelConstructor>();
 						level.m_debugMode = false;
+						// A trick block (a jump into a trick area) is laid after every 40 s of play.
+						level.m_minPlayedTimeBeforeNextTrickBlock = 40f;
+						level.m_maxPlayedTimeBeforeNextTrickBlock = 40f;
 						SceneBuilder.Set(level, "_revivingForestBlockGroupPrefab", Resources.Load<GameObject>("BlockPrefabs/ForestFlat"));
 						// A new rider's first run starts on the tutorial group; the rider's body, standing on the road, sets off its triggers.
 						level.m_tutorialBlockGroupList = new[] { Resources.Load<GameObject>("BlockPrefabs/Tutorial") };

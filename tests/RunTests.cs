@@ -30,12 +30,12 @@ namespace Fenrivel.Tests
 			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
 			File.WriteAllText(Path.Combine(data, "objective_data.json"), "{\"ObjectiveStatus\":{\"1\":{\"state\":1,\"intProgressValue\":0}}}");
 			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":300,\"HeartCount\":5}}");
-			// The second stage's first obstacle block: a rock takes energy, then a log ends the run, about 80 s in
-			// (the game over panel shows 2.5 s sooner after a fast-forward power-up).
+			// The second stage's first obstacle block, after the first trick area: a rock takes energy, then a log ends
+			// the run, about 84 s in (the game over panel shows 2.5 s sooner after a fast-forward power-up).
 			string[] output = HostProcess.Run(data, Commands(FirstLaunch, Declined, ToTheGame, new[]
 			{
 				"tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1", "tap _chooseGamePadButtonCallback",
-				"run 79.5", "show", "run 2.5", "show", "run 8", "show", "tap m_closeButton", "run 1", "tap _onNextButtonCallBack", "run 2", "show",
+				"run 83.5", "show", "run 2.5", "show", "run 8", "show", "tap m_closeButton", "run 1", "tap _onNextButtonCallBack", "run 2", "show",
 			})).Split("scene ");
 
 			string gameOver = output[1].Contains("GameOverPanel") ? output[1] : output[2];
@@ -75,7 +75,7 @@ namespace Fenrivel.Tests
 			{
 				"tap _readyButton", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1",
 				"tap _playButton", "run 2", "tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1",
-				"tap _chooseGamePadButtonCallback", "run 103", "tap m_closeButton", "run 2", "show", "tap _onNextButtonCallBack", "run 2",
+				"tap _chooseGamePadButtonCallback", "run 108", "tap m_closeButton", "run 2", "show", "tap _onNextButtonCallBack", "run 2",
 			})).Split("scene ");
 
 			Assert.StartsWith("NewScoreSummary", output[1]);
@@ -140,6 +140,27 @@ namespace Fenrivel.Tests
 			// Left at the trick's quarter speed, the run would still be going.
 			string[] output = Run("", "_chooseGamePadButtonCallback", "key Alpha1", "run 100", "show");
 			Assert.StartsWith("NewScoreSummary", output[1]);
+		}
+
+		[Fact]
+		public void OnThePhoneAGestureDrawnInTheTrickAreaPlaysATrickThenTheGameGoesBackToFullSpeed()
+		{
+			// The first trick area, 72 s in: the rider hangs over the jump while the grid shows. The finger goes through
+			// the grid's points 0, 2, 4, 6 and 8, so through either free trick's pattern (0-4-8, 2-4-6) in its order.
+			string[] output = Run("--phone", "_chooseGamePadButtonCallback", "run 65", "show", "drag 447,531 833,531 640,357 447,183 833,183",
+				"run 5", "show", "run 4.5", "show", "run 1", "show");
+			Assert.Contains("m_prefabGesturePoint(Clone)", output[1]);
+			// The trick plays at a quarter of the speed: still in the air, its bonus counted, and no grid.
+			Assert.DoesNotContain("m_prefabGesturePoint(Clone)", output[2]);
+			Assert.Matches("Player \\([^,]*, [1-9]", output[2]);
+			Assert.True(int.Parse(Label(output[2], "m_scoreNumberLabel")) > int.Parse(Label(output[1], "m_scoreNumberLabel")));
+			// Landed, the rider rides on at full speed (about 9 units a second).
+			Assert.True(Z(output[4]) - Z(output[3]) > 8f);
+		}
+
+		private static float Z(string output)
+		{
+			return float.Parse(Regex.Match(output, "Player \\([^,]*, [^,]*, ([^)]*)\\)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		[Theory]

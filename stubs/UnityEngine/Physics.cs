@@ -113,10 +113,11 @@ namespace UnityEngine
                 }
                 body.position = to;
             }
+            var bounds = colliders.ToDictionary(c => c, c => c.bounds);
             var touching = new HashSet<KeyValuePair<Collider, Collider>>();
             foreach (var a in colliders.Where(c => bodies[c] != null))
                 foreach (var b in colliders)
-                    if (bodies[a] != bodies[b] && (bodies[b] == null || a.GetInstanceID() < b.GetInstanceID()) && Overlap(a.bounds, b.bounds))
+                    if (bodies[a] != bodies[b] && (bodies[b] == null || a.GetInstanceID() < b.GetInstanceID()) && Overlap(bounds[a], bounds[b]))
                         touching.Add(new KeyValuePair<Collider, Collider>(a, b));
             var before = _touching;
             _touching = touching;

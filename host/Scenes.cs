@@ -65,14 +65,15 @@ namespace Fenrivel.Host
 			return new Root { Type = typeof(T), Tag = tag, Active = active, Parent = parent, Name = name, With = with };
 		}
 
-		private static readonly Type[] FacebookPopups = { typeof(FacebookLoginPopup), typeof(FacebookMessagePopup), typeof(FacebookLoginSuccessPopup), typeof(FacebookWarningPopup) };
+		// The login prompt is the splash's own; elsewhere a login button the player presses signs in at once.
+		private static readonly Type[] FacebookPopups = { typeof(FacebookMessagePopup), typeof(FacebookLoginSuccessPopup), typeof(FacebookWarningPopup) };
 
 		private static readonly Dictionary<string, Spec> _table = new Dictionary<string, Spec>
 		{
 			{ SceneCollection.ChoosingLanguageScene, new Spec { Roots = new[] { R<ChoosingLanguageHUD>() } } },
 			{ SceneCollection.SplashScene, new Spec
 				{
-					Popups = FacebookPopups,
+					Popups = FacebookPopups.Concat(new[] { typeof(FacebookLoginPopup) }).ToArray(),
 					Roots = new[] { R<SplashScreenHUD>() },
 					// The second fade shows once the first one ends.
 					Wire = s => s.Find("SplashScreenHUD/m_secondTweenAlpha").SetActive(false),

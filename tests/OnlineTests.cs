@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Fenrivel.Tests
@@ -26,6 +27,13 @@ namespace Fenrivel.Tests
 			Assert.DoesNotContain("FacebookLoginPopup", second);
 
 			Assert.Contains("FacebookLoginPopup\n        m_loginButtonCallback", HostProcess.Run(data, "run 4", "show"));
+		}
+
+		[Fact]
+		public void AfterADeclinedSignInPromptTheMenusLoginButtonSignsIn()
+		{
+			string shown = HostProcess.Run(SignedUp(), MainMenu.Enter.Concat(new[] { "tap m_loginButton", "run 5", "show" }).ToArray());
+			Assert.Contains("m_profileName \"Ana Rider\"", shown);
 		}
 
 		private static readonly string[] SignInAndShow = { "tap _englishButton", "run 4", "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "show" };

@@ -510,6 +510,8 @@ namespace Fenrivel.IGP.VirtualEconomic
                 if (_modelSetGood.ContainsKey(id)) // 組合模型
                 {
                     VirtualGoodSetInfo setInfo = _modelSetGood[id];
+                    // The purchase events carry the price paid, read before the parts are owned.
+                    uint paidNutPrice = setInfo.m_unownedTotalNutPrice, paidWrenchPrice = setInfo.m_unownedTotalWrenchPrice;
                     VirtualGoodPart[] vgP = setInfo.m_virtualGoodParts;
                     for (int vgpIndex = 0; vgpIndex < vgP.Length; vgpIndex++)
                     {
@@ -529,18 +531,18 @@ namespace Fenrivel.IGP.VirtualEconomic
                     if (setInfo.m_modelCategory == EModelCategory.HUMANOID)
                     {
                         if (setInfo.m_lock)
-                            GA.API.Business.NewEvent("Purchase:Outfit:" + setInfo.m_setID, "Diamond", (int)setInfo.m_unownedTotalWrenchPrice);
+                            GA.API.Business.NewEvent("Purchase:Outfit:" + setInfo.m_setID, "Diamond", (int)paidWrenchPrice);
                         else
-                            GA.API.Business.NewEvent("Purchase:Outfit:" + setInfo.m_setID, "Coin", (int)setInfo.m_unownedTotalNutPrice);
+                            GA.API.Business.NewEvent("Purchase:Outfit:" + setInfo.m_setID, "Coin", (int)paidNutPrice);
 
                         GA.API.Design.NewEvent("OutfitCount:" + GetOwnCostumeCount());
                     }
                     else if (setInfo.m_modelCategory == EModelCategory.BIKE)
                     {
                         if (setInfo.m_lock)
-                            GA.API.Business.NewEvent("Purchase:Bike:" + setInfo.m_setID, "Diamond", (int)setInfo.m_unownedTotalWrenchPrice);
+                            GA.API.Business.NewEvent("Purchase:Bike:" + setInfo.m_setID, "Diamond", (int)paidWrenchPrice);
                         else
-                            GA.API.Business.NewEvent("Purchase:Bike:" + setInfo.m_setID, "Coin", (int)setInfo.m_unownedTotalNutPrice);
+                            GA.API.Business.NewEvent("Purchase:Bike:" + setInfo.m_setID, "Coin", (int)paidNutPrice);
 
                         GA.API.Design.NewEvent("BikeCount:" + GetOwnBikeCount());
                     }

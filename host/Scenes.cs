@@ -316,7 +316,8 @@ namespace Fenrivel.Host
 						R<PausePanel>(parent: "HUDManager", name: "PausePanel", with: typeof(UIPanel)),
 						R<WhilePlayRacingRank>(parent: "HUDManager", name: "WhilePlayRankPanel", with: typeof(UIPanel)),
 						R<WhilePlayRacingSingleRank>(parent: "HUDManager", name: "WhilePlaySingleRankPanel", with: typeof(UIPanel)),
-						R<WhilePlayBroosterButtonPanels>(parent: "HUDManager", name: "WhilePlayBroosterButtonsPanel", with: typeof(UIPanel)),
+						// The booster buttons stay hidden until the game shows a booked booster's button.
+						R<WhilePlayBroosterButtonPanels>(active: false, parent: "HUDManager", name: "WhilePlayBroosterButtonsPanel", with: typeof(UIPanel)),
 						R<LocalPlayerScorePanel>(parent: "HUDManager", name: "LocalPlayerScorePanel", with: typeof(UIPanel)),
 						R<InGameMenuPanel>(parent: "HUDManager", name: "InGameMenuPanel", with: new[] { typeof(UIPanel), typeof(Popup) }),
 						R<ThumbstickHUD>("ThumbstickHUD"), R<JumpAndDuckButtons>("JumpAndDuckButtons"),
@@ -410,6 +411,11 @@ namespace Fenrivel.Host
 						// The buttons tint when pressed; the tutorial's hint makes its button blink.
 						s.Find("JumpAndDuckButtons/_jumpButtonTransform").AddComponent<UIButtonColor>();
 						s.Find("JumpAndDuckButtons/_duckButtonTransform").AddComponent<UIButtonColor>();
+						// The input HUD holds the pad's parts: the keyboard and Tilting inputs destroy it, a trick hides it.
+						GameObject inputHUD = (GameObject)SceneBuilder.Get(player.GetComponent<PlayerInputManager>(), "_inputHUDGo");
+						inputHUD.name = "InputHUD";
+						inputHUD.transform.parent = s.Find("ThumbstickHUD").transform.parent;
+						s.Find("ThumbstickHUD").transform.parent = s.Find("JumpAndDuckButtons").transform.parent = inputHUD.transform;
 						s.Find("m_objectiveTabManager").GetComponent<ObjectiveTabManager>().m_objectiveTabList = Enumerable.Range(1, 3).Select(i => ObjectiveRow(s, "Objective" + i)).ToArray();
 					},
 				}

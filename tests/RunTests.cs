@@ -65,19 +65,24 @@ namespace Fenrivel.Tests
 			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));
 		}
 
+		/// <summary>A returning rider with 500 coins (no tutorial) who books the booster of that button and plays.</summary>
+		private static string[] Booked(string data, string boosterButton, params string[] commands)
+		{
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
+			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":0,\"Coin\":500,\"HeartCount\":5}}");
+			return HostProcess.Run(data, Commands(FirstLaunch, Declined, new[]
+			{
+				"tap _readyButton", "run 1", "tap " + boosterButton, "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "tap _playButton", "run 2",
+			}, commands)).Split("scene ");
+		}
+
 		[Fact]
 		public void ABookedDoubleXPBoosterIsChargedAfterTheRunAndTheSummaryCountsTheDoubledXP()
 		{
 			string data = HostProcess.NewDataFolder();
-			Directory.CreateDirectory(data);
-			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
-			File.WriteAllText(Path.Combine(data, "localProfile.sav"), "{\"GamePlayInfo\":{\"Level\":1,\"XP\":0,\"Coin\":500,\"HeartCount\":5}}");
-			string[] output = HostProcess.Run(data, Commands(FirstLaunch, Declined, new[]
-			{
-				"tap _readyButton", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1",
-				"tap _playButton", "run 2", "tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1",
-				"tap _chooseGamePadButtonCallback", "run 108", "tap m_closeButton", "run 2", "show", "tap _onNextButtonCallBack", "run 2",
-			})).Split("scene ");
+			string[] output = Booked(data, "_broosterDoubleXPButton", "tap _doNotShowScreenCheckBox", "run 1", "tap _closePopUpButtonCallBack", "run 1",
+				"tap _chooseGamePadButtonCallback", "run 108", "tap m_closeButton", "run 2", "show", "tap _onNextButtonCallBack", "run 2");
 
 			Assert.StartsWith("NewScoreSummary", output[1]);
 			Assert.Contains("DoubleXP", output[1]);
@@ -88,9 +93,20 @@ namespace Fenrivel.Tests
 		}
 
 		[Fact]
+		public void ABookedFastStartShowsOnlyItsButtonAndOnlyOnceTheCountdownHasEnded()
+		{
+			string[] output = Booked(HostProcess.NewDataFolder(), "_broosterFastStartButton", "tap _chooseGamePadButtonCallback", "run 1", "show", "run 5.5", "show");
+
+			Assert.DoesNotContain("WhilePlayBroosterButtonsPanel", output[1]);
+			Assert.Contains("_fastStartBroosterButtonCallBack", output[2]);
+			Assert.DoesNotContain("_secondChanceBroosterButtonCallBack", output[2]);
+		}
+
+		[Fact]
 		public void ANewRidersFirstRunEndsItsTutorialAndTheNextRunHasNone()
 		{
-			string[] output = HostProcess.Run(HostProcess.NewDataFolder(), Commands(FirstLaunch, Declined, ToTheGame, new[]
+			// On the phone: the game pad that the tutorial's hints point at is the phone's alone.
+			string[] output = HostProcess.RunWith("--phone", HostProcess.NewDataFolder(), Commands(FirstLaunch, Declined, ToTheGame, new[]
 			{
 				"tap _chooseGamePadButtonCallback", "run 11", "show", "run 59", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1",
 				"tap _quitYesButtonCallback", "run 7", "show", "tap _onNextButtonCallBack", "run 4",

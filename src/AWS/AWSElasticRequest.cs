@@ -65,12 +65,12 @@ namespace Fenrivel.AWS
 	            {
 	                break;
 	            }
-				else if(_retryCount > 0)
+				else
 				{
 	                Debug.Log(response.m_error);
 					// Only connect failures and the two server codes below are retried. Any other
 					// error code ends the loop.
-					if(response.m_cloudntConnectToHost)
+					if(response.m_cloudntConnectToHost && _retryCount > 0)
 					{
 						_retryCount--;
 	                    float delay = _expoBackoff.IncreaseCollisionAndGetDelay();
@@ -83,7 +83,7 @@ namespace Fenrivel.AWS
 						string command = new Uri(_endPointURL).AbsolutePath;
 						Debug.Log("Error:" + response.m_errCode + " command:" + command); 
 						
-		                if(response.m_errCode == "ProvisionedThroughputExceededException" || response.m_errCode == "InternalServerError")
+		                if((response.m_errCode == "ProvisionedThroughputExceededException" || response.m_errCode == "InternalServerError") && _retryCount > 0)
 						{
 							_retryCount --;
 		                    float delay = _expoBackoff.IncreaseCollisionAndGetDelay();
@@ -110,10 +110,6 @@ namespace Fenrivel.AWS
 					{
 						break;
 					}
-				}
-				else
-				{
-					break;
 				}
 			}
 			

@@ -471,7 +471,7 @@ namespace Fenrivel.Audios
                          if (_bikeRidingAudioSource.isPlaying == false)
                          {
                              _ridingSoundState = ERidingSoundState.IDLE;
-                            _bikeRidingAudioSource.pan = 0.5f;
+                            _bikeRidingAudioSource.pan = 0.0f;
                      }
                      break;
                     }

@@ -653,8 +653,11 @@ namespace Fenrivel.BikePlayer
             float resumeNormalizeSplinePos;
             RoadSpline resumeRoadSpline;
             
+            RoadSpline queuedRoad = _nextRoad;
+
             // calculate resume-able point
             MoveSplineForward(m_RoadSpeed, _currentSplineTangent, resumeOffsetZ / m_RoadSpeed, m_currentRoadSpline, m_currentStartIndexOnSpline, _currentNormalizeSplinePos, out resumeStartIndex, out resumeNormalizeSplinePos, out resumeRoadSpline);
+            _nextRoad = queuedRoad;
 
             Vector3 resumeTangent = resumeRoadSpline.GetTangent(resumeStartIndex, resumeNormalizeSplinePos).normalized;
 
@@ -672,12 +675,18 @@ namespace Fenrivel.BikePlayer
             Vector3 testCapsuleUpperCapPos = resumePos + resumeTangent * (0.5f * wheelBase);
 
             // Each overlap pushes the resume point further by one bike length plus margin until
-            // the capsule is clear of the obstacle mask. The loop has no upper limit.
+            // the capsule is clear of the obstacle mask. The loop stops once the road runs out.
             while (Physics.CheckCapsule(testCapsuleLowerCapPos, testCapsuleUpperCapPos, _playerCollider.radius, (int)_levelInfo.m_obstacleMask))
             {
                 resumeOffsetZ += 2.0f * (_playerCollider.radius + 2.0f * _player.m_wheelRadius + 0.1f);
 
-                MoveSplineForward(m_RoadSpeed, _currentSplineTangent, resumeOffsetZ / m_RoadSpeed, resumeRoadSpline, resumeStartIndex, resumeNormalizeSplinePos, out resumeStartIndex, out resumeNormalizeSplinePos, out resumeRoadSpline);
+                MoveSplineForward(m_RoadSpeed, _currentSplineTangent, resumeOffsetZ / m_RoadSpeed, m_currentRoadSpline, m_currentStartIndexOnSpline, _currentNormalizeSplinePos, out resumeStartIndex, out resumeNormalizeSplinePos, out resumeRoadSpline);
+                _nextRoad = queuedRoad;
+
+                if (resumeStartIndex >= resumeRoadSpline.m_nodeCount - 1)
+                {
+                    break;
+                }
 
                 resumeTangent = resumeRoadSpline.GetTangent(resumeStartIndex, resumeNormalizeSplinePos).normalized;
 
@@ -986,7 +995,7 @@ namespace Fenrivel.BikePlayer
                 // Past the last node there is no segment to enter, so the bike is parked at the
                 // start of that index and the caller sees an index at the node count minus one or
                 // beyond.
-                if (newIndex < m_currentRoadSpline.m_nodeCount) 
+                if (newIndex < newRoadSpline.m_nodeCount) 
                 {
                    // Road is refreshed if there is next spline. 
                    if (newIndex == (newRoadSpline.m_nodeCount - 1) &&

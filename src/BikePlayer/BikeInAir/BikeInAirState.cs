@@ -100,8 +100,10 @@ namespace Fenrivel.BikePlayer.BikeInAir
             m_currentBlockType = BlockInfo.EBlockType.FLAT;
             // The ray starts 0.1 above the body so a body touching or slightly sunk into the
             // ground still hits it.
-            if (Physics.Raycast(_rigidBody.position + new Vector3(0.0f, 0.1f, 0.0f), new Vector3(0.0f, -1.0f, 0.0f), out _groundHitInfo, Mathf.Infinity, _levelInfo.m_groundMask))
+            RaycastHit hitInfo;
+            if (Physics.Raycast(_rigidBody.position + new Vector3(0.0f, 0.1f, 0.0f), new Vector3(0.0f, -1.0f, 0.0f), out hitInfo, Mathf.Infinity, _levelInfo.m_groundMask))
             {
+                _groundHitInfo = hitInfo;
                 if (_groundHitInfo.collider != null)
                 {
                     _lastSurfaceCollider = _groundHitInfo.collider;

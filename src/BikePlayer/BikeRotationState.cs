@@ -148,6 +148,11 @@ namespace Fenrivel.BikePlayer
             }
             roll = Mathf.Clamp(roll, -MAX_ROAD_ANGLE_RAD, MAX_ROAD_ANGLE_RAD);
 
+            if (_currentRollRad > Mathf.PI)
+            {
+                _currentRollRad -= Mathf.PI * 2.0f;
+            }
+
             // Near-zero targets use the minimum-speed step so the roll settles exactly at the
             // target.
             if (roll < 0.01f && roll > -0.01f)

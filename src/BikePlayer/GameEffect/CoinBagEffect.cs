@@ -22,6 +22,7 @@ namespace Fenrivel.BikePlayer.GameEffect
             : base(duration, EGameEffectType.COIN_BAG, null)
         {
             m_stackNumber = 1;
+            m_currentDuration = duration;
         }
 
         public override void RefreshEffect(IPlayerGameEffect iplayerGameEffect, GameEffectManager gameEffectManager)

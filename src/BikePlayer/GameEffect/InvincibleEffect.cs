@@ -7,8 +7,8 @@ using Fenrivel.Items;
 namespace Fenrivel.BikePlayer.GameEffect
 {
 	/// <summary>
-	/// Timed invincibility: only the wheels move to the invincible layer, and removal hands over to
-	/// a three-second pass-through period.
+	/// Timed invincibility: only the wheels move to the invincible layer, and running out hands over
+	/// to a three-second pass-through period; a clear (Reset, DeapplyAllGameEffects) does not.
 	/// </summary>
 	public class InvincibleEffect : PositiveGameEffectBase
 	{
@@ -134,9 +134,12 @@ namespace Fenrivel.BikePlayer.GameEffect
 			Shader.SetGlobalFloat(ALPHA_MOD_STR, 0f);
 
 			///// Apply Collision Delay
-			PassThroughEffect effect = new PassThroughEffect(_playerCollider, _frontWheelCollider, _rearWheelCollider, 
-															 _fastForwardRenderer, 3f, null, iplayerGameEffect);
-			gameEffectManager.ApplyGameEffect(effect, _parentGO);
+			if (this.m_IsExpire)
+			{
+				PassThroughEffect effect = new PassThroughEffect(_playerCollider, _frontWheelCollider, _rearWheelCollider, 
+																 _fastForwardRenderer, 3f, null, iplayerGameEffect);
+				gameEffectManager.ApplyGameEffect(effect, _parentGO);
+			}
 		}
 
 		public override void Update(IPlayerGameEffect iplayerGameEffect, GameEffectManager gameEffectManager)

@@ -119,7 +119,7 @@ namespace Fenrivel.BikePlayer
 				_bikeCustomization = gameObject.GetComponentInChildren(typeof(BikeCustomization)) as BikeCustomization;
 			}
 			ObjectUpgradeInfo[] allObjectUpgradeInfo = _bikeCustomization.GetObjectUpgradeInfoList();
-			if (allObjectUpgradeInfo!=null && allObjectUpgradeInfo.Length > 0)
+			if (allObjectUpgradeInfo!=null && allObjectUpgradeInfo.Length > m_bikeLevel)
 			{
 				ObjectUpgradeElement[] allUpgradeElements = allObjectUpgradeInfo[m_bikeLevel].m_objectUpgradeElements;
 				for(int upgradeElementIndex = 0; upgradeElementIndex < allUpgradeElements.Length; upgradeElementIndex++)

@@ -452,13 +452,14 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 				_levelSlider.sliderValue = 0.125f + 0.125f * bikeLevel;
 				_levelNumberLabel.text = string.Format(GameLocalizationManager.GetTranslateText("LvlNo"), bikeLevel + 1);
 
-				// Indexes the upgrade list by level, so the list needs an entry for every level
-				// the profile can report.
-				ObjectUpgradeInfo oui = _vgsi.m_customizationSetInfo.m_objectUpgradeInfoList[bikeLevel];
+				// Indexes the upgrade list by level; a saved level past the list's end shows no
+				// upgrade values, as Player.GetBaseEnergy falls back then.
+				ObjectUpgradeInfo[] ouiList = _vgsi.m_customizationSetInfo.m_objectUpgradeInfoList;
+				ObjectUpgradeElement[] ouiElements = bikeLevel < ouiList.Length ? ouiList[bikeLevel].m_objectUpgradeElements : new ObjectUpgradeElement[0];
 				
-				for(int i=0; i<oui.m_objectUpgradeElements.Length; i++)
+				for(int i=0; i<ouiElements.Length; i++)
 				{
-					ObjectUpgradeElement upgradeElement = oui.m_objectUpgradeElements[i];
+					ObjectUpgradeElement upgradeElement = ouiElements[i];
 
 					// Energy goes into its own label; every other upgrade joins the rotating bonus
 					// text.

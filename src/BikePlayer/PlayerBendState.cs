@@ -62,7 +62,7 @@ namespace Fenrivel.BikePlayer
             // The standing height is cached only on the first call, so calling again mid-duck
             // keeps the standing height instead of the shrunk one; later calls only restart the
             // timer.
-            if (!m_IsBending)
+            if (!m_IsBending && !_stopBending)
             {
                 _cachHeight = _playerCapsule.height;
             }

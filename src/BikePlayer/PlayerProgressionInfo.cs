@@ -123,7 +123,7 @@ namespace Fenrivel.BikePlayer
                     upgradePricePerPoint = PRICE_PER_COIN_BONUS_POINT;
                     break;
                 case EUpgradeType.EUK_TIRELESS:
-                    upgradePricePerPoint = PRICE_PER_COIN_BONUS_POINT;
+                    upgradePricePerPoint = PRICE_PER_TIRE_BONUS_POINT;
                     break;
                 case EUpgradeType.EUK_TRICK_TIME:
                     upgradePricePerPoint = PRICE_PER_TRICK_BONUS_POINT;

@@ -71,6 +71,8 @@ namespace Fenrivel.BikePlayer
         {
             for (int i = 0; i < _skinnedMappings.Length; ++i)
             {
+                if (!_skinnedMappings[i].IsValid)
+                    continue;
                 SkinnedMeshRenderer skinDesc = _skinnedMappings[i].m_ragdollSkin;
                 SkinnedMeshRenderer skinSrc = _skinnedMappings[i].m_playerSkin;
                 // The ragdoll's bone array is rebuilt in the player's bone order, because the

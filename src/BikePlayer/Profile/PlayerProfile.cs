@@ -366,10 +366,10 @@ namespace Fenrivel.BikePlayer.Profile{
 		}
 
 		public void SaveProfile(string path) {
-            // A local file write happens when no cloud user is loaded or the loaded profile
-            // belongs to someone other than the signed-in social-network user; only the signed-in
-            // user's own profile goes to the backend.
-            if (_userID != _facebookManager.m_UserID || _userID == null) {
+            // A local file write happens only when no cloud user is loaded; only the signed-in
+            // user's own profile goes to the backend, and a profile belonging to someone else is
+            // not saved.
+            if (_userID == null) {
                 Serialize(path, this);
             } else {
                 SaveProfileToAWS();

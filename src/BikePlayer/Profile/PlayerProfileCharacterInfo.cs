@@ -118,18 +118,18 @@ namespace Fenrivel.BikePlayer.Profile {
 			Dictionary<string, object> jsonDict = SerializeJson (true);
 
 			Dictionary<string, string> postDict = new Dictionary<string, string> ();
-			postDict ["user_id"] = m_userId;
+			postDict ["user_id"] = _facebookManager.m_UserID;
 			postDict ["access_token"] = _facebookManager.m_AccessToken;
 
-			_awsElasticBeanStalk.API ("/saveCharacters", postDict, jsonDict, null);
-			// The unsaved set is cleared as soon as the request is sent, without waiting for a
-			// reply, so a failed save is not resent.
-			_unsaveChangedCharacter.Clear ();
+			_awsElasticBeanStalk.API ("/saveCharacters", postDict, jsonDict, OnSave);
+			// The unsaved set is cleared only when the server reports success, so a failed save
+			// is resent next time.
 		}
 
 		private void OnSave (AWSElasticReponse res) {
 			if (String.IsNullOrEmpty(res.m_error)) {
 				UnityEngine.Debug.Log ("Save Character Success.");
+				_unsaveChangedCharacter.Clear ();
 			} else {
 				UnityEngine.Debug.Log ("Save Character fail." );
 			}
@@ -158,6 +158,9 @@ namespace Fenrivel.BikePlayer.Profile {
 			if (charCount > 0) {
 				Dictionary<string, object> characterDict = new Dictionary<string, object> ();
 				foreach (string name in charIter) {
+					if (!_characterDict.ContainsKey (name)) {
+						continue;
+					}
 					if (_characterDict [name] != null) {
 						// Serialize all character
 						Dictionary<string, object> characterJson = new Dictionary<string, object> ();

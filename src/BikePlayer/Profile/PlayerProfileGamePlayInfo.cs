@@ -132,13 +132,17 @@ namespace Fenrivel.BikePlayer.Profile {
         }
         /// <summary>
         /// Spendable balance after boost reservations, e.g. 1000 held minus 300 pending gives 700.
-        /// It relies on the pending amount never exceeding the wallet; RecheckCoinsUsedForBrooster
+        /// It returns zero when the pending amount exceeds the wallet; RecheckCoinsUsedForBrooster
         /// resets the reservation when it does.
         /// </summary>
         public uint m_nutCoin
         {
             get
             {
+                if (_playerMoney.m_playerNutCoin < _pendingTransactionNutCoin)
+                {
+                    return 0;
+                }
                 return _playerMoney.m_playerNutCoin - _pendingTransactionNutCoin;
             }
             private set

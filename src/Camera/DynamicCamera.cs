@@ -362,8 +362,8 @@ namespace Fenrivel.Camera
 					lookAtForward = ( _camLookAtPos - _positionWithNoRightOffset );
 					lookAtForward.Normalize();
 
-					// Only set on mobile builds, so this branch needs the rotation source there.
-					float zRotation = -_iphoneRotation.m_ZRotationRadian;
+					// Only set on mobile builds; elsewhere no tilt is applied.
+					float zRotation = ( _iphoneRotation != null ) ? -_iphoneRotation.m_ZRotationRadian : 0.0f;
 
 					zRotation = Mathf.Clamp( zRotation, -0.087f, 0.087f );
 

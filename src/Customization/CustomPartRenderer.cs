@@ -53,7 +53,7 @@ namespace Fenrivel.Customization
             {
                 // Null when no element has been chosen or the key is not in the collection; most
                 // callers dereference this result without a check.
-                if (_customElementDict.ContainsKey(_currentElementKey))
+                if (_currentElementKey != null && _customElementDict.ContainsKey(_currentElementKey))
                 {
                     return _customElementDict[_currentElementKey];
                 }
@@ -171,6 +171,9 @@ namespace Fenrivel.Customization
         /// </summary>
         public void UpdateSkinned()
         {
+            // No element for this part and model type: there is nothing to apply.
+            if (this.m_currentCustomElement == null)
+                return;
             this.UpdateCachMaskColorsMapping();
             foreach (MeshRendererWarper renderWraper in this._meshRendererWarpers)
             {

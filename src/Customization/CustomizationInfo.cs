@@ -41,11 +41,11 @@ namespace Fenrivel.Customization
         /// <param name="frameName">指定的框架名稱。</param>
         public ObjectUpgradeInfo[] GetObjectUpgradeInfoListByFrame(string frameName)
         {
-            // Reads the backing field directly, so it throws unless the m_customizationSetInfoes
-            // property has been read first to load the sets.
-            for (int index = 0; index < this._customizationSetInfoes.Length; ++index)
+            // Reads through the m_customizationSetInfoes property, which loads the sets when
+            // needed.
+            for (int index = 0; index < this.m_customizationSetInfoes.Length; ++index)
             {
-                CustomizationSetInfo singleSetInfo = this._customizationSetInfoes[index];
+                CustomizationSetInfo singleSetInfo = this.m_customizationSetInfoes[index];
                 if (singleSetInfo.m_modelCategory == EModelCategory.BIKE)
                 {
                     for (int index2 = 0; index2 < singleSetInfo.m_newPartInfoes.Count; ++index2)

@@ -73,14 +73,15 @@ namespace Fenrivel
 			currentTangent.y = 0;
 			currentTangent.Normalize();
 			int cuttingPoint = 0;
-			// Takes the last node at or after the current point whose tangent still faces within
-			// about 37 degrees of the current heading, or the final node.
+			// Cuts at the first node at or after the current point whose tangent turns more than
+			// about 37 degrees from the current heading, or at the final node.
 			for(int i = _levelConstructor.m_currentPointIndex ; i < spline.m_nodeCount ; ++i)
 			{
 				if(i == spline.m_nodeCount-1 || 
-					(Vector3.Dot(spline.GetTangent(i,0),currentTangent) >= 0.8f && i > 0))
+					(Vector3.Dot(spline.GetTangent(i,0).normalized,currentTangent) < 0.8f && i > 0))
 				{
 					cuttingPoint = i;
+					break;
 				}
 			}
 			Vector3 spawnCenter,spawnRight,spawnDirection;

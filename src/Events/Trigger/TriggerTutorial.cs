@@ -36,9 +36,9 @@ namespace Fenrivel.Events.Trigger
 						break;
 				}
 				
-				// A new manager is created on every enabled entry, since nothing disables this
-				// trigger.
+				// The manager is created once; the trigger then disables itself.
 				Instantiate(m_tutorialHUDManager);
+				this.enabled = false;
 			}
 		}
 	}

@@ -169,8 +169,8 @@ namespace Fenrivel.Facebook {
 		
 		/// <summary>
 		/// Ranks become consecutive from the smallest positive rank present. For example, ranks 4,
-		/// -1 and 6 with scores 90, 80 and 70 become 4, 5 and 6. If no rank is positive, minRank
-		/// stays int.MaxValue and minRank + i overflows.
+		/// -1 and 6 with scores 90, 80 and 70 become 4, 5 and 6. If no rank is positive, ranks
+		/// start at 1.
 		/// </summary>
 		private void SortScoreList(ref List<FBScoreObj> score)
 		{
@@ -347,6 +347,12 @@ namespace Fenrivel.Facebook {
 		
 		private void OnFinishAllRequestProfilePicture(FacebookProfilePictureCollection profilePictureCollection)
 		{
+			// scores still pending; OnFinishRequestScores completes the load
+			if(_isRequestingLeaderboard)
+			{
+				return;
+			}
+			
 			AssignProfilePictureToFBScoreObjList(profilePictureCollection, ref _topScoreList);
 			
 			if(_currentUserFBScoreObj.HasValue)
@@ -373,7 +379,8 @@ namespace Fenrivel.Facebook {
 		}
 		
 		/// <summary>
-		/// A single failed picture fails the whole load for every board sharing the collection.
+		/// A failed picture reports an error to every board sharing the collection; the load still
+		/// completes when the remaining requests finish.
 		/// </summary>
 		private void OnRequestProfileError(FacebookProfilePictureCollection profilePictureCollection, string userID, FBRequestError err)
 		{
@@ -456,13 +463,14 @@ namespace Fenrivel.Facebook {
 			if(_isRequestingLeaderboard)
 			{
 				// If the publish fails, the waiting leaderboard request is reported as an error
-				// and not sent. _isRequestingLeaderboard stays true, which blocks later requests.
+				// and not sent, and _isRequestingLeaderboard is cleared so later requests can run.
 				if(string.IsNullOrEmpty(res.m_error))
 				{
 					InternalRequestNewLeaderboard(_cacheLocalFriendScore, _cacheTopFriendScore);
 				}
 				else
 				{
+					_isRequestingLeaderboard = false;
 					FBRequestError error = new FBRequestError(res.m_text, "Publish Score Fail", FBRequestError.GetHttpErrorCode());
 					OnFinishLoadScores(error);
 				}

@@ -178,6 +178,7 @@ namespace Fenrivel.Facebook
                 // /unregisterLogin replies.
                 _registerLoginWithAmazon = false;
                 _isProfileInfoAndPictureReadyYet = false;
+                _needToCallLoadProfileCallbackLater = false;
 
                 var postForm = new Dictionary<string, string>();
                 postForm.Add("user_id", FB.UserId);
@@ -226,6 +227,7 @@ namespace Fenrivel.Facebook
             tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             tex.Apply();
             byte[] screenshot = tex.EncodeToPNG();
+            GameObject.Destroy(tex);
 
             var wwwForm = new WWWForm();
             wwwForm.AddField("message", "Play now at https://play.example/game");
@@ -237,6 +239,10 @@ namespace Fenrivel.Facebook
         private void PostCallback(FBResult response)
         {
             Debug.Log("FB PostCallback Result = " + response.Error + " String = " + response.ToString());
+            if (me_onFacebookPosted != null)
+            {
+                me_onFacebookPosted(response);
+            }
         }
 
         public static void AppRequest(string message,
@@ -414,6 +420,7 @@ namespace Fenrivel.Facebook
                 // Delivers a profile result that arrived before the backend accepted the login.
                 if (_needToCallLoadProfileCallbackLater && me_onFacebookLoadCurrentUserProfile != null)
                 {
+                    _needToCallLoadProfileCallbackLater = false;
                     me_onFacebookLoadCurrentUserProfile(_cachLoadProfileError, m_UserID, m_userProfilePicture, m_userProfileName);
                     _cachLoadProfileError = null;
                 }

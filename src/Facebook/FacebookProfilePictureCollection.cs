@@ -105,8 +105,8 @@ namespace Fenrivel.Facebook
                 {
                     return false;
                 }
-                // Also true before any request is made; failed requests stay in the waiting set,
-                // so one failure keeps this false.
+                // Also true before any request is made; failed requests leave the waiting set,
+                // so this can be true while some IDs still have no picture.
                 return this.m_idWaitingProfilePictureRequests.Count == 0;
             }
         }
@@ -228,12 +228,20 @@ namespace Fenrivel.Facebook
             }
             else
             {
+                m_idWaitingProfilePictureRequests.Remove(userID);
+                // Every failure is logged for retry, whether or not an error listener exists.
+                m_idErrorRequest.Add(userID);
                 if (_onRequestProfilePictureError != null)
                 {
-                    // A failure is only logged for retry while an error listener exists; otherwise
-                    // RetryRequestThatHaveError never sees this ID.
-                    m_idErrorRequest.Add(userID);
                     _onRequestProfilePictureError(this, userID, error.Value);
+                }
+
+                if (m_isFinishAllRequestProfilePicture)
+                {
+                    if (_onFinishAllRequest != null)
+                    {
+                        _onFinishAllRequest(this);
+                    }
                 }
             }
         }

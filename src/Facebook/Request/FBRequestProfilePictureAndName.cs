@@ -67,9 +67,10 @@ namespace Fenrivel.Facebook.Request {
 	        }
 
 	        if (error != null) {
-		        // A picture error only sets the flag; the listener is notified only from the info
-		        // path.
+		        // A picture error sets the flag and reports the error once; a later info result is
+		        // then ignored.
 		        _hasError = true;
+		        OnFinishLoadProfile(error, userID, null, null);
 		        return;
 	        } else {
 		        _isFinishLoadProfilePicture = true;

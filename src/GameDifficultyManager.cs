@@ -194,6 +194,7 @@ namespace Fenrivel
 		public void LoadXML(string fileName)
 		{
 			_difficultyInfoList.Clear();
+			_columnDifficultyInfoLookUp.Clear();
 			
 			TextAsset txtAsset = Resources.Load("XML/" + fileName) as TextAsset;
 	
@@ -266,9 +267,6 @@ namespace Fenrivel
 									switch ((reader.Value as string).Trim())
 									{
 									case "Level":
-										// Dictionary.Add throws on a duplicate key, so calling
-										// LoadXML a second time without clearing this lookup fails
-										// on the first header cell.
 										_columnDifficultyInfoLookUp.Add(colIndex, EDifficultyColumnType.CT_LEVEL);
 										break;
 									case "Name":
@@ -307,8 +305,8 @@ namespace Fenrivel
 							}
 							else if (rowIndex >= 0  && currentSectionType == EDataSectionType.DST_DIFFICULTY && currentNodeName == "Data") 
 							{
-								// Throws KeyNotFoundException when a data row has more Data cells
-								// than the header row mapped.
+								// Data cells whose column has no mapped header are skipped.
+								if (_columnDifficultyInfoLookUp.ContainsKey(colIndex))
 								switch (_columnDifficultyInfoLookUp[colIndex])
 								{
 								case EDifficultyColumnType.CT_LEVEL:

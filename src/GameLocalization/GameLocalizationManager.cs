@@ -43,14 +43,15 @@ namespace Fenrivel.GameLocalization
 				   (languageCode == "zh" && _localization.languages[i].name == "zho") ||
 				   (languageCode == "zho" && _localization.languages[i].name == "zh"))
 				{
+					languageCode = _localization.languages[i].name;
 					foundLanguage = true;
 					break;
 				}
 			}
 			if(foundLanguage)
 			{
-				// The device code is stored as read, so a "zh"/"zho" match keeps the device form
-				// rather than the table's name.
+				// The table's name is stored, so a "zh"/"zho" match uses the table's form
+				// rather than the device form.
 				_localization.currentLanguage = languageCode;
 			}
 			else

@@ -263,6 +263,7 @@ namespace Fenrivel
 			_timeScaleState = ETimeScaleStates.ETSS_NORMAL;
 			_wrenchNumberToContinue = 1;
 			m_coinCount = 0;
+			m_scoreItemScore = 0;
 			m_wrenchCount = 0;
 			_targetTimeScale = 1;			
 			Time.timeScale = _targetTimeScale;
@@ -895,14 +896,14 @@ namespace Fenrivel
 		/// <summary>
 		/// Every reason is recorded, even when the state is not RUN or COUNT_DOWN. Only the pause
 		/// taken while running or counting down saves the state and time scale. A pause during a
-		/// countdown keeps the earlier cached state, which the countdown will return to.
+		/// resume countdown keeps the earlier cached state, which the countdown will return to.
 		/// </summary>
 		void PauseGame(EPauseReason reason)
 		{
 			_pauseReasonSet.Add(reason);
 			if(_state == EState.RUN || _state == EState.COUNT_DOWN)
 			{
-				if(_state != EState.COUNT_DOWN)
+				if(_state != EState.COUNT_DOWN || _countDownType != ECountDownType.ECDT_RESUME)
 				{
 					_cachStateWhenPause = _state;
 				}

@@ -60,9 +60,9 @@ namespace Fenrivel.HUD
             base.OnInitialize();
             _currentSpecialLabelAlphaTween = _currentLevelSkillLabel.gameObject.GetComponent(typeof(TweenAlpha)) as TweenAlpha;
             _nextSpecialLabelAlphaTween = _nextLevelSkillLabel.gameObject.GetComponent(typeof(TweenAlpha)) as TweenAlpha;
-            // Only the current-level tween drives the cycle, so both labels switch together once
+            // Only the next-level tween drives the cycle, so both labels switch together once
             // per fade.
-            _currentSpecialLabelAlphaTween.onFinished += OnAlphaTweenFinished;
+            _nextSpecialLabelAlphaTween.onFinished += OnAlphaTweenFinished;
             _upgradeButtonCallBack.m_OnPress += OnUpgradeButtonClick;
             _closeButtonCallBack.m_OnPress += OnClosePopupClick;
         }
@@ -100,7 +100,7 @@ namespace Fenrivel.HUD
                 if (_currentSpecialSkillList.Count > 1)
                 {
                     _currentSpecialLabelAlphaTween.Reset();
-                    // The cycle is only started when the current level has two or more skills.
+                    // The current fade is only started when the current level has two or more skills.
                     _currentSpecialLabelAlphaTween.Play(true);
                 }
             }

@@ -32,8 +32,8 @@ namespace Fenrivel.HUD.Friend {
                 // position it
                 Vector3 scoreboardBgPos = m_uiCameraTransform.InverseTransformPoint(m_scoreboardBackgroundTransform.position);
                 // The offset is half the space left above the background, measured in camera
-                // space. For 720 and 615 it is 52.5.
-                scoreboardBgPos.y =  0.5f * (activeHeight - scoreboardBgScaleY);
+                // space. For 720 and 615 it is 52.5 downwards.
+                scoreboardBgPos.y = -0.5f * (activeHeight - scoreboardBgScaleY);
                 Vector3 snapGrid = m_uiCameraTransform.TransformPoint(scoreboardBgPos);
 
                 Vector3 newPos = snapGrid;

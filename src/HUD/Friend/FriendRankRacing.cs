@@ -58,7 +58,9 @@ namespace Fenrivel.HUD.Friend{
 		#endregion
 		
 		private void OnLeaderboardTimestampChange(ELeaderboardTimestamp timestamp){
-			SwitchRacingTrack(timestamp);			
+			if(_isInitializeRacingInfo){
+				SwitchRacingTrack(timestamp);
+			}
 		}
 
 		// True if they would go through -25 degrees reflection region

@@ -92,8 +92,8 @@ namespace Fenrivel.HUD
 				if (m_points == null)
 				{
 					m_points 			= new List<Vector3>();
-					_vertexCount		= m_points.Count;
 				}
+				_vertexCount		= m_points.Count;
 				
 				_cachTransform 		= transform;
 				
@@ -105,7 +105,7 @@ namespace Fenrivel.HUD
 				_mesh.hideFlags 	= HideFlags.HideAndDontSave;
 				
 				_isInitialize		= true;
-				_lineChanged		= false;
+				_lineChanged		= true;
 			}
 		}
 		

@@ -33,12 +33,13 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 			    string bodyMessage,
 			    string headerMessage)
 	    {
+		    _action1ButtonCallback.m_OnClick -= _buttonAction1;
+		    _action2ButtonCallback.m_OnClick -= _buttonAction2;
 		    _buttonAction1 = buttonAction1;
 		    _buttonAction2 = buttonAction2;
 		    
-		    // These callbacks are added on top of OnClickButton. They are removed only once the
-		    // hide tween finishes, so calling Set twice before then leaves the earlier callbacks
-		    // attached.
+		    // These callbacks are added on top of OnClickButton. Any earlier ones are removed
+		    // first; these are removed once the hide tween finishes.
 		    _action1ButtonCallback.m_OnClick += _buttonAction1;
 		    _action2ButtonCallback.m_OnClick += _buttonAction2;
 		    

@@ -29,9 +29,9 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
         
         public void Set(Action buttonAction ,  string actionButtonMessage ,string bodyMessage , string headerMessage)
         {
+            _actionButtonCallback.m_OnClick -= _buttonAction;
             _buttonAction = buttonAction;
-            // Added on each call; it is removed only once the hide tween ends, so calling Set
-            // twice before that runs the earlier action as well.
+            // Any earlier action is removed first; this one is removed once the hide tween ends.
             _actionButtonCallback.m_OnClick += _buttonAction;
             _actionButtonLabel.text = actionButtonMessage;
             _bodyMessage.text = bodyMessage;

@@ -47,6 +47,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic.Tab {
 					_tweenPosition.Play( true );
 					if (!value) {
 						m_buyUseButton.m_show = false;
+						_showBuyUseButton = false;
 					}
 				}
 			}

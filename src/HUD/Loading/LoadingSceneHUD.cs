@@ -27,10 +27,12 @@ namespace Fenrivel.HUD.Loading {
 		private TweenAlpha _tweenAlpha;
 		private UICamera _cachCamera;
 		private LayerMask _cachEventMask;
+		private UICamera _blockedCamera;
 
 		private void Awake() {
 			_cachEventMask = 0;
 			_cachCamera = NGUITools.FindCameraForLayer(gameObject.layer).GetComponent(typeof(UICamera)) as UICamera;
+			_blockedCamera = _cachCamera;
 
 			if (m_showOnStart) {
 				m_loadingPanel.alpha = 1;
@@ -62,14 +64,12 @@ namespace Fenrivel.HUD.Loading {
 			_tweenAlpha.onFinished = OnTweenFinished;
 			// Input is blocked on the camera that is handling the current event if there is one,
 			// else on the camera for this layer.
-			if (UICamera.current != null) {
-				_cachEventMask = UICamera.current.eventReceiverMask;
-				UICamera.current.eventReceiverMask = 0;
+			UICamera blockCamera = UICamera.current != null ? UICamera.current : _cachCamera;
+			if (blockCamera.eventReceiverMask != 0) {
+				_cachEventMask = blockCamera.eventReceiverMask;
+				_blockedCamera = blockCamera;
 			}
-			else {
-				_cachEventMask = _cachCamera.eventReceiverMask;
-				_cachCamera.eventReceiverMask = 0;
-			}
+			blockCamera.eventReceiverMask = 0;
 		}
 
 		public void Hide() {
@@ -93,12 +93,7 @@ namespace Fenrivel.HUD.Loading {
 			else if (Mathf.Approximately(tweenAlpha.to, 0)) { // Is fade out
 				// A mask of zero means input was never blocked here, so nothing is restored.
 				if (_cachEventMask != 0) {
-					if (UICamera.current != null) {
-						UICamera.current.eventReceiverMask = _cachEventMask;
-					}
-					else {
-						_cachCamera.eventReceiverMask = _cachEventMask;
-					}
+					_blockedCamera.eventReceiverMask = _cachEventMask;
 				}
 				if (me_onFinishFadeOut != null) {
 					me_onFinishFadeOut();

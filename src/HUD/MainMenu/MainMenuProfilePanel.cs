@@ -86,6 +86,7 @@ namespace Fenrivel.HUD.MainMenu
 					m_loadingPanel.SetActive(true);
 					
 					//Setup event
+					_facebookManager.me_onFacebookLoadCurrentUserProfile -= OnLoadProfile;
 					_facebookManager.me_onFacebookLoadCurrentUserProfile += OnLoadProfile;
 				}
 			}

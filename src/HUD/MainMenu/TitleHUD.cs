@@ -214,7 +214,12 @@ namespace Fenrivel.HUD.MainMenu
                 if (m_popupManager.IsShowAnyPopup())
                 {
                     PlayEscPressedAudio();
+                    bool wasSummaryShown = m_popupManager.IsShow(typeof(SummaryLastWeekWinnerHUD));
                     m_popupManager.HideLastPopup();
+                    if (wasSummaryShown && !m_popupManager.IsShow(typeof(SummaryLastWeekWinnerHUD)))
+                    {
+                        OnHideSummaryLastWeek();
+                    }
                 }
                 else
                 {

@@ -171,6 +171,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD
       {
          _levelLabel.gameObject.SetActive(true);
          _descUnderItemName.gameObject.SetActive(false);
+         _priceHUD.SetActive(true);
          
 
          int upgradePrice = PlayerProgressionInfo.GetCoinsRequiredForUpgradeAtLevel(level + 1);

@@ -235,9 +235,9 @@ namespace Fenrivel.HUD.NewRank
 
          GetRankIndex(currentScore, oldScore, scores, out nextIndex, out previousIndex, out friendLowerBound, out friendUpperBound);
 
-         // Count of the passed range, e.g. bounds 2..5 give 4; with no match the -1 indices give a
-         // meaningless count.
-         int totalFriend = friendUpperBound - friendLowerBound + 1;
+         // Count of the passed range, e.g. bounds 2..5 give 4; with no entry below the current
+         // score no friend was passed.
+         int totalFriend = (friendLowerBound == -1) ? 0 : friendUpperBound - friendLowerBound + 1;
 
          newRankInfoHUD.Setting(currentScore, totalFriend);
 
@@ -245,9 +245,9 @@ namespace Fenrivel.HUD.NewRank
          // last picks from an empty range.
          int segmentation = totalFriend / _totalShowFriends;
 
-         PlayerNewRankHUD[] friendRankHUD = new PlayerNewRankHUD[totalFriend];
+         PlayerNewRankHUD[] friendRankHUD = new PlayerNewRankHUD[Mathf.Min(totalFriend, Mathf.Min(_totalShowFriends, friendPos.Length))];
 
-         // One HUD per passed friend, each drawn at random from its own segment; the last segment
+         // One HUD per shown friend, each drawn at random from its own segment; the last segment
          // runs to the upper bound to take the remainder.
          for (int loop = 0; loop < friendRankHUD.Length; loop++)
          {

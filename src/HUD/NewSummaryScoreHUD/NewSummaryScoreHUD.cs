@@ -130,6 +130,7 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 		private Fenrivel.Audios.UIAudioManager _uiAudioManager;
 		private EState _nextStateAfterDelay;
 		private EState _state;
+		private bool _scoreAnimationFinished;
 
 		private enum EState
 		{
@@ -442,6 +443,7 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 		/// </summary>
 		private void OnFinishedScoreAnimation()
 		{
+			this._scoreAnimationFinished = true;
 			bool levelUp = false;
 			int oldLevel = this._playerProfile.m_currentLevel;
 
@@ -459,7 +461,7 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 			{
 				// The high-score sound already plays when there is a new high score, so level-up
 				// music plays only when there is not.
-				if (!this.DoWeGetNewHighScore())
+				if (!this.DoWeGetNewHighScore() && this._uiAudioManager != null)
 				{
 					this._uiAudioManager.PlayHighScoreMusic();
 				}
@@ -534,7 +536,7 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 			{
 				// Plays the count sound only on the first frame of the count, and not at all when
 				// the score is zero.
-				if ( this._currentDuration == 0.0f && this._finalBasicScoreValue > 0 )
+				if ( this._currentDuration == 0.0f && this._finalBasicScoreValue > 0 && this._uiAudioManager != null )
 				{
 					this._uiAudioManager.PlayScoreCountSound();
 				}
@@ -569,7 +571,8 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 					
 					if (this._state == EState.ES_LEVEL_BONUS_SCORE && 
 					    this._levelBonusRatio > 0.0f && 
-					    this._finalBasicScoreValue > 0)
+					    this._finalBasicScoreValue > 0 &&
+					    this._uiAudioManager != null)
 					{
 						this._uiAudioManager.PlayShortScoreCountSound();
 					}
@@ -617,8 +620,8 @@ namespace Fenrivel.HUD.NewSummaryScoreHUD
 			} break;
 			case EState.ES_SHOW_BUTTONS:
 			{
-				// Buttons and power-up charges wait until the level-up reward popup is closed.
-				if (!this.m_popupManager.IsShow(typeof(LevelUpRewardPopUp)))
+				// Buttons and power-up charges wait until the XP is added and the level-up reward popup is closed.
+				if (this._scoreAnimationFinished && !this.m_popupManager.IsShow(typeof(LevelUpRewardPopUp)))
 				{
 					if (Everyplay.IsRecordingSupported() && Everyplay.IsRecording())
 					{

@@ -184,6 +184,7 @@ namespace Fenrivel.HUD.Setting
             m_creditHUD.SetActive(false);
             m_inputSettingHUD.SetActive(true);
             m_soundSettingHUD.SetActive(true);
+            m_graphicSettingHUD.SetActive(true);
 			
 			// Waits one frame before updating the logout button.
 			StartCoroutine(DelayUpdateFacebookLogoutButton());

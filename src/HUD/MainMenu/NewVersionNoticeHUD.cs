@@ -44,6 +44,8 @@ namespace Fenrivel.HUD.MainMenu{
 		/// popup.
 		/// </summary>
 		private void OnOpenStoreCallback(bool isPress){
+			if(isPress)
+				return;
 			if(Application.platform == RuntimePlatform.Android)
 	        {
 	            Application.OpenURL("market://details?id=com.lantalio.fenrivel");

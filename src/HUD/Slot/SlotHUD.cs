@@ -154,6 +154,9 @@ namespace Fenrivel.HUD.Slot {
         }
 
         private void OnBuySlotButtonPress(bool isPress) {
+            if(isPress) {
+                return;
+            }
             m_popuManager.ShowPopup (typeof(SlotBuyPopup), this, _slotGood, _vem);
         }
 

@@ -108,7 +108,7 @@ namespace Fenrivel.HUD
 					_trickLinePool.Add(trickLine);
                 }
                 // Surplus lines are removed from the end of the pool until it matches patternSize.
-                for (int i = patternSize; i < _trickLinePool.Count; ++i)
+                for (int i = _trickLinePool.Count; i > patternSize; --i)
                 {
                     UISprite trickLine = _trickLinePool[_trickLinePool.Count - 1];
                     NGUITools.Destroy(trickLine.gameObject);

@@ -94,6 +94,12 @@ namespace Fenrivel.HUD.Tutorial
         {
             base.OnDestroy();
 
+            if (_jumpAndDuckButtons != null)
+            {
+                _jumpAndDuckButtons.me_onJumpButtonPress -= OnPressButton;
+                _jumpAndDuckButtons.me_onDuckButtonPress -= OnPressButton;
+            }
+
             if (_tweenBlinkingColor != null)
             {
                 _tweenBlinkingColor = null;

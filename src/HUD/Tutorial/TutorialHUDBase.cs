@@ -65,7 +65,7 @@ namespace Fenrivel.HUD.Tutorial
                     // Waits for the rest of the previous tutorial's animation plus 0.2 seconds;
                     // for example a 1 second tween at factor 0.25 gives 0.95 seconds.
                     float offset = animationTweener.duration * (1 - animationTweener.tweenFactor) + 0.2f;
-                    Play(offset, offset + _duration);
+                    Play(offset, _duration <= -1 ? _duration : offset + _duration);
                 }
                 else
                 {

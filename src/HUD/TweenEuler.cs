@@ -14,11 +14,8 @@ namespace Fenrivel.HUD
 
         protected override void OnUpdate(float factor, bool isFinished)
         {
-            // The rotation applied each frame is the gap between the target angle and the present
-            // one.
-            Vector3 diff = Vector3.Lerp(from, to, factor) - cachedTransform.localEulerAngles;
-
-            cachedTransform.Rotate(diff);
+            // The rotation each frame is set straight from the interpolated target angle.
+            cachedTransform.localRotation = Quaternion.Euler(Vector3.Lerp(from, to, factor));
         }
 
         /// <summary>

@@ -41,6 +41,7 @@ namespace Fenrivel.HUD
                         UITweener tweener = m_tweenGroups[i].m_tweens[j];
                         tweener.enabled = false;
                         tweener.Reset();
+                        tweener.onFinished -= OnFinishTweenGroup;
                     }
                 }
             }
@@ -50,6 +51,7 @@ namespace Fenrivel.HUD
 
         public void Play()
         {
+            StopAllCoroutines();
             Reset();
             PlayGroup(_groupIndex);
         }

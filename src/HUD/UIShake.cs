@@ -24,6 +24,7 @@ namespace Fenrivel.HUD
 
 		Vector3 _originalLocalPosition;
 		Quaternion _originalLocalRotation;
+		bool _isShaking;
  
 		private IRealTimeData _realTimeData;
 
@@ -56,8 +57,12 @@ namespace Fenrivel.HUD
 				// The pose is restored on the frame after the intensity reaches zero, and the
 				// component turns itself off until the next shake.
 				this.enabled = false;
-				_cachedTransform.localPosition = _originalLocalPosition;
-				_cachedTransform.localRotation = _originalLocalRotation;
+				if(_isShaking)
+				{
+					_cachedTransform.localPosition = _originalLocalPosition;
+					_cachedTransform.localRotation = _originalLocalRotation;
+					_isShaking = false;
+				}
 			}
 
 			if(!m_ignoreTimeScale)
@@ -75,12 +80,16 @@ namespace Fenrivel.HUD
 		//	Shake the object for the given duration with the given intensity.
 		public void Shake() 
 		{ 
-			// The pose is captured on every call, so shaking again mid-shake takes the already
-			// offset pose as the rest pose.
+			// The pose is captured only when no shake is running, so shaking again mid-shake
+			// keeps the original rest pose.
 			enabled = true;
 
-			_originalLocalPosition = _cachedTransform.localPosition;
-			_originalLocalRotation = _cachedTransform.localRotation;
+			if(!_isShaking)
+			{
+				_originalLocalPosition = _cachedTransform.localPosition;
+				_originalLocalRotation = _cachedTransform.localRotation;
+				_isShaking = true;
+			}
 
 			_currentShakeIntensity = m_shakeIntensity; 
 		}

@@ -43,7 +43,7 @@ namespace Fenrivel.HUD.WhilePlayHUD
 				// Spreads vertices evenly over the segments; the integer part picks the segment
 				// and the fraction the position within it. The last vertex lands on the last node
 				// with fraction 0.
-				float segmentPercent = ((_catmulSpline.m_nodeCount-1.0f) * i) / (_vertexCount - 1);
+				float segmentPercent = _vertexCount > 1 ? ((_catmulSpline.m_nodeCount-1.0f) * i) / (_vertexCount - 1) : 0f;
 
 				int segment = (int)segmentPercent;
 				float segmentOffsetPercent = segmentPercent - segment;

@@ -92,8 +92,8 @@ namespace Fenrivel.HUD.WhilePlayHUD
             }
             else
             {
-                _jumpBoundYPos = cam.WorldToScreenPoint(duckBound.min).y;
-                _duckBoundYPos = cam.WorldToScreenPoint(jumpBound.max).y;
+                _jumpBoundYPos = cam.WorldToScreenPoint(jumpBound.max).y;
+                _duckBoundYPos = cam.WorldToScreenPoint(duckBound.min).y;
             }
             
             // The midpoint between the inner edges divides the two zones; before Start finishes

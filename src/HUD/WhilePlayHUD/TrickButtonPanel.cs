@@ -374,9 +374,10 @@ namespace Fenrivel.HUD.WhilePlayHUD
                         _trickExpireProgressBar.sliderValue = timeLeft;
                         if (Time.realtimeSinceStartup > _trickActivateDurationLeft)
                         {
-                            // The state does not change here, so once the deadline passes this
-                            // fires on every frame until something else moves the state on.
+                            // Once the deadline passes the trick fails and the pattern is torn
+                            // down, which moves the state back to idle.
                             OnTrickFailed();
+                            Reset();
                         }
                         break;
                     case EState.WAIT_FOR_DEACTIVATED:

@@ -89,6 +89,7 @@ namespace Fenrivel.HUD.WhilePlayHUD {
 				else {
 					FBScoreObj? score	= _scoreHelper.GetNextFBScoreObj();
 					if( score.HasValue) {
+						_cachNextScore				= score.Value;
 						m_nextRank.m_score			= score.Value.m_score;
 						m_nextRank.m_profilePicture	= score.Value.m_profilePicture;
 						TweenAlpha.Begin( m_whilePlayPanel.gameObject, 0.5f, 1f);

@@ -619,9 +619,9 @@ namespace Fenrivel.IGP.VirtualEconomic
             VirtualGood vg;
             if (_allVirtualGood.TryGetValue(item.Id, out vg))
             {
-                // The amount is capped at maxAmount, but only when maxAmount is nonzero; with 0
-                // (unlimited) the check blocks every increase.
-                if (vg.m_amount < vg.m_maxAmount)
+                // The amount is capped at maxAmount, but only when maxAmount is nonzero; 0 means
+                // unlimited.
+                if (vg.m_maxAmount == 0 || vg.m_amount < vg.m_maxAmount)
                     vg.m_amount++;
             }
         }
@@ -698,9 +698,11 @@ namespace Fenrivel.IGP.VirtualEconomic
             foreach (var virtualGood in m_allVirtualGood.Values)
             {
                 VirtualGoodPart vgP = virtualGood as VirtualGoodPart;
-                // Parts that belong to a set are not saved one by one. Only colours, other goods
-                // and parts without a set are, and only when their amount is above the minimum.
-                if (vgP == null || vgP.m_setID == null)
+                // Parts of a set saved above as a whole are not saved one by one. Colours, other
+                // goods and all other parts are, and only when their amount is above the minimum.
+                VirtualGoodSetInfo partSet;
+                if (vgP == null || vgP.m_setID == null || !m_modelSetGood.TryGetValue(vgP.m_setID, out partSet)
+                    || !(partSet.m_canUseWholeSet && partSet.m_isThisSetFree == false))
                 {
                     if (virtualGood.m_amount > virtualGood.m_minAmount)
                         buyVirtualGoodInfo.Add(virtualGood.m_id, virtualGood.m_amount);

@@ -342,7 +342,7 @@ namespace Fenrivel.Level
 
 		private void ActivateAllGameAgents()
 		{
-			Component[] itemCoins = GetComponentsInChildren(typeof(ItemBase));
+			Component[] itemCoins = GetComponentsInChildren(typeof(ItemBase), true);
 			for (int c = 0; c < itemCoins.Length; ++c)
 			{
 				itemCoins[c].gameObject.SetActive(true);

@@ -171,7 +171,7 @@ namespace Fenrivel.Level
         /// </summary>
         public void Despawn()
         {
-            Object[] itemCoins = m_instance.GetComponentsInChildren(typeof(ItemCoin));
+            Object[] itemCoins = m_instance.GetComponentsInChildren(typeof(ItemCoin), true);
             for (int i = 0; i < itemCoins.Length; ++i)
             {
                 ItemCoin itemCoin = itemCoins[i] as ItemCoin;
@@ -179,7 +179,7 @@ namespace Fenrivel.Level
                 itemCoin.DestroyOrPutBackToPool();
             }
 
-            Object[] itemScores = m_instance.GetComponentsInChildren(typeof(ItemScore));
+            Object[] itemScores = m_instance.GetComponentsInChildren(typeof(ItemScore), true);
             for (int i = 0; i < itemScores.Length; ++i)
             {
                 ItemScore itemScore = itemScores[i] as ItemScore;

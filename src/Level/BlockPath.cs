@@ -62,6 +62,8 @@ namespace Fenrivel.Level
 			_usingBlockGroupInfoList	= new List<PrefabBlockGroupInfo>();	
 			_usingBlockInfoList			= new List<PrefabBlockInfo>();
 			m_beginTransform			= beginTransform;
+			_savedCheckPointsBlocks		= new List<PrefabBlockInfo>();
+			_randomOffsetIndexSet		= new HashSet<int>();
 			m_coinCount					= 0;
 			m_needToSpawnTrickBlock		= false;
 			_pool = poolDecorator.m_spawnPool;

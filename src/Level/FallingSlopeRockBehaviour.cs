@@ -77,7 +77,7 @@ namespace Fenrivel.Level
 
             if (_cachRigidbody.maxAngularVelocity < _angularVelocity)
             {
-                _cachRigidbody.maxAngularVelocity = 3f;
+                _cachRigidbody.maxAngularVelocity = _angularVelocity;
             }
 
             _initializeStopInfo = false;

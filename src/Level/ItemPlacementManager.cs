@@ -384,10 +384,9 @@ namespace Fenrivel.Level
 				return false;
 			}
 
-			// The numerator is the full elapsed time, not the time past the minimum. With min 30
-			// and max 60, elapsed 30 gives a ratio of 1 and a 100% chance per roll, so an item is
-			// always placed as soon as the minimum is reached.
-			float exceedRatio = (_gameInformaiton.m_playedTime - _baseItemPlacedPlaytimeStamp) / (m_maximumPlayTimeForPlaceItem - m_minimumPlayTimeForPlaceItem);
+			// The numerator is the time past the minimum. With min 30 and max 60, elapsed 30
+			// gives a ratio of 0 and elapsed 60 gives a ratio of 1, a 100% chance per roll.
+			float exceedRatio = (_gameInformaiton.m_playedTime - _baseItemPlacedPlaytimeStamp - m_minimumPlayTimeForPlaceItem) / (m_maximumPlayTimeForPlaceItem - m_minimumPlayTimeForPlaceItem);
 			exceedRatio = exceedRatio * exceedRatio * exceedRatio * 100.0f;
 			for (int j = 0; j < 5; j++)
 			{

@@ -782,7 +782,7 @@ namespace Fenrivel.Level{
 				_mainBlockPath.m_unusedCoinPoints.Clear();
 				_mainBlockPath.m_coinCount = 0;
 				_mainBlockPath.m_coinSpline.Clear();
-				if(_mainBlockPath.m_blockInstanceList.Count > 1){
+				if(_mainBlockPath.m_blockInstanceList.Count > 0){
 					InstanceBlockInfo junctionInstanceBlockInfo = _mainBlockPath.m_blockInstanceList[_mainBlockPath.m_blockInstanceList.Count - 1];
 					List<Transform> transformList = _mainBlockPath.m_alternativePointsList[index];
 					foreach(Transform trans in transformList){
@@ -967,7 +967,7 @@ namespace Fenrivel.Level{
 				if(info != m_currentInstantBlockInfo){
 					List<int> randomIndexList = CreateObstacleRandomIndexList();
 					foreach(ObstacleMarkPos markPos in info.m_obstaclePointsForInvincibleEffect){
-						PlaceObstacle(markPos, randomIndexList);
+						info.m_obstaclesForInvincible.Add(PlaceObstacle(markPos, randomIndexList));
 					}
 				}
 			}

@@ -119,7 +119,8 @@ namespace Fenrivel.Level
 				if(_lowestPoint > _cachRigidbody.position.y) {
 					// 현재 레벨이 최저점보다 하락함.
 					// 최저점을 갱신하고, 이후 바닥에 닿을 때 처리함.
-					if((_lowestPoint - _cachRigidbody.position.y) > Physics.minPenetrationForPenalty) {
+					if((_lowestPoint - _cachRigidbody.position.y) > Physics.minPenetrationForPenalty
+					   && Physics.Raycast(_cachRigidbody.position, Vector3.down, 10.0f * _size, _groundMask)) {
 						_lowestPoint = _cachRigidbody.position.y;
 						if(float.IsNaN(m_userDefineSpeed)) {
 							_targetVelocity = _cachRigidbody.velocity.magnitude;

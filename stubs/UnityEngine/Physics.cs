@@ -41,6 +41,11 @@ namespace UnityEngine
             }
             return hit;
         }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = -1)
+        {
+            RaycastHit hitInfo;
+            return Raycast(origin, direction, out hitInfo, distance, layerMask);
+        }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = -1)
         {
             return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);

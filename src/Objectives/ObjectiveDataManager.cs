@@ -144,9 +144,13 @@ namespace Fenrivel.Objectives
 									}
 
 
-									// An ID in the save that the XML no longer defines throws
-									// KeyNotFoundException.
-									ObjectiveBase objectiveBase = _objectivesMap[id];
+									// An ID in the save that the XML no longer defines is
+									// skipped.
+									ObjectiveBase objectiveBase;
+									if(!_objectivesMap.TryGetValue(id, out objectiveBase))
+									{
+										continue;
+									}
 									ObjectiveInfo objInfo = objectiveBase.GetInfo();
 									objInfo.m_state = (ObjectiveInfo.EState)state;
 									objInfo.m_intProgressValue = intProgressValue;

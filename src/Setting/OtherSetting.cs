@@ -59,13 +59,17 @@ namespace Fenrivel.Setting
 		}
 		
 		/// <summary>
-		/// Only the file path and the login-panel flag are copied, so a clone keeps its other
-		/// fields at constructor defaults.
+		/// The file path and every persisted value are copied, so a clone matches its source.
 		/// </summary>
 		public void CopySetting(OtherSetting setting)
 		{
 			m_filePath = setting.m_filePath;
 			m_showFBLoginPanel = setting.m_showFBLoginPanel;
+			m_selectedLanguage = setting.m_selectedLanguage;
+			m_showAnalyticsPermissionPanel = setting.m_showAnalyticsPermissionPanel;
+			m_enableAnalytics = setting.m_enableAnalytics;
+			m_everyplayEnabled = setting.m_everyplayEnabled;
+			m_advanceTrickMode = setting.m_advanceTrickMode;
 		}
         
         public OtherSetting Clone()

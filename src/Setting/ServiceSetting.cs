@@ -330,9 +330,9 @@ namespace Fenrivel.Setting
 					_baseSoundEffectVolume = clampValue;
 					if (me_onSoundEffectVolumeChange != null)
 					{
-						// This passes the base volume, not the master-scaled m_soundEffectVolume
-						// that the master setter sends.
-						me_onSoundEffectVolumeChange.Invoke(_baseSoundEffectVolume);
+						// This passes the master-scaled m_soundEffectVolume, as the master setter
+						// does.
+						me_onSoundEffectVolumeChange.Invoke(m_soundEffectVolume);
 					}
 				}
 			}

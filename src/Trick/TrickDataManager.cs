@@ -123,7 +123,7 @@ namespace Fenrivel.Trick
             {
                 if (pattern1.m_contentLockInfo == null)
                 {
-                    return -1;
+                    return pattern2.m_contentLockInfo == null ? 0 : -1;
                 }
                 if (pattern2.m_contentLockInfo == null)
                 {

@@ -38,6 +38,17 @@ namespace Fenrivel.Tests
 
 		private static readonly string[] SignInAndShow = { "tap _englishButton", "run 4", "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1", "show" };
 
+		[Fact]
+		public void TheLastWeeksSummaryClosedWithTheBackKeyStaysClosed()
+		{
+			string[] shown = HostProcess.Run(SignedUp(), "tap _englishButton", "run 4", "tap m_loginButtonCallback", "run 5", "tap m_okButtonCallBack", "run 3",
+				"show", "key Escape", "run 2", "show").Split("scene ");
+
+			Assert.Contains("SummaryLastWeekWinnerHUD", shown[1]);
+			Assert.DoesNotContain("SummaryLastWeekWinnerHUD", shown[2]);
+			Assert.Contains("DailyBonusPopup", shown[2]);
+		}
+
 		private static string Server(string data)
 		{
 			return File.ReadAllText(Path.Combine(data, "server", "gameserver.json"));

@@ -65,6 +65,35 @@ namespace Fenrivel.Tests
 			Assert.Contains("\"IsSetAlwaysShowControlScreen\":false", File.ReadAllText(Path.Combine(data, "inputSetting.json")));
 		}
 
+		[Fact]
+		public void ARiderWhoTapsNextAsSoonAsItShowsAfterANewHighScoreStillGetsTheRunsXP()
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
+			// The run ends on the fatal obstacle, about 84 s in; Next is tapped every fifth of a second from then on.
+			string[] next = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(System.Linq.Enumerable.Range(0, 75), i => new[] { "tap _onNextButtonCallBack", "run 0.2" }));
+			HostProcess.Run(data, Commands(FirstLaunch, Declined, ToTheGame, new[] { "tap _chooseGamePadButtonCallback", "run 86" }, next));
+
+			Assert.Matches("\"Level\":1,\"XP\":[1-9]", File.ReadAllText(Path.Combine(data, "localProfile.sav")));
+		}
+
+		[Fact]
+		public void ObjectivesSavedWithOneThatIsNoLongerDefinedStayActiveAfterARun()
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "global.json"), "{\"PlayTutorialTilt\":false,\"PlayTutorialHUD\":false}");
+			// Saved by an older version: objective 99 is no longer defined.
+			File.WriteAllText(Path.Combine(data, "objective_data.json"), "{\"ObjectiveStatus\":{\"99\":{\"state\":1,\"intProgressValue\":0},\"1\":{\"state\":1,\"intProgressValue\":0}}}");
+			HostProcess.Run(data, Commands(FirstLaunch, Declined, ToTheGame, new[]
+			{
+				"tap _chooseGamePadButtonCallback", "run 7", "key Escape", "run 1", "tap m_duringPauseExitButton", "run 1", "tap _quitYesButtonCallback", "run 3",
+			}));
+
+			Assert.Contains("\"1\":{\"state\":1", File.ReadAllText(Path.Combine(data, "objective_data.json")));
+		}
+
 		/// <summary>A returning rider with 500 coins (no tutorial) who books the booster of that button and plays.</summary>
 		private static string[] Booked(string data, string boosterButton, params string[] commands)
 		{

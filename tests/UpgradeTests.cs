@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Fenrivel.Tests
@@ -49,6 +50,21 @@ namespace Fenrivel.Tests
 			Assert.Contains("_coinLabel \"500\"", shown[2]);
 			Assert.Contains("_broosterDoubleXPButton\n        _countLabel \"0\"", shown[2]);
 			Assert.Contains("_buttonLabel \"Use\"", shown[2]);
+		}
+
+		[Fact]
+		public void ABoosterBookedWhileSignedInLeavesNoCoinsToSpendAfterALogout()
+		{
+			string data = HostProcess.NewDataFolder();
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "facebook.json"), "{\"id\": \"1001\", \"first_name\": \"Ana\", \"last_name\": \"Rider\", \"access_token\": \"token-1001\"}");
+			string[] shown = MainMenu.Run(data, "tap m_loginButton", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1",
+				"tap _readyButton", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show",
+				"tap _settingButtons", "run 1", "tap m_facebookLogoutButton", "run 2", "show");
+
+			Assert.Contains("_coinLabel \"200\"", shown[0]);
+			// The signed-out rider has no coins of its own; the 300 that the booking holds are not taken from them.
+			Assert.Contains("_coinLabel \"0\"", shown[1]);
 		}
 	}
 }

@@ -204,13 +204,13 @@ namespace Fenrivel.BikePlayer
 
         private struct TransformPair
         {
-            public Transform m_t1;
-            public Transform m_t2;
+            public Transform m_from;
+            public Transform m_to;
 
-            public TransformPair(Transform T1, Transform T2)
+            public TransformPair(Transform from, Transform to)
             {
-                m_t1 = T1;
-                m_t2 = T2;
+                m_from = from;
+                m_to = to;
             }
         }
 
@@ -228,9 +228,9 @@ namespace Fenrivel.BikePlayer
                 TransformPair pair = updatePair[0];
                 updatePair.RemoveAt(0);
 
-                foreach (Transform child in pair.m_t1)
+                foreach (Transform child in pair.m_from)
                 {
-                    Transform desChild = pair.m_t2.FindChild(child.name);
+                    Transform desChild = pair.m_to.FindChild(child.name);
                     desChild.position = child.position;
                     desChild.rotation = child.rotation;
                     desChild.localScale = child.localScale;
@@ -240,7 +240,7 @@ namespace Fenrivel.BikePlayer
                         updatePair.Add(new TransformPair(child, desChild));
                     }
                 }
-                pair.m_t1 = pair.m_t2 = null;
+                pair.m_from = pair.m_to = null;
             }
         }
     }

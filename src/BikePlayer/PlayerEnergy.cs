@@ -57,7 +57,7 @@ namespace Fenrivel.BikePlayer
             this._oneHitDeadMode = false;
             this._consumeRatio = 0f;
             this._pause = false;
-            this._pauseDuration = 0f;
+            this._resumeGraceTimeLeft = 0f;
         }
         #endregion
 
@@ -84,7 +84,7 @@ namespace Fenrivel.BikePlayer
         public float m_energyConsumeRate { get { return CONSUME_RATE * _consumeRatio; } }
 
         private bool _pause;
-        private float _pauseDuration;
+        private float _resumeGraceTimeLeft;
 
         public bool IsPaused()
         {
@@ -94,14 +94,14 @@ namespace Fenrivel.BikePlayer
         public void Pause()
         {
             _pause = true;
-            _pauseDuration = 0f;
+            _resumeGraceTimeLeft = 0f;
         }
 
         public void Resume()
         {
             _pause = false;
             // After a resume, running out is ignored for 0.5 s, though draining restarts at once.
-            _pauseDuration = 0.5f;
+            _resumeGraceTimeLeft = 0.5f;
         }
 
 		public void EnableOnHitDead()
@@ -146,9 +146,9 @@ namespace Fenrivel.BikePlayer
             if (_oneHitDeadMode || _pause)
                 return;
 
-            if (_pauseDuration > 0f)
+            if (_resumeGraceTimeLeft > 0f)
             {
-                _pauseDuration -= Time.deltaTime;
+                _resumeGraceTimeLeft -= Time.deltaTime;
             }
 
             if (!m_godMode)
@@ -184,7 +184,7 @@ namespace Fenrivel.BikePlayer
         {
             // Empty energy reports run-out only when not paused and the post-resume grace has
             // ended.
-            return !_pause && _pauseDuration <= 0f && m_currentRealEnergy <= 0f;
+            return !_pause && _resumeGraceTimeLeft <= 0f && m_currentRealEnergy <= 0f;
         }
     }
 }

@@ -357,7 +357,7 @@ namespace Fenrivel.Enviroment
             StringReader stringReader = new StringReader(textAsset.text);
             XmlTextReader reader = new XmlTextReader(stringReader);
 
-            string intenalString = "";
+            string currentNodeName = "";
             // Starts at -2 so that the row holding the start marker becomes -1 (the header row),
             // and the next row becomes 0, the first data row.
             int rowIndex = -2;
@@ -371,10 +371,10 @@ namespace Fenrivel.Enviroment
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
-                        intenalString = reader.Name;
+                        currentNodeName = reader.Name;
                         // Rows only count inside a section, so rows outside sections never shift
                         // the header and data numbering.
-                        if (dataSectionType != EDataSectionType.DST_INVALID && intenalString == "Row")
+                        if (dataSectionType != EDataSectionType.DST_INVALID && currentNodeName == "Row")
                         {
                             colIndex = 0;
                             rowIndex++;
@@ -404,7 +404,7 @@ namespace Fenrivel.Enviroment
                         // data parsing throw.
                         if (rowIndex == -1) // this is the firstRow of the XML
                         {
-                            if (intenalString == "Data")
+                            if (currentNodeName == "Data")
                             {
                                 if (dataSectionType == EDataSectionType.DST_ENVIRONMENT)
                                 {
@@ -493,7 +493,7 @@ namespace Fenrivel.Enviroment
                             }
                         }
 
-                        else if (rowIndex >= 0 && intenalString == "Data")
+                        else if (rowIndex >= 0 && currentNodeName == "Data")
                         {
                             if (dataSectionType == EDataSectionType.DST_ENVIRONMENT)
                             {
@@ -511,51 +511,51 @@ namespace Fenrivel.Enviroment
                                             environmentInfo);
                                         break;
                                     case EEnvironmentColumnType.ECT_FOREST_FLAT:
-                                        int value = int.Parse(reader.Value.Trim());
+                                        int forestFlatWeight = int.Parse(reader.Value.Trim());
                                         // Zero or negative weights are dropped, so that category
                                         // never appears in this mix. int.Parse throws on an empty
                                         // or non-numeric cell.
-                                        if (value > 0)
+                                        if (forestFlatWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(BlockInfo.EBlockCategory.FOREST_FLAT,
-                                                value);
+                                                forestFlatWeight);
                                         break;
                                     case EEnvironmentColumnType.ECT_FOREST_UPHILL:
-                                        int value2 = int.Parse(reader.Value.Trim());
-                                        if (value2 > 0)
+                                        int forestUphillWeight = int.Parse(reader.Value.Trim());
+                                        if (forestUphillWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(
-                                                BlockInfo.EBlockCategory.FOREST_UPHILL, value2);
+                                                BlockInfo.EBlockCategory.FOREST_UPHILL, forestUphillWeight);
                                         break;
                                     case EEnvironmentColumnType.ECT_FOREST_DOWNHILL:
-                                        int value3 = int.Parse(reader.Value.Trim());
-                                        if (value3 > 0)
+                                        int forestDownhillWeight = int.Parse(reader.Value.Trim());
+                                        if (forestDownhillWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(
-                                                BlockInfo.EBlockCategory.FOREST_DOWNHILL, value3);
+                                                BlockInfo.EBlockCategory.FOREST_DOWNHILL, forestDownhillWeight);
                                         break;
                                     case EEnvironmentColumnType.ECT_GRASS_FIELD:
-                                        int value4 = int.Parse(reader.Value.Trim());
-                                        if (value4 > 0)
+                                        int grassFieldWeight = int.Parse(reader.Value.Trim());
+                                        if (grassFieldWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(
-                                                BlockInfo.EBlockCategory.GRASS_FIELD_ELEPHANT, value4);
+                                                BlockInfo.EBlockCategory.GRASS_FIELD_ELEPHANT, grassFieldWeight);
                                         break;
                                     case EEnvironmentColumnType.ECT_CAVE:
-                                        int value5 =
+                                        int caveWeight =
                                             int.Parse(reader.Value.Trim());
-                                        if (value5 > 0)
+                                        if (caveWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(
-                                                BlockInfo.EBlockCategory.CAVE, value5);
+                                                BlockInfo.EBlockCategory.CAVE, caveWeight);
                                         break;
                                     case EEnvironmentColumnType.ECT_CASTLE:
-                                        int value6 =
+                                        int castleWeight =
                                             int.Parse(reader.Value.Trim());
-                                        if (value6 > 0)
+                                        if (castleWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(
-                                                BlockInfo.EBlockCategory.CASTLE, value6);
+                                                BlockInfo.EBlockCategory.CASTLE, castleWeight);
                                         break;
                                     case EEnvironmentColumnType.ECT_CASTLE_INDOOR:
-                                        int value7 = int.Parse(reader.Value.Trim());
-                                        if (value7 > 0)
+                                        int castleIndoorWeight = int.Parse(reader.Value.Trim());
+                                        if (castleIndoorWeight > 0)
                                             environmentInfo.AddNewEnvironmentInfo(
-                                                BlockInfo.EBlockCategory.CASTLE_INDOOR, value7);
+                                                BlockInfo.EBlockCategory.CASTLE_INDOOR, castleIndoorWeight);
                                         break;
                                 }
 
@@ -591,7 +591,7 @@ namespace Fenrivel.Enviroment
                                         environmentPattern.m_patternEntryList.Add(entry);
                                         break;
                                     case EEnvironmentPatternColumnType.ECT_DIFFICULTY:
-                                        int value =
+                                        int difficultyLevel =
                                             int.Parse(reader.Value.Trim());
                                         // Each of the following columns patches the last entry
                                         // added. PatternInfoEntry is read, changed and written
@@ -599,31 +599,31 @@ namespace Fenrivel.Enviroment
                                         int lastElementIndex = environmentPattern.m_patternEntryList.Count;
                                         if (lastElementIndex > 0)
                                         {
-                                            EnvironmentPatternInfo.PatternInfoEntry newEntry1 = environmentPattern.m_patternEntryList[lastElementIndex - 1];
-                                            newEntry1.m_difficultyLevel = value;
-                                            environmentPattern.m_patternEntryList[lastElementIndex - 1] = newEntry1;
+                                            EnvironmentPatternInfo.PatternInfoEntry lastEntry = environmentPattern.m_patternEntryList[lastElementIndex - 1];
+                                            lastEntry.m_difficultyLevel = difficultyLevel;
+                                            environmentPattern.m_patternEntryList[lastElementIndex - 1] = lastEntry;
                                         }
 
                                         break;
                                     case EEnvironmentPatternColumnType.ECT_TIME:
-                                        int value2 =
+                                        int duration =
                                             int.Parse(reader.Value.Trim());
                                         int lastElementIndex2 = environmentPattern.m_patternEntryList.Count;
                                         if (lastElementIndex2 > 0)
                                         {
-                                            EnvironmentPatternInfo.PatternInfoEntry newEntry1 = environmentPattern.m_patternEntryList[lastElementIndex2 - 1];
-                                            newEntry1.m_duration = value2;
-                                            environmentPattern.m_patternEntryList[lastElementIndex2 - 1] = newEntry1;
+                                            EnvironmentPatternInfo.PatternInfoEntry lastEntry = environmentPattern.m_patternEntryList[lastElementIndex2 - 1];
+                                            lastEntry.m_duration = duration;
+                                            environmentPattern.m_patternEntryList[lastElementIndex2 - 1] = lastEntry;
                                         }
                                         break;
                                     case EEnvironmentPatternColumnType.ECT_SCORE:
-                                        int value3 = int.Parse(reader.Value.Trim());
+                                        int score = int.Parse(reader.Value.Trim());
                                         int lastElementIndex3 = environmentPattern.m_patternEntryList.Count;
                                         if (lastElementIndex3 > 0)
                                         {
-                                            EnvironmentPatternInfo.PatternInfoEntry newEntry1 = environmentPattern.m_patternEntryList[lastElementIndex3 - 1];
-                                            newEntry1.m_score = value3;
-                                            environmentPattern.m_patternEntryList[lastElementIndex3 - 1] = newEntry1;
+                                            EnvironmentPatternInfo.PatternInfoEntry lastEntry = environmentPattern.m_patternEntryList[lastElementIndex3 - 1];
+                                            lastEntry.m_score = score;
+                                            environmentPattern.m_patternEntryList[lastElementIndex3 - 1] = lastEntry;
                                         }
                                         break;
 
@@ -645,33 +645,33 @@ namespace Fenrivel.Enviroment
                                             int lastElementIndex4 = environmentPattern.m_patternEntryList.Count;
                                             if (lastElementIndex4 > 0)
                                             {
-                                                EnvironmentPatternInfo.PatternInfoEntry newEntry1 = environmentPattern.m_patternEntryList[lastElementIndex4 - 1];
+                                                EnvironmentPatternInfo.PatternInfoEntry lastEntry = environmentPattern.m_patternEntryList[lastElementIndex4 - 1];
                                                 int targetIndex = int.Parse(strArr[1]);
-                                                newEntry1.m_actions.Add(EnvironmentPatternInfo.PatternInfoEntry.EActionTypes.AT_JUMP, targetIndex);
+                                                lastEntry.m_actions.Add(EnvironmentPatternInfo.PatternInfoEntry.EActionTypes.AT_JUMP, targetIndex);
                                             }
                                         }
                                         break;
                                     
                                     case EEnvironmentPatternColumnType.ECT_TIME_SCALE:
-                                        float value4 =
+                                        float timeScale =
                                             float.Parse(reader.Value.Trim());
                                         int lastElementIndex5 = environmentPattern.m_patternEntryList.Count;
                                         if (lastElementIndex5 > 0)
                                         {
-                                            EnvironmentPatternInfo.PatternInfoEntry newEntry1 = environmentPattern.m_patternEntryList[lastElementIndex5 - 1];
-                                            newEntry1.m_timeScale = value4;
-                                            environmentPattern.m_patternEntryList[lastElementIndex5 - 1] = newEntry1;
+                                            EnvironmentPatternInfo.PatternInfoEntry lastEntry = environmentPattern.m_patternEntryList[lastElementIndex5 - 1];
+                                            lastEntry.m_timeScale = timeScale;
+                                            environmentPattern.m_patternEntryList[lastElementIndex5 - 1] = lastEntry;
                                         }
                                         break;
 
                                     case EEnvironmentPatternColumnType.ECT_TURNING:
-                                        int value5 = int.Parse(reader.Value.Trim());
+                                        int turning = int.Parse(reader.Value.Trim());
                                         int lastElementIndex6 = environmentPattern.m_patternEntryList.Count;
                                         if (lastElementIndex6 > 0)
                                         {
-                                            EnvironmentPatternInfo.PatternInfoEntry newEntry1 = environmentPattern.m_patternEntryList[lastElementIndex6 - 1];
-                                            newEntry1.m_turning = value5;
-                                            environmentPattern.m_patternEntryList[lastElementIndex6 - 1] = newEntry1;
+                                            EnvironmentPatternInfo.PatternInfoEntry lastEntry = environmentPattern.m_patternEntryList[lastElementIndex6 - 1];
+                                            lastEntry.m_turning = turning;
+                                            environmentPattern.m_patternEntryList[lastElementIndex6 - 1] = lastEntry;
                                         }
                                         break;
                                 }
@@ -793,12 +793,12 @@ namespace Fenrivel.Enviroment
                         {
                             _currentEnvironmentPatternEntryIndex = 0;
                         }
-                        EnvironmentPatternInfo.PatternInfoEntry entry1;
-                        GetCurrentEnvironmentPatternInfoEntry(out entry1);
-                        _currentEnvironmentDuration = entry1.m_duration;
-                        _currentLevelTimeScale = entry1.m_timeScale;
-                        _currentEnvironmentScore = entry1.m_score;
-                        _currentTurningPercentage = entry1.m_turning;
+                        EnvironmentPatternInfo.PatternInfoEntry nextEntry;
+                        GetCurrentEnvironmentPatternInfoEntry(out nextEntry);
+                        _currentEnvironmentDuration = nextEntry.m_duration;
+                        _currentLevelTimeScale = nextEntry.m_timeScale;
+                        _currentEnvironmentScore = nextEntry.m_score;
+                        _currentTurningPercentage = nextEntry.m_turning;
 
                         // Logging
                         EnvironmentPatternInfo.PatternInfoEntry printEntry;

@@ -25,11 +25,11 @@ namespace Fenrivel.Environment
         #region Engine
         void Start()
         {
-            GameObject gameObject = GameObject.Find("LevelConstructor");
-            _levelInfo = (gameObject.GetComponent(typeof(ILevelInfo)) as ILevelInfo);
+            GameObject levelConstructorObject = GameObject.Find("LevelConstructor");
+            _levelInfo = (levelConstructorObject.GetComponent(typeof(ILevelInfo)) as ILevelInfo);
 
-            GameObject gameObject2 = GameObject.Find("GameManager");
-            _gameInfo = (gameObject2.GetComponent(typeof(IGameInformation)) as IGameInformation);
+            GameObject gameManagerObject = GameObject.Find("GameManager");
+            _gameInfo = (gameManagerObject.GetComponent(typeof(IGameInformation)) as IGameInformation);
 
             // INVALID is used as the starting category, so the first Update always runs the
             // switch.

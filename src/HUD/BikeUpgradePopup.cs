@@ -68,7 +68,7 @@ namespace Fenrivel.HUD
         }
 
         /// <summary>
-        /// Expects, in order: current speed (int), current skills (List&lt;string&gt;), next speed
+        /// Expects, in order: current energy (int), current skills (List&lt;string&gt;), next energy
         /// (int), next skills (List&lt;string&gt;), coin price (uint), bike frame key (string),
         /// bike name key (string). A wrong type throws on cast.
         /// </summary>
@@ -85,8 +85,8 @@ namespace Fenrivel.HUD
             _currentSpecialLabelAlphaTween.enabled = false;
             _currentLevelSkillLabel.alpha = 1.0f;
 
-            int speedAtCurrentLevel = (int)setting[0];
-            _currentLevelEnergyLabel.text = speedAtCurrentLevel.ToString();
+            int currentLevelEnergy = (int)setting[0];
+            _currentLevelEnergyLabel.text = currentLevelEnergy.ToString();
 
             object skillAtCurrentLevel = setting[1];
             _currentSpecialSkillList = (List<string>)skillAtCurrentLevel;
@@ -105,8 +105,8 @@ namespace Fenrivel.HUD
                 }
             }
             
-            speedAtCurrentLevel = (int)setting[2];
-            _nextLevelEnergyLabel.text = speedAtCurrentLevel.ToString();
+            int nextLevelEnergy = (int)setting[2];
+            _nextLevelEnergyLabel.text = nextLevelEnergy.ToString();
 
             object skillAtNextLevel = setting[3];
             _nextSpecialSkillList = (List<string>)skillAtNextLevel;

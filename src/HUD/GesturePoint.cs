@@ -80,12 +80,12 @@ namespace Fenrivel.HUD
 			{
 				_uiTweenScale.style = UITweener.Style.PingPong;
 				
-				Vector3 toColor = _uiTweenScale.from;
-				toColor *= 1.5f;
+				Vector3 toScale = _uiTweenScale.from;
+				toScale *= 1.5f;
 				// Z stays at 1 so the scale pulse is flat in depth. For example, a from of
 				// (40,40,1) gives a to of (60,60,1).
-				toColor.z = 1.0f;
-				_uiTweenScale.to = toColor;
+				toScale.z = 1.0f;
+				_uiTweenScale.to = toScale;
 				
 				_uiTweenScale.Play(true);
 				
@@ -99,10 +99,10 @@ namespace Fenrivel.HUD
 			_uiTweenScale.method = UITweener.Method.EaseOut;
 			_uiTweenScale.duration = 0.25f;
 			
-			Vector3 toColor = _uiTweenScale.from;
+			Vector3 toScale = _uiTweenScale.from;
 			// Unlike PlayAnimation, z is scaled here too, so a from of (40,40,1) gives
 			// (60,60,1.5).
-			_uiTweenScale.to = toColor * 1.5f;
+			_uiTweenScale.to = toScale * 1.5f;
 			
 			_uiTweenScale.Play(true);
 			

@@ -21,12 +21,12 @@ namespace Fenrivel.HUD.Tutorial
             if (_additionalHUDString != string.Empty)
             {
                 print("1_additionalHUDString = " + _additionalHUDString);
-                GameObject listLeaderHUD = GameObject.Find(_additionalHUDString);
-                if (listLeaderHUD != null)
+                GameObject additionalHUD = GameObject.Find(_additionalHUDString);
+                if (additionalHUD != null)
                 {
                     print("1");
-                    listLeaderHUD.SetActive(false);
-                    _hiddenAdditionalHUD = listLeaderHUD;
+                    additionalHUD.SetActive(false);
+                    _hiddenAdditionalHUD = additionalHUD;
                 }
             }
 
@@ -40,11 +40,11 @@ namespace Fenrivel.HUD.Tutorial
                 print("2_additionalHUDString = " + _additionalHUDString);
                 // The stored reference is preferred because GameObject.Find does not return
                 // inactive objects.
-                GameObject listLeaderHUD = _hiddenAdditionalHUD != null ? _hiddenAdditionalHUD : GameObject.Find(_additionalHUDString);
-                if (listLeaderHUD != null)
+                GameObject additionalHUD = _hiddenAdditionalHUD != null ? _hiddenAdditionalHUD : GameObject.Find(_additionalHUDString);
+                if (additionalHUD != null)
                 {
                     print("2");
-                    listLeaderHUD.SetActive(true);
+                    additionalHUD.SetActive(true);
                 }
             }
         

@@ -29,7 +29,7 @@ namespace Fenrivel.HUD.Tutorial
         {
             _jumpAndDuckButtons = GameSceneFactory.GetJumpAndDuckButtons();
 
-            Transform transform = null;
+            Transform buttonTransform = null;
             if (_pressType == ETutorialButtonPressType.JUMP)
             {
                 if (_descriptionLabel != null)
@@ -38,7 +38,7 @@ namespace Fenrivel.HUD.Tutorial
                 }
                 
                 _jumpAndDuckButtons.me_onJumpButtonPress += OnPressButton;
-                transform = _jumpAndDuckButtons.m_jumpButtonTransform;
+                buttonTransform = _jumpAndDuckButtons.m_jumpButtonTransform;
             }
             else if (_pressType == ETutorialButtonPressType.DUCK)
             {
@@ -48,14 +48,14 @@ namespace Fenrivel.HUD.Tutorial
                 }
 
                 _jumpAndDuckButtons.me_onDuckButtonPress += OnPressButton;
-                transform = _jumpAndDuckButtons.m_duckButtonTansform;
+                buttonTransform = _jumpAndDuckButtons.m_duckButtonTansform;
             }
             // A press type other than JUMP or DUCK leaves the parent null, so the GetComponent
             // call below would throw.
-            SetParentTransform(transform);
+            SetParentTransform(buttonTransform);
 
             // Prepare a blinking effect.
-            UIButtonColor uiButtonColor = transform.GetComponent(typeof(UIButtonColor)) as UIButtonColor;
+            UIButtonColor uiButtonColor = buttonTransform.GetComponent(typeof(UIButtonColor)) as UIButtonColor;
             if (uiButtonColor != null && uiButtonColor.tweenTarget != null)
             {
                 _normalColor = uiButtonColor.defaultColor;

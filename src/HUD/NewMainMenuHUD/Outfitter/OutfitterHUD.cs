@@ -84,9 +84,9 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	            _headerLabel.text = GameLocalizationManager.GetTranslateText("Outfitter");
 	        }
 
-	        Dictionary<string, VirtualGoodSetInfo> character = _vem.m_modelSetGoodByCategory[modelCategory];
+	        Dictionary<string, VirtualGoodSetInfo> setsOfCategory = _vem.m_modelSetGoodByCategory[modelCategory];
 	        List<VirtualGoodSetInfo> vgsiList = new List<VirtualGoodSetInfo>();
-	        foreach (VirtualGoodSetInfo vgsi in character.Values)
+	        foreach (VirtualGoodSetInfo vgsi in setsOfCategory.Values)
 	        {
 	            vgsiList.Add(vgsi);
 	        }
@@ -136,11 +136,11 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	        // If no category has sets, this stays int.MinValue and the array allocation throws.
 	        int maxLength = int.MinValue;
 	        EModelCategory[] modelCategoryArray = Enum.GetValues(typeof(EModelCategory)) as EModelCategory[];
-	        Dictionary<EModelCategory, Dictionary<string, VirtualGoodSetInfo>> tmp = _vem.m_modelSetGoodByCategory;
+	        Dictionary<EModelCategory, Dictionary<string, VirtualGoodSetInfo>> setsByCategory = _vem.m_modelSetGoodByCategory;
 	        for (int i = 0; i < modelCategoryArray.Length; ++i)
 	        {
 	            Dictionary<string, VirtualGoodSetInfo> modelSet;
-	            if (tmp.TryGetValue(modelCategoryArray[i], out modelSet))
+	            if (setsByCategory.TryGetValue(modelCategoryArray[i], out modelSet))
 	            {
 	                int length = modelSet.Count;
 	                if (length > maxLength)
@@ -215,7 +215,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	        // nothing.
 	        if (currentBikeLevel < vgsi.m_customizationSetInfo.m_objectUpgradeInfoList.Length - 1)
 	        {
-	            int currentPrice = 0;
+	            int currentEnergy = 0;
 	            List<string> currentSpecStirngList = new List<string>();
 	            // Current level's specs; the energy (the popup's first number) is split out and every other
 	            // element becomes a display string.
@@ -226,7 +226,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	                ObjectUpgradeElement element = objectUpgradeInfo.m_objectUpgradeElements[i];
 	                if (element.m_key == EUpgradeType.EUK_ENERGY)
 	                {
-	                    currentPrice = (int)element.m_value;
+	                    currentEnergy = (int)element.m_value;
 	                }
 	                else
 	                {
@@ -236,7 +236,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	                }
 	            }
 
-	            int nextPrice = 0;
+	            int nextEnergy = 0;
 	            List<string> nextSpecStirngList = new List<string>();
 	            objectUpgradeInfo = vgsi.m_customizationSetInfo.m_objectUpgradeInfoList[
 	                currentBikeLevel + 1];
@@ -245,7 +245,7 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	                ObjectUpgradeElement element = objectUpgradeInfo.m_objectUpgradeElements[i];
 	                if (element.m_key == EUpgradeType.EUK_ENERGY)
 	                {
-	                    nextPrice = (int)element.m_value;
+	                    nextEnergy = (int)element.m_value;
 	                }
 	                else
 	                {
@@ -255,12 +255,11 @@ namespace Fenrivel.HUD.NewMainMenuHUD.Outfitter
 	                }
 	            }
 
-	            // Actual charge comes from the progression rules for the next level, not the
-	            // listed nextPrice.
+	            // The charge comes from the progression rules for the next level.
 	            uint cost = PlayerProgressionInfo.GetCoinsRequiredForBikeUpgrade(
 	                currentBikeLevel+1,vgsi.m_customizationSetInfo.m_objectUpgradeInfoList);
 	            Popup popup = _popupManager.ShowPopup(typeof(BikeUpgradePopup),
-	                (int)currentPrice,currentSpecStirngList,(int)nextPrice, nextSpecStirngList, cost, 
+	                currentEnergy,currentSpecStirngList,nextEnergy, nextSpecStirngList, cost, 
 	                bikeFrameKey,vgsi.m_setName);
 	            var bikeupgradePopup = popup as BikeUpgradePopup;
 	            // Purchase happens only when the popup's upgrade button calls back into

@@ -264,7 +264,7 @@ namespace Fenrivel
 								switch (currentNodeName)
 								{
 								case "Data":
-									switch ((reader.Value as string).Trim())
+									switch (reader.Value.Trim())
 									{
 									case "Level":
 										_columnDifficultyInfoLookUp.Add(colIndex, EDifficultyColumnType.CT_LEVEL);
@@ -312,19 +312,19 @@ namespace Fenrivel
 								case EDifficultyColumnType.CT_LEVEL:
 									// Parsing uses the current culture, so a decimal separator
 									// other than the file's breaks float.Parse.
-									diffInfo.m_level = int.Parse(reader.Value as string);
+									diffInfo.m_level = int.Parse(reader.Value);
 									break;
 								case EDifficultyColumnType.CT_OBSTACLE_INTERVAL:
-									diffInfo.m_obstacleInterval = float.Parse(reader.Value as string);
+									diffInfo.m_obstacleInterval = float.Parse(reader.Value);
 									break;
 								case EDifficultyColumnType.CT_DURATION:
-									diffInfo.m_duration = float.Parse(reader.Value as string);
+									diffInfo.m_duration = float.Parse(reader.Value);
 									break;
 								case EDifficultyColumnType.CT_ELEPHANT_INTERVAL:
-									diffInfo.m_elephantInterval = float.Parse(reader.Value as string);
+									diffInfo.m_elephantInterval = float.Parse(reader.Value);
 									break;
 								case EDifficultyColumnType.CT_ELEPHANT_SPEED:
-									diffInfo.m_elephantSpeed = float.Parse(reader.Value as string);
+									diffInfo.m_elephantSpeed = float.Parse(reader.Value);
 									break;
 								case EDifficultyColumnType.CT_DIFFICULTY_1:
 								case EDifficultyColumnType.CT_DIFFICULTY_2:
@@ -337,7 +337,7 @@ namespace Fenrivel
 									EDifficultyScore diffScore = (EDifficultyScore)((int)_columnDifficultyInfoLookUp[colIndex] - (int)EDifficultyColumnType.CT_DIFFICULTY_1 + 1);
 									// Each cell is the chance for that obstacle difficulty; a
 									// repeated column type in one row throws on Add.
-									diffInfo.m_difficultyMap.Add(diffScore, int.Parse(reader.Value as string));
+									diffInfo.m_difficultyMap.Add(diffScore, int.Parse(reader.Value));
 									break;
 								default:
 									break;

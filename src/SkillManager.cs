@@ -189,8 +189,7 @@ namespace Fenrivel
 
         private string GetSavePath()
         {
-            var result = Application.persistentDataPath + Path.AltDirectorySeparatorChar + "skills.json";
-            return result;
+            return Application.persistentDataPath + Path.AltDirectorySeparatorChar + "skills.json";
         }
 
         public static int ConvertSkillLevelToInt(ESkillLevel skillLevel)

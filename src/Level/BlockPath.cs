@@ -184,8 +184,7 @@ namespace Fenrivel.Level
 					InstanceBlockInfo blockInstance = _blockInstanceList[i];	
 					if (pointIndex < blockInstance.m_points.Count) {
 						Transform pointTransform = blockInstance.m_points[pointIndex];
-						SplinePoint splinePoint = (SplinePoint)pointTransform.GetComponent(typeof(SplinePoint));
-						return splinePoint;	
+						return (SplinePoint)pointTransform.GetComponent(typeof(SplinePoint));	
 					}
 					pointIndex -= blockInstance.m_points.Count;	
 				}

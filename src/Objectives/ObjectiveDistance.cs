@@ -22,7 +22,7 @@ namespace Fenrivel.Objectives
 			float progress = 0f;
 			if(_gameInfomation != null)
 			{
-				progress = Mathf.Min((float)_gameInfomation.m_totalDistance/(float)GetGoalDistance(), 1f);
+				progress = Mathf.Min(_gameInfomation.m_totalDistance/(float)GetGoalDistance(), 1f);
 			}
 			else
 			{

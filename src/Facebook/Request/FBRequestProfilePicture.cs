@@ -96,7 +96,7 @@ namespace Fenrivel.Facebook.Request {
         
         // override
         protected override void InternalStartRequest() {
-	        ((MonoBehaviour) pm_facebookManager).StartCoroutine(RequestProfilePicture(0f));
+	        pm_facebookManager.StartCoroutine(RequestProfilePicture(0f));
         }
         
         // Internal use
@@ -140,7 +140,7 @@ namespace Fenrivel.Facebook.Request {
         /// </summary>
         private void OnFBRequestError(FBRequestError error) {
 	        if (ShouldWeRetryAgain()) {
-		        ((MonoBehaviour) pm_facebookManager).StartCoroutine(RequestProfilePicture(1f));
+		        pm_facebookManager.StartCoroutine(RequestProfilePicture(1f));
 	        } else {
 		        if (md_callbackOnLoadProfilePicture != null) {
 			        md_callbackOnLoadProfilePicture(error, _userID, null);

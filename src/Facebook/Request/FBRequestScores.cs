@@ -37,7 +37,7 @@ namespace Fenrivel.Facebook.Request {
 
         // override
         protected override void InternalStartRequest() {
-	        ((MonoBehaviour) pm_facebookManager).StartCoroutine(InternalRequest(0f));
+	        pm_facebookManager.StartCoroutine(InternalRequest(0f));
         }
         
         // Internal use
@@ -59,7 +59,7 @@ namespace Fenrivel.Facebook.Request {
 
 	    private void OnFBRequestError(FBRequestError error) {
 		    if (ShouldWeRetryAgain()) {
-			    ((MonoBehaviour) pm_facebookManager).StartCoroutine(InternalRequest(1f));
+			    pm_facebookManager.StartCoroutine(InternalRequest(1f));
 		    } else {
 			    if (md_onFinishRequestScores != null) {
 				    md_onFinishRequestScores(error, null);

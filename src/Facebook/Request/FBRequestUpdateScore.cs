@@ -31,7 +31,7 @@ namespace Fenrivel.Facebook.Request {
 
         // override
         protected override void InternalStartRequest() {
-	        ((MonoBehaviour) pm_facebookManager).StartCoroutine(Request(0));
+	        pm_facebookManager.StartCoroutine(Request(0));
         }
 
         // Internal use

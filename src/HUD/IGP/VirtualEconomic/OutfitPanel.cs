@@ -177,7 +177,7 @@ namespace Fenrivel.HUD.IGP.VirtualEconomic
 			VirtualGoodHud virtualGoodHud = CreateVirtualGoodHudPrototype(prefabVirtualGoodHud , gridTransform);
 			if(vm.m_modelSetGood.ContainsKey(goodID) == true)
 			{
-				VirtualGoodSetInfo virtualGoodSetInfo = vm.m_modelSetGood[goodID] as VirtualGoodSetInfo;
+				VirtualGoodSetInfo virtualGoodSetInfo = vm.m_modelSetGood[goodID];
 				virtualGoodHud.m_virtualGoodSetInfo = virtualGoodSetInfo;
 				Texture2D texture = null;
 				//For character, Use Shirt as icon,  for bike , use bike as icon

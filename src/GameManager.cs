@@ -426,8 +426,8 @@ namespace Fenrivel
 			
 			
 			
-			GameObject GMRef = GameObject.Find("HUDManager");
-			_hudManager = GMRef.GetComponent(typeof(HUDManager)) as HUDManager;
+			GameObject hudManagerObject = GameObject.Find("HUDManager");
+			_hudManager = hudManagerObject.GetComponent(typeof(HUDManager)) as HUDManager;
 			_hudManager.SetHudInformation(this);
 			_hudManager.SetFacebook(_facebookManager, _leaderboardManager);
 			_hudManager.Initialize();
@@ -482,7 +482,7 @@ namespace Fenrivel
 		void InitializeValueFromPlayerProgression()
 		{
 			_scoreItemScoreValue = PlayerProgressionInfo.GetScoreItemScoreValueFromUpgrade(_playerProfile.m_currentScoreLevel);
-			_coinItemScoreValue = 250;
+			_coinItemScoreValue = PlayerProgressionInfo.COIN_ITEM_SCORE;
 		}
 		
 		/// <summary>

@@ -40,8 +40,8 @@ namespace Fenrivel.AoE
 			else
 			{
 				// The lookup result is cached even when it is null.
-				var rb = collider.attachedRigidbody != null ? collider.attachedRigidbody.GetComponent( typeof(Fenrivel.BikePlayer.Player) ) : null;
-				player = rb as Fenrivel.BikePlayer.Player;
+				var playerComponent = collider.attachedRigidbody != null ? collider.attachedRigidbody.GetComponent( typeof(Fenrivel.BikePlayer.Player) ) : null;
+				player = playerComponent as Fenrivel.BikePlayer.Player;
 			}
 			_playerDict.Add( col_ID , player);
 			return player;
@@ -51,8 +51,8 @@ namespace Fenrivel.AoE
 		{
 			var player = GetPlayer ( collider );
 			// An existing mud effect is refreshed rather than stacked; riders whose m_safetyType
-			// is below 1 get nothing.
-			if( player != null && (int)player.m_safetyType >= 1 && !player.RefreshExistEffect( Fenrivel.BikePlayer.GameEffect.EGameEffectType.MUD ) )
+			// is below EST_TURN_OBSTACLES get nothing.
+			if( player != null && player.m_safetyType >= Fenrivel.BikePlayer.Player.ESafetyType.EST_TURN_OBSTACLES && !player.RefreshExistEffect( Fenrivel.BikePlayer.GameEffect.EGameEffectType.MUD ) )
 			{
 				var mudEffect = new Fenrivel.BikePlayer.GameEffect.MudEffect( player , m_beastPrefab , null );
 				player.ApplyGameEffect( mudEffect );

@@ -113,7 +113,7 @@ namespace Fenrivel.BikePlayer
 		/// </summary>
 		public float GetBaseEnergy()
 		{
-			float baseEnergy = 90.0f;
+			float baseEnergy = PlayerEnergy.INITIAL_ENERGY;
 			if(_bikeCustomization==null)
 			{
 				_bikeCustomization = gameObject.GetComponentInChildren(typeof(BikeCustomization)) as BikeCustomization;
@@ -441,9 +441,9 @@ namespace Fenrivel.BikePlayer
 				GetBikeSpecialSkill(out upgradeType, out value);
 				if (upgradeType==EUpgradeType.EUK_TRICK_TIME)
 				{
-					return 4.0f * (1.0f+value*0.01f);
+					return PlayerProgressionInfo.TRICK_TIME_BASE * (1.0f+value*0.01f);
 				}		
-				return 4.0f;
+				return PlayerProgressionInfo.TRICK_TIME_BASE;
 			}		
 		}
 
@@ -986,7 +986,7 @@ namespace Fenrivel.BikePlayer
 			_bikeController.OnCollisionEnter(collisionInfo);
 			// The collider's layer is turned into a bit and tested against the obstacle mask.
 			// Layers outside the mask only reach the bike controller.
-			if ((((int)1 << collisionInfo.collider.gameObject.layer) & _levelInfo.m_obstacleMask) > 0)
+			if (((1 << collisionInfo.collider.gameObject.layer) & _levelInfo.m_obstacleMask) > 0)
 			{
 				GameObject obstacle = collisionInfo.gameObject;		
 				Fenrivel.Level.ObstacleInfo obstacleInfo = obstacle.GetComponent(typeof(Fenrivel.Level.ObstacleInfo)) as Fenrivel.Level.ObstacleInfo;

@@ -110,7 +110,7 @@ namespace Fenrivel.Camera
 			_camLookAtPos = TargetTransform.position + roadTangent * ( PLAYER_DISTANCE_TO_LOOK_AT_POS + _offsetLookAt );
 
 			Vector3 camPos = _camLookAtPos - TargetTransform.forward * CAMERA_DISTANCE_FROM_LOOK_AT_POS;
-			camPos.y += 3.0f;
+			camPos.y += CAM_HEIGHT_FROM_GROUND;
 			
 			_thisTransform.position = camPos + TargetTransform.forward * 0;
 			

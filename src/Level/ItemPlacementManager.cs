@@ -147,7 +147,7 @@ namespace Fenrivel.Level
 			Transform newCoin = null;
 			if (coinPrefab != null)
 			{
-			    newCoin = (Transform)_itemPool.Spawn(coinPrefab);
+			    newCoin = _itemPool.Spawn(coinPrefab);
 			    
 				ItemCoin coin = newCoin.GetComponent(typeof(ItemCoin)) as ItemCoin;
 				
@@ -166,7 +166,7 @@ namespace Fenrivel.Level
 			Transform newScoreItem = null;
 			if (scoreItemPrefab != null)
 			{
-			    newScoreItem = (Transform)_itemPool.Spawn(scoreItemPrefab);
+			    newScoreItem = _itemPool.Spawn(scoreItemPrefab);
 
 				ItemScore scoreItem = newScoreItem.GetComponent(typeof(ItemScore)) as ItemScore;
 
@@ -268,9 +268,9 @@ namespace Fenrivel.Level
 			if (item.m_specialItemLocations.Count > 0)
 			{
                 int index = UnityEngine.Random.Range(0, item.m_specialItemLocations.Count);
-                GameObject newCoinObject = UnityEngine.Object.Instantiate(m_wrenchPrefab.gameObject) as GameObject;
-				newCoinObject.transform.parent = item.m_instance.transform;
-                newCoinObject.transform.position = item.m_specialItemLocations[index].position;
+                GameObject newWrenchObject = UnityEngine.Object.Instantiate(m_wrenchPrefab.gameObject) as GameObject;
+				newWrenchObject.transform.parent = item.m_instance.transform;
+                newWrenchObject.transform.position = item.m_specialItemLocations[index].position;
 				// The timer resets only when the wrench is actually placed. The method still
 				// returns true when the block has no special spots.
 				_totalPlayTimeSinceWrenchDropped = 0.0f;
@@ -409,7 +409,7 @@ namespace Fenrivel.Level
 				// This needs m_points to be non-empty, or the index points at an empty list.
 				int pointIndex = UnityEngine.Random.Range(0, item.m_points.Count);
 
-                Transform itemTransform = (Transform)_itemPool.Spawn(m_itemPrefabs[index]);
+                Transform itemTransform = _itemPool.Spawn(m_itemPrefabs[index]);
 				itemTransform.parent = item.m_instance.transform;
 				itemTransform.position = item.m_points[pointIndex].position + Vector3.up * 0.1f;
 
@@ -429,14 +429,14 @@ namespace Fenrivel.Level
 				{
 					PlayerProfile profile = ApplicationFactory.GetLocalPlayerProfile();
 					
-					float intervalScale = 5.0f;
+					float intervalScale = BikePlayer.PlayerProgressionInfo.ITEM_POWER_UP_DURATION;
 					
 					// The power-up time booster doubles the duration scale from 5 to 10, whether
 					// it is only available or already active.
 					if (profile.IsBroosterAvailable(BroosterInfo.EBroosterType.EBT_POWER_UP_TIME)
 						|| profile.IsBroosterActivated(BroosterInfo.EBroosterType.EBT_POWER_UP_TIME))
 					{
-						intervalScale = 10.0f;
+						intervalScale = BikePlayer.PlayerProgressionInfo.ITEM_POWER_UP_DURATION_WITH_BROOST;
 					}
 
 					if (itemScript.GetItemType() == ItemBase.EItemtype.ESIT_ARMOR)

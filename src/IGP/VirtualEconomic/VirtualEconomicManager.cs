@@ -700,9 +700,7 @@ namespace Fenrivel.IGP.VirtualEconomic
                 VirtualGoodPart vgP = virtualGood as VirtualGoodPart;
                 // Parts of a set saved above as a whole are not saved one by one. Colours, other
                 // goods and all other parts are, and only when their amount is above the minimum.
-                VirtualGoodSetInfo partSet;
-                if (vgP == null || vgP.m_setID == null || !m_modelSetGood.TryGetValue(vgP.m_setID, out partSet)
-                    || !(partSet.m_canUseWholeSet && partSet.m_isThisSetFree == false))
+                if (vgP == null || vgP.m_setID == null || !buyModelSetKeys.Contains(vgP.m_setID))
                 {
                     if (virtualGood.m_amount > virtualGood.m_minAmount)
                         buyVirtualGoodInfo.Add(virtualGood.m_id, virtualGood.m_amount);

@@ -7,7 +7,7 @@ namespace Fenrivel.Tests
 {
 	public class OnlineTests
 	{
-		private static string SignedUp()
+		internal static string SignedUp()
 		{
 			string data = HostProcess.NewDataFolder();
 			Directory.CreateDirectory(data);

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Fenrivel.Tests
@@ -55,10 +54,7 @@ namespace Fenrivel.Tests
 		[Fact]
 		public void ABoosterBookedWhileSignedInLeavesNoCoinsToSpendAfterALogout()
 		{
-			string data = HostProcess.NewDataFolder();
-			Directory.CreateDirectory(data);
-			File.WriteAllText(Path.Combine(data, "facebook.json"), "{\"id\": \"1001\", \"first_name\": \"Ana\", \"last_name\": \"Rider\", \"access_token\": \"token-1001\"}");
-			string[] shown = MainMenu.Run(data, "tap m_loginButton", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1",
+			string[] shown = MainMenu.Run(OnlineTests.SignedUp(), "tap m_loginButton", "run 5", "tap m_okButtonCallBack", "run 3", "tap _okButtonCallback", "run 1",
 				"tap _readyButton", "run 1", "tap _broosterDoubleXPButton", "run 1", "tap _upgradeAndBroostInfoPanel/_buttonCallBack", "run 1", "show",
 				"tap _settingButtons", "run 1", "tap m_facebookLogoutButton", "run 2", "show");
 

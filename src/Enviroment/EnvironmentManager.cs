@@ -223,23 +223,22 @@ namespace Fenrivel.Enviroment
         #region Tutorial
 
         /// <summary>
-        /// The order matters: the start branch must read the cache before the flag flips, and the
-        /// end branch must read the live property while the flag is still true. When enabling, the
-        /// start time is moved back by the cached value, so turning the tutorial off later resumes
-        /// from the same elapsed time. For example, with played time 50 and cache 3, the start time
-        /// becomes 47.
+        /// The order matters: the start branch must read the live property before the flag flips.
+        /// When disabling, the start time is moved back by the cached value, so the clock resumes
+        /// from the same elapsed time. For example, with played time 50 and cache 3, the start
+        /// time becomes 47.
         /// </summary>
         void SetTutorialModeOn(bool enable)
         {
             if (enable == true)
             {
                 // start
-                _lastEnvironmentChangedPlaytime = _gameInformation.m_playedTime - _cachPlayedTimeForCurrentEnvironment;
+                _cachPlayedTimeForCurrentEnvironment = m_playedTimeForCurrentEnvironment;
             }
             else
             {
                 // end
-                _cachPlayedTimeForCurrentEnvironment = m_playedTimeForCurrentEnvironment;
+                _lastEnvironmentChangedPlaytime = _gameInformation.m_playedTime - _cachPlayedTimeForCurrentEnvironment;
             }
 
             _tutorialModeOn = enable;

@@ -35,6 +35,7 @@ namespace Fenrivel.HUD.SplashScreen
             // The order is splash, then input type popup, then the social login sequence. The
             // loading screen's fade-in then loads the main menu.
             _splashScreenHUD.me_onFinishSplash += OnSplashScreenHide;
+            _fbHUDPopupManager.me_onFBLoginResult += OnFacebookFinishLogin;
             _loadingSceneHUD.me_onFinishFadeIn += OnFinishLoadFadeIn;
         }
 
@@ -52,8 +53,7 @@ namespace Fenrivel.HUD.SplashScreen
         }
 
         /// <summary>
-        /// This is never subscribed in the code here, so the loading screen is shown only when
-        /// something else calls it.
+        /// Any login result, success or not, shows the loading screen.
         /// </summary>
         private void OnFacebookFinishLogin(EFBLoginResult loginResult)
         {

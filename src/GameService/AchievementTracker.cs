@@ -55,7 +55,7 @@ namespace Fenrivel.GameService
             _trackerInfoList.Add(new TrackerInfo(EType.ET_SCORE, 1000000, "ACHIEVEMENT_ID_03"));
             _trackerInfoList.Add(new TrackerInfo(EType.ET_DISTANCE, 1000, "ACHIEVEMENT_ID_04"));
             _trackerInfoList.Add(new TrackerInfo(EType.ET_DISTANCE, 3000, "ACHIEVEMENT_ID_05"));
-            _trackerInfoList.Add(new TrackerInfo(EType.ET_DISTANCE, 3000, "ACHIEVEMENT_ID_06"));
+            _trackerInfoList.Add(new TrackerInfo(EType.ET_DISTANCE, 5000, "ACHIEVEMENT_ID_06"));
             _trackerInfoList.Add(new TrackerInfo(EType.ET_BIKE_COUNT, 5, "ACHIEVEMENT_ID_07"));
             _trackerInfoList.Add(new TrackerInfo(EType.ET_BIKE_FULL_UPGRADE, 1, "ACHIEVEMENT_ID_08"));
             _trackerInfoList.Add(new TrackerInfo(EType.ET_BIKE_FULL_UPGRADE, 3, "ACHIEVEMENT_ID_09"));

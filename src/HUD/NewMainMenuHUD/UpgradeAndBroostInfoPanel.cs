@@ -176,11 +176,11 @@ namespace Fenrivel.HUD.NewMainMenuHUD
 
          int upgradePrice = PlayerProgressionInfo.GetCoinsRequiredForUpgradeAtLevel(level + 1);
          _priceLabel.text = upgradePrice.ToString("#");
-         // Icon index is level - 1, so level must be at least 1; past the array length the last
-         // icon is reused, e.g. 3 icons at level 5 uses index 2.
+         // The icon of level + 1 is at index level; past the array length the last icon is reused,
+         // e.g. 3 icons at level 5 uses index 2.
          if (level + 1 <= info.m_iconSpriteNames.Length)
          {
-            _nextItemSprite.spriteName = info.m_iconSpriteNames[level-1];
+            _nextItemSprite.spriteName = info.m_iconSpriteNames[level];
          }
          else
          {

@@ -130,8 +130,9 @@ namespace Fenrivel.HUD.Tutorial
             _arrowTweenColor.Play(true);
         }
 
-        private void Update()
+        protected override void Update()
         {
+            base.Update();
             if (_thumbStickHUD != null)
             {
                 // Moving early is ignored; the tutorial only closes once its slide has finished.

@@ -159,7 +159,7 @@ namespace Fenrivel.HUD.Tutorial
             HideAndDestroy();
         }
 
-        private void Update()
+        protected virtual void Update()
         {
             // A duration of -1 or less means no time limit.
             if (_duration <= -1)

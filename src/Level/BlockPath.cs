@@ -298,12 +298,24 @@ namespace Fenrivel.Level
 			}
 			
 			if (foundJunction) {
-				// The loop uses <=, so the first junction block is despawned too. Only the block
-				// list changes here; the spline nodes of the removed blocks are left in place.
+				// The loop uses <=, so the first junction block is despawned too. The spline nodes
+				// of each removed block go with it, as in RemoveFirstBlock.
 				for (int i = 0; i <= indexOfFirstJunction; i++) {
 						
 					InstanceBlockInfo removingBlockInstance = _blockInstanceList[0];
 					
+					for(int j = 0; j < removingBlockInstance.m_points.Count; j++) {
+						_roadSpline.Remove(0);
+					}
+					if (removingBlockInstance.m_safePoints.Count > 0) {
+						for(int j = 0; j < removingBlockInstance.m_safePoints.Count; j++) {
+							_safeRoadSpline.Remove(0);
+						}
+					} else {
+						for(int j = 0; j < removingBlockInstance.m_points.Count; j++) {
+							_safeRoadSpline.Remove(0);
+						}
+					}
 					_pool.Despawn(removingBlockInstance.m_blockTransform);
 					removingBlockInstance.m_instance = null;
 					_blockInstanceList.RemoveAt(0);

@@ -197,7 +197,8 @@ namespace Fenrivel.Factory {
 
         public static GameServiceManager GetGameServiceManager() {
 			if (_gameServiceManager == null) {
-				_gameServiceManager = new GameServiceManager();
+				_gameServiceConfig = Resources.Load("GameService/GameServiceConfig", typeof(GameServiceConfig)) as GameServiceConfig;
+				_gameServiceManager = new GameServiceManager(_gameServiceConfig);
 			}
 			return _gameServiceManager;
 		}

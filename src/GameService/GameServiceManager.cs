@@ -12,6 +12,12 @@ namespace Fenrivel.GameService {
 	{
 		private bool _initialized = false;
 		private bool _connected = false;
+		private GameServiceConfig _config;
+
+		public GameServiceManager(GameServiceConfig config)
+		{
+			_config = config;
+		}
 
 		private void OnPlayerConnected() 
 		{
@@ -64,7 +70,7 @@ namespace Fenrivel.GameService {
 			if (_connected)
 			{
 				// The long score is narrowed to int, so values above int.MaxValue wrap around.
-				SA_Singleton<GooglePlayManager>.instance.submitScoreById("ACHIEVEMENT_ID_15", (int)score);
+				SA_Singleton<GooglePlayManager>.instance.submitScoreById(_config.m_googleLeaderBoardID, (int)score);
 			}
 		}
 
